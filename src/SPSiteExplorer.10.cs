@@ -1,0 +1,826 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using System.Windows.Forms;
+using System.Runtime.InteropServices;
+using Microsoft.SharePoint;
+using Microsoft.SharePoint.Workflow;
+using Microsoft.SharePoint.Administration;
+using Microsoft.SharePoint.Taxonomy;
+using MOSSControls.LocalHelpers;
+
+namespace MOSSControls
+{
+    public partial class SPSiteExplorer : UserControl
+    {
+        #region TreeView Selection Handling
+
+        /// <summary>
+        /// Keeps a multi-node check to one kind of object. The first checked node decides the kind,
+        /// and later nodes are accepted only if their Tag is the same SharePoint type as
+        /// checkedNodes[0]. A node of any other type is unchecked again.
+        /// </summary>
+        private void tvSiteExplorer_AfterCheck(object sender, TreeViewEventArgs e)
+        {
+            // Starts false, so a Tag outside the listed types (for example SPFile or SPGroup) can
+            // never stay checked.
+            bool isAllowedItem = false;
+
+            //initial check
+            if (checkedNodes.Count == 0 &&
+                (e.Node.Tag is SPField ||
+                e.Node.Tag is SPContentType ||
+                e.Node.Tag is SPList ||
+                e.Node.Tag is SPWeb ||
+                e.Node.Tag is SPSite ||
+                e.Node.Tag is SPListItem ||
+                e.Node.Tag is SPAlert))
+                isAllowedItem = true;
+            else if (e.Node.Tag is SPField && checkedNodes[0].Tag is SPField)
+                isAllowedItem = true;
+            else if (e.Node.Tag is SPContentType && checkedNodes[0].Tag is SPContentType)
+                isAllowedItem = true;
+            else if (e.Node.Tag is SPList && checkedNodes[0].Tag is SPList)
+                isAllowedItem = true;
+            else if (e.Node.Tag is SPWeb && checkedNodes[0].Tag is SPWeb)
+                isAllowedItem = true;
+            else if (e.Node.Tag is SPSite && checkedNodes[0].Tag is SPSite)
+                isAllowedItem = true;
+            else if (e.Node.Tag is SPListItem && checkedNodes[0].Tag is SPListItem)
+                isAllowedItem = true;
+            else if (e.Node.Tag is SPAlert && checkedNodes[0].Tag is SPAlert)
+                isAllowedItem = true;
+
+            // Unchecking a rejected node raises AfterCheck again with Checked false. That re-entry
+            // reaches the last branch, where Remove is skipped because the node was never added.
+            if (e.Node.Checked && isAllowedItem)
+            {
+                // The Contains check prevents a duplicate entry when the same node is reported as
+                // checked more than once.
+                if (!checkedNodes.Contains(e.Node))
+                    checkedNodes.Add(e.Node);
+            }
+            else if (e.Node.Checked)
+                e.Node.Checked = false;
+            else if(checkedNodes.Contains(e.Node))
+                checkedNodes.Remove(e.Node);
+        }
+
+        /// <summary>
+        /// Only selecting an SPWeb node raises sWebEvent. It passes the info text together with the
+        /// web's Url and Title.
+        /// </summary>
+        private void tvSiteExplorer_AfterSelect(object sender, TreeViewEventArgs e)
+        {
+            if (e.Node.Tag is SPWeb)
+            {
+                if (sWebEvent != null)
+                    sWebEvent(this, new WebEventArgs(tbInfo.Text,
+                        ((SPWeb)e.Node.Tag).Url,
+                        ((SPWeb)e.Node.Tag).Title));
+            }
+        }
+        
+        /// <summary>
+        /// Ctrl+C copies the selected node's caption, not the object behind it. Clipboard access
+        /// can throw, for example when another process holds the clipboard, so the call is guarded.
+        /// </summary>
+        private void tvSiteExplorer_KeyUp(object sender, KeyEventArgs e)
+        {
+            if (tvSiteExplorer.SelectedNode != null)
+            {
+                if (e.Control == true)
+                {
+                    if (e.KeyCode == Keys.C)
+                    {
+                        try
+                        {
+                            Clipboard.SetText(tvSiteExplorer.SelectedNode.Text);
+                        }
+                        catch (System.Exception)
+                        {
+                            MessageBox.Show("Operation not successful, not supported?!");
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The external subscriber runs first. It can cancel local handling completely, or supply
+        /// its own context menu, which is then attached before the local logic runs.
+        /// </summary>
+        private void tvSiteExplorer_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
+        {
+            NodeMouseClickEventArgs ex = null;
+            if (sTreeNodeMouseClick != null)
+            {
+                ex = new NodeMouseClickEventArgs(e);
+                sTreeNodeMouseClick(this, ex);
+                // When the subscriber sets DisableLocalHandler, the built-in menu setup is skipped
+                // and any menu it assigned is ignored.
+                if (ex.DisableLocalHandler)
+                    return;
+                if (ex.ContextMenu != null)
+                {
+                    // The strip set here is replaced further down if the local right-click
+                    // handling runs and matches the node's Tag.
+                    tvSiteExplorer.ContextMenuStrip = ex.ContextMenu;
+                }
+            }
+
+            //show context menu on right mouse click and if local handling is not disabled
+            if (e.Button == MouseButtons.Right && useLogContextMenu)
+            {
+                // Right-clicking does not move the selection in a TreeView. The clicked node is
+                // made the selected node so that the menu actions act on it.
+                if (e.Node != null)
+                    tvSiteExplorer.SelectedNode = e.Node;
+                // Nodes without a Tag keep whatever context menu was assigned last, because none
+                // of the code below runs for them.
+                if (tvSiteExplorer.SelectedNode != null && tvSiteExplorer.SelectedNode.Tag != null)
+                {
+                    // Every menu entry is reset to off before a matching case turns some back on.
+                    // Without this reset, entries enabled for the previously clicked node would
+                    // stay active.
+                    miShowProperties.Enabled = false;
+                    miDeleteItem.Enabled = false;
+                    miCopyItemToClipboard.Enabled = false;
+                    miCopyItem.Enabled = false;
+                    miCopyText.Enabled = false;
+                    miMoveItem.Enabled = false;
+                    miExportList.Enabled = false;
+                    miImportContentTypes.Enabled = false;
+                    miImportListToWeb.Enabled = false;
+                    miUpdateListFromWeb.Enabled = false;
+                    miImportListToSite.Enabled = false;
+                    miUpdateListFromSite.Enabled = false;
+                    miCreateNewItem.Enabled = false;
+                    miUpdateItem.Enabled = false;
+                    miImportList.Enabled = false;
+                    miUpdateList.Enabled = false;
+                    miImportAllListsToWeb.Enabled = false;
+                    miUpdateAllListsFromWeb.Enabled = false;
+                    miTriggerDispose.Enabled = false;
+                    // Export, import and permission entries are hidden rather than disabled. Each
+                    // case below shows only the ones it supports.
+                    miExportContentTypes.Visible = false;
+                    miSepItemsAndContentTypes.Visible = false;
+                    miExportAllListsFromSite.Visible = false;
+                    miExportAllListsFromWeb.Visible = false;
+                    miExportColumns.Visible = false;
+                    miExportContentTypesFromSite.Visible = false;
+                    miSepExportColumnsAndContentTypes.Visible = false;
+                    miImportColumns.Visible = false;
+                    miExportListItem.Visible = false;
+                    miExportContentTypesFromWeb.Visible = false;
+                    miAddListPermission.Visible = false;
+                    miAddUserToGroup.Visible = false;
+                    miAddWebPermission.Visible = false;
+                    miExportAllColumnsFromSite.Visible = false;
+                    miEnableDisableFeature.Visible = false;
+                    miExportAllContentTypesFromSite.Visible = false;
+                    miCopyMoveItems.Visible = false;
+                    miImportListItem.Visible = false;
+                    miDownload.Visible = false;
+
+                    // Placeholder nodes carry a plain string Tag such as "type_List", so ToString
+                    // gives that marker. For SharePoint objects ToString gives their own text,
+                    // which normally falls through the switch to the type checks below.
+                    string typeofschema = tvSiteExplorer.SelectedNode.Tag.ToString();
+                    switch (typeofschema)
+                    {
+                        case "type_ContentType":
+                        case "type_ContentTypeDefinition":
+                            miShowProperties.Enabled = true;
+                            miDeleteItem.Enabled = true;
+                            miCopyItemToClipboard.Enabled = true;
+                            miCopyItem.Enabled = true;
+                            miCopyText.Enabled = true;
+                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            // Each string case returns, so the type checks below are only reached
+                            // for Tags that are not one of these markers.
+                            return;
+                        case "type_Column":
+                            miShowProperties.Enabled = true;
+                            miDeleteItem.Enabled = true;
+                            miCopyItemToClipboard.Enabled = true;
+                            miCopyItem.Enabled = true;
+                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            return;
+                        case "type_List":
+                            miImportList.Enabled = true;
+                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            return;
+                        case "type_DocumentLibrary":
+                            miUpdateList.Enabled = true;
+                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            return;
+                        case "type_ListItem":
+                            miExportContentTypes.Visible = true;
+                            miSepItemsAndContentTypes.Visible = true;
+                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            return;
+                        case "type_ListItemVersion":
+                        case "type_File":
+                        case "type_Folder":
+                        case "type_Web":
+                            miExportColumns.Visible = true;
+                            miSepExportColumnsAndContentTypes.Visible = true;
+                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            return;
+                        case "type_Site":
+                            miExportList.Enabled = true;
+                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            return;
+                        case "type_JobDefinition":
+                        case "type_EventReceiver":
+                        case "type_User":
+                            miExportAllColumnsFromSite.Visible = true;
+                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            return;
+                        case "type_Alert":
+                            miExportAllContentTypesFromSite.Visible = true;
+                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            return;
+                        case "type_Group":
+                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            return;
+                    }
+
+                    //check for specific object types
+                    //SPContentType
+                    if (tvSiteExplorer.SelectedNode.Tag is SPContentType)
+                    {
+                        miShowProperties.Enabled = true;
+                        miCopyItemToClipboard.Enabled = true;
+                        miCopyText.Enabled = true;
+                        miImportColumns.Visible = true;
+                        // miSepColumnsAndLists is shown here but is not part of the reset above,
+                        // so it stays visible for later nodes once it has been shown.
+                        miSepColumnsAndLists.Visible = true;
+                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                    }
+                    //SPField
+                    else if (tvSiteExplorer.SelectedNode.Tag is SPField)
+                    {
+                        miShowProperties.Enabled = true;
+                        miCopyItemToClipboard.Enabled = true;
+                        miCopyText.Enabled = true;
+                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                    }
+                    //SPList
+                    else if (tvSiteExplorer.SelectedNode.Tag is SPList)
+                    {
+                        miShowProperties.Enabled = true;
+                        miCopyItemToClipboard.Enabled = true;
+                        miCopyText.Enabled = true;
+                        miMoveItem.Enabled = true;
+                        miImportListToWeb.Enabled = true;
+                        miUpdateListFromWeb.Enabled = true;
+                        miImportListToSite.Enabled = true;
+                        miUpdateListFromSite.Enabled = true;
+                        miCreateNewItem.Enabled = true;
+                        miUpdateItem.Enabled = true;
+                        miExportList.Enabled = true;
+                        miImportContentTypes.Enabled = true;
+                        miTriggerDispose.Enabled = true;
+                        miAddListPermission.Visible = true;
+                        miCopyMoveItems.Visible = true;
+                        miImportListItem.Visible = true;
+                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                    }
+                    //SPListItem
+                    else if (tvSiteExplorer.SelectedNode.Tag is SPListItem)
+                    {
+                        miCopyItemToClipboard.Enabled = true;
+                        miCopyText.Enabled = true;
+                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                    }
+                    //SPListItemVersion
+                    else if (tvSiteExplorer.SelectedNode.Tag is SPListItemVersion)
+                    {
+                        miCopyItemToClipboard.Enabled = true;
+                        miCopyText.Enabled = true;
+                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                    }
+                    //SPFile
+                    else if (tvSiteExplorer.SelectedNode.Tag is SPFile)
+                    {
+                        miCopyItemToClipboard.Enabled = true;
+                        miCopyText.Enabled = true;
+                        miDownload.Visible = true;
+                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                    }
+                    //SPFolder
+                    else if (tvSiteExplorer.SelectedNode.Tag is SPFolder)
+                    {
+                        miCopyItemToClipboard.Enabled = true;
+                        miCopyText.Enabled = true;
+                        miCreateNewItem.Enabled = true;
+                        miUpdateItem.Enabled = true;
+                        miCopyMoveItems.Visible = true;
+                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                    }
+                    //SPWeb
+                    else if (tvSiteExplorer.SelectedNode.Tag is SPWeb)
+                    {
+                        miImportAllListsToWeb.Enabled = true;
+                        miUpdateAllListsFromWeb.Enabled = true;
+                        miExportContentTypesFromWeb.Visible = true;
+                        miExportList.Enabled = true;
+                        miCopyText.Enabled = true;
+                        miAddWebPermission.Visible = true;
+                        miCopyMoveItems.Visible = true;
+                        miImportListItem.Visible = true;
+                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                    }
+                    //SPSite
+                    else if (tvSiteExplorer.SelectedNode.Tag is SPSite)
+                    {
+                        miCopyText.Enabled = true;
+                        miImportListItem.Visible = true;
+                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                    }
+                    //SPJobDefinition
+                    else if (tvSiteExplorer.SelectedNode.Tag is SPJobDefinition)
+                    {
+                        miExportAllListsFromSite.Visible = true;
+                        miExportAllListsFromWeb.Visible = true;
+                        miSepItemsAndContentTypes.Visible = true;
+                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                    }
+                    //SPEventReceiver
+                    else if (tvSiteExplorer.SelectedNode.Tag is SPEventReceiverDefinition)
+                    {
+                        miExportContentTypesFromSite.Visible = true;
+                        miSepExportColumnsAndContentTypes.Visible = true;
+                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                    }
+                    //SPUser
+                    else if (tvSiteExplorer.SelectedNode.Tag is SPUser)
+                    {
+                        miAddListPermission.Visible = true;
+                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                    }
+                    //SPAlert
+                    else if (tvSiteExplorer.SelectedNode.Tag is SPAlert)
+                    {
+                        miCopyText.Enabled = true;
+                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                    }
+                    //SPGroup
+                    else if (tvSiteExplorer.SelectedNode.Tag is SPGroup)
+                    {
+                        miAddUserToGroup.Visible = true;
+                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                    }
+                    //SPFeature
+                    else if (tvSiteExplorer.SelectedNode.Tag is SPFeature)
+                    {
+                        miEnableDisableFeature.Visible = true;
+                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                    }
+                }
+            }
+            else
+            {
+                // Any click that is not a right-click, or a right-click while useLogContextMenu is
+                // off, removes the strip. This also drops a menu a subscriber assigned above.
+                tvSiteExplorer.ContextMenuStrip = null;
+            }
+        }
+
+        #endregion
+
+        #region ContextMenu for TreeView handling
+
+        /// <summary>
+        /// Opens the property grid without blocking. Only workflow associations, content types,
+        /// fields and taxonomy terms get a save callback, so edits to other objects are not written
+        /// back through this control.
+        /// </summary>
+        private void miShowProperties_Click(object sender, EventArgs e)
+        {
+            if (tvSiteExplorer.SelectedNode != null)
+            {
+                DialogShowItemPropertiesForm frm = new DialogShowItemPropertiesForm();
+                frm.SelectedObject = tvSiteExplorer.SelectedNode.Tag;
+                frm.AllowUpdate = AllowUpdateProperties;
+                if (tvSiteExplorer.SelectedNode.Tag as SPWorkflowAssociation != null ||
+                    tvSiteExplorer.SelectedNode.Tag as SPContentType != null ||
+                    tvSiteExplorer.SelectedNode.Tag as SPField != null||
+                    tvSiteExplorer.SelectedNode.Tag as Term != null) //enable update on Term object
+                {
+                    frm.OnSelectedObjectUpdate += new EventHandler<DialogShowItemPropertiesForm.PropertyGridObjectUpdateEventArgs>(frm_OnSelectedObjectUpdate);
+                }
+                // Show is non-modal. The callback reads tvSiteExplorer.SelectedNode when it fires,
+                // so it acts on whatever node is selected at that moment, which may not be the
+                // node this form was opened for.
+                frm.Show(this);
+            }
+        }
+
+        /// <summary>
+        /// Update SharePoint Object
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void frm_OnSelectedObjectUpdate(object sender, DialogShowItemPropertiesForm.PropertyGridObjectUpdateEventArgs e)
+        {
+            //update Workflow Association
+            
+            try
+            {
+                // Expects the tree shape association → folder node → owner. Parent.Parent must be
+                // the content type or list that owns the association.
+                if (tvSiteExplorer.SelectedNode.Tag is SPWorkflowAssociation)
+                {
+                    if (tvSiteExplorer.SelectedNode.Parent.Parent.Tag is SPContentType)
+                    {
+                        //get parent container
+                        SPContentType myContentType = tvSiteExplorer.SelectedNode.Parent.Parent.Tag as SPContentType;
+                        myContentType.WorkflowAssociations.Update((SPWorkflowAssociation)e.SelectedItem);
+
+                        // Children are pushed only after the parent's own collection is updated.
+                        if (MessageBox.Show("Update SPWorkflowAssociations childs?", "SPWorkflowAssociation", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                            myContentType.UpdateWorkflowAssociationsOnChildren();
+                    }
+                    else if (tvSiteExplorer.SelectedNode.Parent.Parent.Tag is SPList)
+                    {
+                        //get parent container
+                        SPList myList = tvSiteExplorer.SelectedNode.Parent.Parent.Tag as SPList;
+                        myList.WorkflowAssociations.Update((SPWorkflowAssociation)e.SelectedItem);
+                    }
+                }
+
+                //update content type
+                else if (tvSiteExplorer.SelectedNode.Tag is SPContentType)
+                {
+                    SPContentType myContentType = tvSiteExplorer.SelectedNode.Tag as SPContentType;
+
+                    // Changes to columns, field links or the XML definition make the cached SOAP
+                    // schema document stale, so it is deleted before saving.
+                    if (e.ChangedProperties.ContainsKey("Columns") ||
+                        e.ChangedProperties.ContainsKey("FieldLinks") ||
+                        e.ChangedProperties.ContainsKey("XmlDefinition"))
+                    {
+                        //try to delete schema cache
+                        try
+                        {
+                            // The delete is best effort. A missing or undeletable document must
+                            // not stop the content type from being saved.
+                            object obj = myContentType.XmlDocuments["http://schemas.microsoft.com/sharepoint/soap/ContentTypes/"];
+                            if (obj != null)
+                                myContentType.XmlDocuments.Delete("http://schemas.microsoft.com/sharepoint/soap/ContentTypes/");
+                        }
+                        catch (System.Exception) { }
+                        // A list content type cannot push changes to children, so the type is
+                        // updated and then its list. A site content type asks whether child
+                        // content types should be updated too.
+                        if (myContentType.ParentList != null)
+                        {
+                            myContentType.Update();
+                            myContentType.ParentList.Update();
+                        }
+                        else
+                        {
+                            if (MessageBox.Show("Update ChildContentTypes?", "Field Link changes found!", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                            {
+                                myContentType.Update(true);
+                            }
+                            else
+                                myContentType.Update();
+                        }
+                    }
+                    else
+                    {
+                        if (MessageBox.Show("Update ChildContentTypes?", "Field Link changes found!", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                        {
+                            myContentType.Update(true);
+                        }
+                        else
+                            myContentType.Update();
+                    }
+                }
+
+                //update Field
+                else if (tvSiteExplorer.SelectedNode.Tag is SPField)
+                {
+                    SPField myContentColumn = tvSiteExplorer.SelectedNode.Tag as SPField;
+
+                    // Update(true) also pushes the field change to the places that use the field.
+                    // Update() changes only the field itself.
+                    if (MessageBox.Show("Update ChildFields (SPFieldLinks)?", "Update Field or FieldLink?", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                        myContentColumn.Update(true);
+                    else
+                        myContentColumn.Update();
+                }
+
+                //update Term for Managed Metadata feature
+                else if (tvSiteExplorer.SelectedNode.Tag  is Term)
+                {
+                    Term myTerm = tvSiteExplorer.SelectedNode.Tag as Term;
+                    // Term edits are held in the term store until CommitAll is called. Without it
+                    // the changes in the grid would be lost.
+                    myTerm.TermStore.CommitAll();
+                }
+
+            }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show(ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Edits a copy of the settings. The values are copied back only on OK, so Cancel leaves
+        /// the control unchanged. AllowCallUpdateMethod false stops the grid from treating the
+        /// settings object as a SharePoint object to update.
+        /// </summary>
+        private void miSiteExplorerSettings_Click(object sender, EventArgs e)
+        {
+            DialogShowItemPropertiesForm frm = new DialogShowItemPropertiesForm();
+            SPSiteExplorerProperties siteExplorerSettings = new SPSiteExplorerProperties();
+            siteExplorerSettings.ExportColumnsUseSchemaXML = ExportColumnsUseSchemaXML;
+            siteExplorerSettings.ExportContentTypesUseSchemaXML = ExportContentTypesUseSchemaXML;
+            siteExplorerSettings.ExportContentTypesUseSimpleXML = ExportContentTypesUseSimpleXML;
+            siteExplorerSettings.ExportListUseSchemaXML = ExportListUseSchemaXML;
+            siteExplorerSettings.MaxSubSiteLevelAutoRetrieve = MaxSubSiteLevelAutoRetrieve;
+            siteExplorerSettings.UseWebServices = UseWebServices;
+            siteExplorerSettings.AllowUpdateProperties = AllowUpdateProperties;
+            siteExplorerSettings.UseElevatedPrivileges = UseElevatedPrivileges;
+            frm.SelectedObject = siteExplorerSettings;
+            frm.AllowCallUpdateMethod = false;
+            frm.AllowUpdate = true;
+
+            if (frm.ShowDialog(this) == DialogResult.OK)
+            {
+                //save properties
+                ExportColumnsUseSchemaXML = siteExplorerSettings.ExportColumnsUseSchemaXML;
+                ExportContentTypesUseSchemaXML = siteExplorerSettings.ExportContentTypesUseSchemaXML;
+                ExportContentTypesUseSimpleXML = siteExplorerSettings.ExportContentTypesUseSimpleXML;
+                ExportListUseSchemaXML = siteExplorerSettings.ExportListUseSchemaXML;
+                MaxSubSiteLevelAutoRetrieve = siteExplorerSettings.MaxSubSiteLevelAutoRetrieve;
+                UseWebServices = siteExplorerSettings.UseWebServices;
+                AllowUpdateProperties = siteExplorerSettings.AllowUpdateProperties;
+                UseElevatedPrivileges = siteExplorerSettings.UseElevatedPrivileges;
+            }
+        }
+
+        private void UserControlSiteExplorer_Load(object sender, EventArgs e)
+        {
+            // The label starts with the local host name, because the object model works against
+            // the farm on this machine. The same text is sent as the source in every event raised
+            // here.
+            tbInfo.Text = "Site: " + System.Net.Dns.GetHostName();
+            // CheckBoxes follow the multi-selection option, so AfterCheck only fires when
+            // multi-selection is enabled.
+            tvSiteExplorer.CheckBoxes = isEnabledMultiNodeSelection;
+            tscSiteExplorer.Visible = useLogToolstripMenu;
+            scSiteExplorer.Visible = useLogAdditionalRightPanel;
+        }
+
+        private void miContentTypesFromWebToClipboard_Click(object sender, EventArgs e)
+        {
+            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Start importing content type..."));
+            // Import(false) is used here and Import(true) in miImportContentType_Click; the flag
+            // is the only difference between the two calls.
+            XmlDocument xmlExportData = Import(false);
+            if (sContentTypesImported != null) sContentTypesImported(this, new ImportExportEventArgs(tbInfo.Text, xmlExportData));
+            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Content types exported successfully!"));
+        }
+
+        private void miContentTypesFromSiteToClipboard_Click(object sender, EventArgs e)
+        {
+            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Start exporting content types..."));
+            XmlDocument xmlExportData = Export();
+            if (sContentTypesExported != null) sContentTypesExported(this, new ImportExportEventArgs(tbInfo.Text, xmlExportData));
+            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Content types exported successfully!"));
+        }
+
+        private void miContentTypesFromSiteToFile_Click(object sender, EventArgs e)
+        {
+            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Start exporting content types..."));
+            XmlDocument xmlExportData = Export();
+            if (sWebExported != null) sWebExported(this, new ImportExportEventArgs(tbInfo.Text, xmlExportData));
+            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Content types exported successfully!"));
+        }
+
+        private void miImportContentType_Click(object sender, EventArgs e)
+        {
+            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Start importing content type..."));
+            XmlDocument xmlExportData = Import(true);
+            if (sWebImported != null) sWebImported(this, new ImportExportEventArgs(tbInfo.Text, xmlExportData));
+            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Content types exported successfully!"));
+        }
+
+        private void miRemoveContentType_Click(object sender, EventArgs e)
+        {
+            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Start removing selected content type..."));
+            ExecutionData exData = null;
+            // The result is reported through exData in the status event, not checked here.
+            Remove(out exData);
+            // Refresh only repaints the control. The tree data is reloaded by SiteExplorerChanged
+            // subscribers, if there are any.
+            this.Refresh();
+            if (SiteExplorerChanged != null) SiteExplorerChanged(this, new SiteExplorerEventArgs(tbInfo.Text));
+            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Content types exported successfully!", exData));
+        }
+
+        /// <summary>
+        /// The Id or UniqueId entered in the dialog identifies the item, and the selected node must
+        /// be an SPList, or the cast throws. The item is fetched again before export instead of
+        /// using a cached object.
+        /// </summary>
+        private void miListItemToClipboard_Click(object sender, EventArgs e)
+        {
+            DialogInputForm frm = new DialogInputForm();
+            frm.SelectedObject = new HelperContainerBase(null, 0);
+            if (frm.ShowDialog(this) == DialogResult.OK)
+            {
+                int id = ((HelperContainerBase)frm.SelectedObject).Id;
+                Guid guid = ((HelperContainerBase)frm.SelectedObject).UniqueId;
+                frm.Hide();
+
+                if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Start exporting content types..."));
+
+                XmlDocument xmlExportData = null;
+                ExecutionData exData = null;
+                try
+                {
+                    // If the lookup or export throws, the export event is still raised, with a
+                    // null document.
+                    xmlExportData = ExportListItem(GetRefreshedListItem((SPList)tvSiteExplorer.SelectedNode.Tag, id, guid, out exData), null);
+                }
+                catch (System.Exception ex)
+                {
+                    MessageBox.Show(ex.ToString());
+                }
+
+                // Subscribers get the document even when it is null, so they must handle null.
+                if(sWebExported != null) sWebExported(this, new ImportExportEventArgs(tbInfo.Text, xmlExportData));
+                if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Content types exported successfully!", exData));
+            }
+            frm.Close();
+        }
+
+        private void miUpdateListItem_Click(object sender, EventArgs e)
+        {
+            DialogInputForm frm = new DialogInputForm();
+            frm.SelectedObject = new HelperContainerBase(null, 0);
+            if (frm.ShowDialog(this) == DialogResult.OK)
+            {
+                int id = ((HelperContainerBase)frm.SelectedObject).Id;
+                Guid guid = ((HelperContainerBase)frm.SelectedObject).UniqueId;
+                frm.Hide();
+
+                DialogEditItemForm itemForm = new DialogEditItemForm();
+                try
+                {
+                    ExecutionData exData = null;
+                    // The item is read fresh from the list, so the edit dialog works on current
+                    // data and not on an object loaded when the tree was built.
+                    itemForm.Item = GetRefreshedListItem((SPList)tvSiteExplorer.SelectedNode.Tag, id, guid, out exData);
+                    itemForm.ShowDialog(this);
+                }
+                catch (System.Exception ex)
+                {
+                    MessageBox.Show(ex.ToString());
+                }
+            }
+            frm.Close();
+        }
+
+        private void miRemoveListItem_Click(object sender, EventArgs e)
+        {
+            DialogInputForm frm = new DialogInputForm();
+            frm.SelectedObject = new HelperContainerBase(null, 0);
+            if (frm.ShowDialog(this) == DialogResult.OK)
+            {
+                int id = ((HelperContainerBase)frm.SelectedObject).Id;
+                Guid guid = ((HelperContainerBase)frm.SelectedObject).UniqueId;
+                frm.Hide();
+
+                if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Start removing selected content type..."));
+                
+                ExecutionData exData = null;
+                try
+                {
+                    // exData is passed out twice, so the status event receives only the value set
+                    // by RemoveListItem; the data from the lookup is replaced.
+                    if (RemoveListItem(GetRefreshedListItem((SPList)tvSiteExplorer.SelectedNode.Tag, id, guid, out exData), out exData))
+                        MessageBox.Show("SPListItem removed!!");
+                }
+                catch (System.Exception ex)
+                {
+                    MessageBox.Show(ex.ToString());
+                }
+                if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Content types exported successfully!", exData));
+            }
+            frm.Close();
+        }
+
+        private void miCreateListItemsFromBatch_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                DialogEditItemForm itemForm = new DialogEditItemForm();
+                // Requires the selected node to be an SPList; any other Tag makes the cast throw,
+                // and the exception is shown in a message box.
+                itemForm.List = (SPList)tvSiteExplorer.SelectedNode.Tag;
+                itemForm.IsBatchCreate = true;
+                itemForm.ShowDialog(this);
+            }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show(ex.ToString());
+            }
+        }
+
+        private void miUpdateListItemsFromBatch_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                DialogEditItemForm itemForm = new DialogEditItemForm();
+                itemForm.List = (SPList)tvSiteExplorer.SelectedNode.Tag;
+                itemForm.IsBatchUpdate = true;
+
+                // Answering Yes asks for specific IDs. Answering No opens the batch form with no
+                // Ids set.
+                if (MessageBox.Show("Choose all items? No select specific items!", string.Empty, MessageBoxButtons.YesNo) == DialogResult.Yes)
+                {
+                    DialogInputForm frm = new DialogInputForm();
+                    frm.SelectedObject = new HelperContainerItemsSearch(null);
+                    if (frm.ShowDialog(this) == DialogResult.OK)
+                    {
+                        string ids = ((HelperContainerItemsSearch)frm.SelectedObject).Ids;
+                        string[] splitted;
+                        // A comma list is split on ','. Input that contains ';' is split on line
+                        // breaks instead of ';'. For example "1;2;3" on a single line gives one
+                        // entry, which fails to parse.
+                        if (ids.IndexOf(",") > -1)
+                            splitted = ids.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                        else if (ids.IndexOf(";") > -1)
+                            splitted = ids.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                        else
+                        {
+                            // Input with neither separator, even a single ID such as "5", is
+                            // rejected, and the batch form is not opened.
+                            MessageBox.Show("No valid input! Try ids splitted by ',' or ';'");
+                            frm.Close();
+                            return;
+                        }
+
+                        // Entries that are not numbers stay 0 because TryParse sets the out value
+                        // to 0 on failure. For example "4, x, 7" becomes {4, 0, 7}.
+                        int[] idArray=new int[splitted.Length];
+                        for (int i = 0;i< splitted.Length; i++) 
+                        {
+                            if (!string.IsNullOrEmpty(splitted[i]))
+                                int.TryParse(splitted[i].Trim(),out idArray[i]);
+                        }
+                        frm.Hide();
+                        itemForm.Ids=idArray;
+                    }
+                    frm.Close();
+                }
+                // Cancelling the ID dialog still opens the batch form, with no Ids set.
+                itemForm.ShowDialog(this);
+
+            }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show(ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// The copy and move dialog works on either an SPList or an SPFolder. Any other Tag sets
+        /// neither, and the dialog opens without a source.
+        /// </summary>
+        private void miCopyMoveItems_Click(object sender, EventArgs e)
+        {
+            DialogMoveItemsForm itemForm = new DialogMoveItemsForm();
+            try
+            {
+                if (tvSiteExplorer.SelectedNode.Tag is SPList)
+                    itemForm.List = (SPList)tvSiteExplorer.SelectedNode.Tag;
+                else if (tvSiteExplorer.SelectedNode.Tag is SPFolder)
+                {
+                    itemForm.Folder = (SPFolder)tvSiteExplorer.SelectedNode.Tag;                    
+                }
+                itemForm.IsBatchUpdate = true;
+                // The dialog always opens in copy mode here. Both batch and copy flags are set
+                // before it is shown.
+                itemForm.IsCopyTask = true;
+                itemForm.ShowDialog(this);
+            }
+            catch (System.Exception ex)
+            {
+                MessageBox.Show(ex.ToString());
+            }
+        }
+        #endregion
+    }
+}
