@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using System.Xml;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
-using WrapperClasses;
+using static MOSSControls.WrapperClasses;
 
 namespace MOSSControls
 {

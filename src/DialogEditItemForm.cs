@@ -8,7 +8,7 @@ using System.IO;
 using System.Security.Cryptography;
 using Microsoft.SharePoint.Taxonomy;
 using Microsoft.SharePoint.Utilities;
-using WrapperClasses;
+using static MOSSControls.WrapperClasses;
 
 namespace MOSSControls
 {

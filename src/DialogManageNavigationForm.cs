@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using MOSSControls.WrapperClasses;
+using static MOSSControls.WrapperClasses;
 
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;

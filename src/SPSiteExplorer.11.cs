@@ -8,7 +8,7 @@ using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.Taxonomy;
 using Microsoft.SharePoint.Workflow;
 
-using WrapperClasses;
+using static MOSSControls.WrapperClasses;
 
 
 namespace MOSSControls

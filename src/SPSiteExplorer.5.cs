@@ -16,7 +16,7 @@ using Microsoft.SharePoint.Taxonomy;
 using Microsoft.SharePoint.WebControls;
 using Microsoft.SharePoint.Workflow;
 
-using MOSSControls.WrapperClasses;
+using static MOSSControls.WrapperClasses;
 
 #endregion USING DIRECTIVES
 

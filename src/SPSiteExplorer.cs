@@ -9,7 +9,7 @@ namespace MOSSControls
     using System.Threading;
     using System.Windows.Forms;
     using Microsoft.SharePoint;
-    using WrapperClasses;
+    using static MOSSControls.WrapperClasses;
 
     public partial class SPSiteExplorer : UserControl
     {
