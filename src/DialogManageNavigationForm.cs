@@ -77,7 +77,7 @@ namespace MOSSControls
 		{
 			try {
 				if (!string.IsNullOrEmpty(webUrl)) {
-					spSiteExplorer.MOSSObjects = SPSiteExplorer.MOSSObjectsEnum.Sites | SPSiteExplorer.MOSSObjectsEnum.Lists | SPSiteExplorer.MOSSObjectsEnum.Webs | SPSiteExplorer.MOSSObjectsEnum.ListItems | SPSiteExplorer.MOSSObjectsEnum.Views | SPSiteExplorer.MOSSObjectsEnum.Folders | SPSiteExplorer.MOSSObjectsEnum.Forms;
+					spSiteExplorer.MOSSObjects = SPSiteExplorer.MOSSObjectsEnum.SiteCollections | SPSiteExplorer.MOSSObjectsEnum.Lists | SPSiteExplorer.MOSSObjectsEnum.Webs | SPSiteExplorer.MOSSObjectsEnum.Items | SPSiteExplorer.MOSSObjectsEnum.Forms | SPSiteExplorer.MOSSObjectsEnum.Folders | SPSiteExplorer.MOSSObjectsEnum.Forms;
 					spSiteExplorer.RefreshTree(webUrl);
 					
 					BindSiteNavigation();

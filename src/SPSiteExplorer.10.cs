@@ -74,8 +74,8 @@ namespace MOSSControls
         {
             if (e.Node.Tag is SPWeb)
             {
-                if (sWebEvent != null)
-                    sWebEvent(this, new WebEventArgs(tbInfo.Text,
+                if (OnWebSelected != null)
+                    OnWebSelected(this, new WebEventArgs(txtHost.Text,
                         ((SPWeb)e.Node.Tag).Url,
                         ((SPWeb)e.Node.Tag).Title));
             }
@@ -87,7 +87,7 @@ namespace MOSSControls
         /// </summary>
         private void tvSiteExplorer_KeyUp(object sender, KeyEventArgs e)
         {
-            if (tvSiteExplorer.SelectedNode != null)
+            if (treeView.SelectedNode != null)
             {
                 if (e.Control == true)
                 {
@@ -95,7 +95,7 @@ namespace MOSSControls
                     {
                         try
                         {
-                            Clipboard.SetText(tvSiteExplorer.SelectedNode.Text);
+                            Clipboard.SetText(treeView.SelectedNode.Text);
                         }
                         catch (System.Exception)
                         {
@@ -113,10 +113,10 @@ namespace MOSSControls
         private void tvSiteExplorer_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
         {
             NodeMouseClickEventArgs ex = null;
-            if (sTreeNodeMouseClick != null)
+            if (OnTreeviewNodeMouseClick != null)
             {
                 ex = new NodeMouseClickEventArgs(e);
-                sTreeNodeMouseClick(this, ex);
+                OnTreeviewNodeMouseClick(this, ex);
                 // When the subscriber sets DisableLocalHandler, the built-in menu setup is skipped
                 // and any menu it assigned is ignored.
                 if (ex.DisableLocalHandler)
@@ -125,20 +125,20 @@ namespace MOSSControls
                 {
                     // The strip set here is replaced further down if the local right-click
                     // handling runs and matches the node's Tag.
-                    tvSiteExplorer.ContextMenuStrip = ex.ContextMenu;
+                    treeView.ContextMenuStrip = ex.ContextMenu;
                 }
             }
 
             //show context menu on right mouse click and if local handling is not disabled
-            if (e.Button == MouseButtons.Right && useLogContextMenu)
+            if (e.Button == MouseButtons.Right && fAllowContextMenu)
             {
                 // Right-clicking does not move the selection in a TreeView. The clicked node is
                 // made the selected node so that the menu actions act on it.
                 if (e.Node != null)
-                    tvSiteExplorer.SelectedNode = e.Node;
+                    treeView.SelectedNode = e.Node;
                 // Nodes without a Tag keep whatever context menu was assigned last, because none
                 // of the code below runs for them.
-                if (tvSiteExplorer.SelectedNode != null && tvSiteExplorer.SelectedNode.Tag != null)
+                if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null)
                 {
                     // Every menu entry is reset to off before a matching case turns some back on.
                     // Without this reset, entries enabled for the previously clicked node would
@@ -187,7 +187,7 @@ namespace MOSSControls
                     // Placeholder nodes carry a plain string Tag such as "type_List", so ToString
                     // gives that marker. For SharePoint objects ToString gives their own text,
                     // which normally falls through the switch to the type checks below.
-                    string typeofschema = tvSiteExplorer.SelectedNode.Tag.ToString();
+                    string typeofschema = treeView.SelectedNode.Tag.ToString();
                     switch (typeofschema)
                     {
                         case "type_ContentType":
@@ -197,7 +197,7 @@ namespace MOSSControls
                             miCopyItemToClipboard.Enabled = true;
                             miCopyItem.Enabled = true;
                             miCopyText.Enabled = true;
-                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            treeView.ContextMenuStrip = contextMenuStrip;
                             // Each string case returns, so the type checks below are only reached
                             // for Tags that are not one of these markers.
                             return;
@@ -206,20 +206,20 @@ namespace MOSSControls
                             miDeleteItem.Enabled = true;
                             miCopyItemToClipboard.Enabled = true;
                             miCopyItem.Enabled = true;
-                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_List":
                             miImportList.Enabled = true;
-                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_DocumentLibrary":
                             miUpdateList.Enabled = true;
-                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_ListItem":
                             miExportContentTypes.Visible = true;
                             miSepItemsAndContentTypes.Visible = true;
-                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_ListItemVersion":
                         case "type_File":
@@ -227,30 +227,30 @@ namespace MOSSControls
                         case "type_Web":
                             miExportColumns.Visible = true;
                             miSepExportColumnsAndContentTypes.Visible = true;
-                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_Site":
                             miExportList.Enabled = true;
-                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_JobDefinition":
                         case "type_EventReceiver":
                         case "type_User":
                             miExportAllColumnsFromSite.Visible = true;
-                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_Alert":
                             miExportAllContentTypesFromSite.Visible = true;
-                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_Group":
-                            tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                            treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                     }
 
                     //check for specific object types
                     //SPContentType
-                    if (tvSiteExplorer.SelectedNode.Tag is SPContentType)
+                    if (treeView.SelectedNode.Tag is SPContentType)
                     {
                         miShowProperties.Enabled = true;
                         miCopyItemToClipboard.Enabled = true;
@@ -259,18 +259,18 @@ namespace MOSSControls
                         // miSepColumnsAndLists is shown here but is not part of the reset above,
                         // so it stays visible for later nodes once it has been shown.
                         miSepColumnsAndLists.Visible = true;
-                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                        treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPField
-                    else if (tvSiteExplorer.SelectedNode.Tag is SPField)
+                    else if (treeView.SelectedNode.Tag is SPField)
                     {
                         miShowProperties.Enabled = true;
                         miCopyItemToClipboard.Enabled = true;
                         miCopyText.Enabled = true;
-                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                        treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPList
-                    else if (tvSiteExplorer.SelectedNode.Tag is SPList)
+                    else if (treeView.SelectedNode.Tag is SPList)
                     {
                         miShowProperties.Enabled = true;
                         miCopyItemToClipboard.Enabled = true;
@@ -288,42 +288,42 @@ namespace MOSSControls
                         miAddListPermission.Visible = true;
                         miCopyMoveItems.Visible = true;
                         miImportListItem.Visible = true;
-                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                        treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPListItem
-                    else if (tvSiteExplorer.SelectedNode.Tag is SPListItem)
+                    else if (treeView.SelectedNode.Tag is SPListItem)
                     {
                         miCopyItemToClipboard.Enabled = true;
                         miCopyText.Enabled = true;
-                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                        treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPListItemVersion
-                    else if (tvSiteExplorer.SelectedNode.Tag is SPListItemVersion)
+                    else if (treeView.SelectedNode.Tag is SPListItemVersion)
                     {
                         miCopyItemToClipboard.Enabled = true;
                         miCopyText.Enabled = true;
-                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                        treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPFile
-                    else if (tvSiteExplorer.SelectedNode.Tag is SPFile)
+                    else if (treeView.SelectedNode.Tag is SPFile)
                     {
                         miCopyItemToClipboard.Enabled = true;
                         miCopyText.Enabled = true;
                         miDownload.Visible = true;
-                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                        treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPFolder
-                    else if (tvSiteExplorer.SelectedNode.Tag is SPFolder)
+                    else if (treeView.SelectedNode.Tag is SPFolder)
                     {
                         miCopyItemToClipboard.Enabled = true;
                         miCopyText.Enabled = true;
                         miCreateNewItem.Enabled = true;
                         miUpdateItem.Enabled = true;
                         miCopyMoveItems.Visible = true;
-                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                        treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPWeb
-                    else if (tvSiteExplorer.SelectedNode.Tag is SPWeb)
+                    else if (treeView.SelectedNode.Tag is SPWeb)
                     {
                         miImportAllListsToWeb.Enabled = true;
                         miUpdateAllListsFromWeb.Enabled = true;
@@ -333,53 +333,53 @@ namespace MOSSControls
                         miAddWebPermission.Visible = true;
                         miCopyMoveItems.Visible = true;
                         miImportListItem.Visible = true;
-                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                        treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPSite
-                    else if (tvSiteExplorer.SelectedNode.Tag is SPSite)
+                    else if (treeView.SelectedNode.Tag is SPSite)
                     {
                         miCopyText.Enabled = true;
                         miImportListItem.Visible = true;
-                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                        treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPJobDefinition
-                    else if (tvSiteExplorer.SelectedNode.Tag is SPJobDefinition)
+                    else if (treeView.SelectedNode.Tag is SPJobDefinition)
                     {
                         miExportAllListsFromSite.Visible = true;
                         miExportAllListsFromWeb.Visible = true;
                         miSepItemsAndContentTypes.Visible = true;
-                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                        treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPEventReceiver
-                    else if (tvSiteExplorer.SelectedNode.Tag is SPEventReceiverDefinition)
+                    else if (treeView.SelectedNode.Tag is SPEventReceiverDefinition)
                     {
                         miExportContentTypesFromSite.Visible = true;
                         miSepExportColumnsAndContentTypes.Visible = true;
-                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                        treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPUser
-                    else if (tvSiteExplorer.SelectedNode.Tag is SPUser)
+                    else if (treeView.SelectedNode.Tag is SPUser)
                     {
                         miAddListPermission.Visible = true;
-                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                        treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPAlert
-                    else if (tvSiteExplorer.SelectedNode.Tag is SPAlert)
+                    else if (treeView.SelectedNode.Tag is SPAlert)
                     {
                         miCopyText.Enabled = true;
-                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                        treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPGroup
-                    else if (tvSiteExplorer.SelectedNode.Tag is SPGroup)
+                    else if (treeView.SelectedNode.Tag is SPGroup)
                     {
                         miAddUserToGroup.Visible = true;
-                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                        treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPFeature
-                    else if (tvSiteExplorer.SelectedNode.Tag is SPFeature)
+                    else if (treeView.SelectedNode.Tag is SPFeature)
                     {
                         miEnableDisableFeature.Visible = true;
-                        tvSiteExplorer.ContextMenuStrip = cmContentTypes;
+                        treeView.ContextMenuStrip = contextMenuStrip;
                     }
                 }
             }
@@ -387,7 +387,7 @@ namespace MOSSControls
             {
                 // Any click that is not a right-click, or a right-click while useLogContextMenu is
                 // off, removes the strip. This also drops a menu a subscriber assigned above.
-                tvSiteExplorer.ContextMenuStrip = null;
+                treeView.ContextMenuStrip = null;
             }
         }
 
@@ -402,15 +402,15 @@ namespace MOSSControls
         /// </summary>
         private void miShowProperties_Click(object sender, EventArgs e)
         {
-            if (tvSiteExplorer.SelectedNode != null)
+            if (treeView.SelectedNode != null)
             {
                 DialogShowItemPropertiesForm frm = new DialogShowItemPropertiesForm();
-                frm.SelectedObject = tvSiteExplorer.SelectedNode.Tag;
+                frm.SelectedObject = treeView.SelectedNode.Tag;
                 frm.AllowUpdate = AllowUpdateProperties;
-                if (tvSiteExplorer.SelectedNode.Tag as SPWorkflowAssociation != null ||
-                    tvSiteExplorer.SelectedNode.Tag as SPContentType != null ||
-                    tvSiteExplorer.SelectedNode.Tag as SPField != null||
-                    tvSiteExplorer.SelectedNode.Tag as Term != null) //enable update on Term object
+                if (treeView.SelectedNode.Tag as SPWorkflowAssociation != null ||
+                    treeView.SelectedNode.Tag as SPContentType != null ||
+                    treeView.SelectedNode.Tag as SPField != null||
+                    treeView.SelectedNode.Tag as Term != null) //enable update on Term object
                 {
                     frm.OnSelectedObjectUpdate += new EventHandler<DialogShowItemPropertiesForm.PropertyGridObjectUpdateEventArgs>(frm_OnSelectedObjectUpdate);
                 }
@@ -434,30 +434,30 @@ namespace MOSSControls
             {
                 // Expects the tree shape association → folder node → owner. Parent.Parent must be
                 // the content type or list that owns the association.
-                if (tvSiteExplorer.SelectedNode.Tag is SPWorkflowAssociation)
+                if (treeView.SelectedNode.Tag is SPWorkflowAssociation)
                 {
-                    if (tvSiteExplorer.SelectedNode.Parent.Parent.Tag is SPContentType)
+                    if (treeView.SelectedNode.Parent.Parent.Tag is SPContentType)
                     {
                         //get parent container
-                        SPContentType myContentType = tvSiteExplorer.SelectedNode.Parent.Parent.Tag as SPContentType;
+                        SPContentType myContentType = treeView.SelectedNode.Parent.Parent.Tag as SPContentType;
                         myContentType.WorkflowAssociations.Update((SPWorkflowAssociation)e.SelectedItem);
 
                         // Children are pushed only after the parent's own collection is updated.
                         if (MessageBox.Show("Update SPWorkflowAssociations childs?", "SPWorkflowAssociation", MessageBoxButtons.YesNo) == DialogResult.Yes)
                             myContentType.UpdateWorkflowAssociationsOnChildren();
                     }
-                    else if (tvSiteExplorer.SelectedNode.Parent.Parent.Tag is SPList)
+                    else if (treeView.SelectedNode.Parent.Parent.Tag is SPList)
                     {
                         //get parent container
-                        SPList myList = tvSiteExplorer.SelectedNode.Parent.Parent.Tag as SPList;
+                        SPList myList = treeView.SelectedNode.Parent.Parent.Tag as SPList;
                         myList.WorkflowAssociations.Update((SPWorkflowAssociation)e.SelectedItem);
                     }
                 }
 
                 //update content type
-                else if (tvSiteExplorer.SelectedNode.Tag is SPContentType)
+                else if (treeView.SelectedNode.Tag is SPContentType)
                 {
-                    SPContentType myContentType = tvSiteExplorer.SelectedNode.Tag as SPContentType;
+                    SPContentType myContentType = treeView.SelectedNode.Tag as SPContentType;
 
                     // Changes to columns, field links or the XML definition make the cached SOAP
                     // schema document stale, so it is deleted before saving.
@@ -505,9 +505,9 @@ namespace MOSSControls
                 }
 
                 //update Field
-                else if (tvSiteExplorer.SelectedNode.Tag is SPField)
+                else if (treeView.SelectedNode.Tag is SPField)
                 {
-                    SPField myContentColumn = tvSiteExplorer.SelectedNode.Tag as SPField;
+                    SPField myContentColumn = treeView.SelectedNode.Tag as SPField;
 
                     // Update(true) also pushes the field change to the places that use the field.
                     // Update() changes only the field itself.
@@ -518,9 +518,9 @@ namespace MOSSControls
                 }
 
                 //update Term for Managed Metadata feature
-                else if (tvSiteExplorer.SelectedNode.Tag  is Term)
+                else if (treeView.SelectedNode.Tag  is Term)
                 {
-                    Term myTerm = tvSiteExplorer.SelectedNode.Tag as Term;
+                    Term myTerm = treeView.SelectedNode.Tag as Term;
                     // Term edits are held in the term store until CommitAll is called. Without it
                     // the changes in the grid would be lost.
                     myTerm.TermStore.CommitAll();
@@ -568,64 +568,64 @@ namespace MOSSControls
             }
         }
 
-        private void UserControlSiteExplorer_Load(object sender, EventArgs e)
+        private void _SPSiteExplorerLoad(object sender, EventArgs e)
         {
             // The label starts with the local host name, because the object model works against
             // the farm on this machine. The same text is sent as the source in every event raised
             // here.
-            tbInfo.Text = "Site: " + System.Net.Dns.GetHostName();
+            txtHost.Text = "Site: " + System.Net.Dns.GetHostName();
             // CheckBoxes follow the multi-selection option, so AfterCheck only fires when
             // multi-selection is enabled.
-            tvSiteExplorer.CheckBoxes = isEnabledMultiNodeSelection;
-            tscSiteExplorer.Visible = useLogToolstripMenu;
-            scSiteExplorer.Visible = useLogAdditionalRightPanel;
+            treeView.CheckBoxes = fShowCheckboxes;
+            toolStrip.Visible = fShowToolbar;
+            panelAddress.Visible = fShowAddressbar;
         }
 
         private void miContentTypesFromWebToClipboard_Click(object sender, EventArgs e)
         {
-            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Start importing content type..."));
+            if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Start importing content type..."));
             // Import(false) is used here and Import(true) in miImportContentType_Click; the flag
             // is the only difference between the two calls.
             XmlDocument xmlExportData = Import(false);
-            if (sContentTypesImported != null) sContentTypesImported(this, new ImportExportEventArgs(tbInfo.Text, xmlExportData));
-            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Content types exported successfully!"));
+            if (OnImport != null) OnImport(this, new ImportExportEventArgs(txtHost.Text, xmlExportData));
+            if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Content types exported successfully!"));
         }
 
         private void miContentTypesFromSiteToClipboard_Click(object sender, EventArgs e)
         {
-            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Start exporting content types..."));
+            if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Start exporting content types..."));
             XmlDocument xmlExportData = Export();
-            if (sContentTypesExported != null) sContentTypesExported(this, new ImportExportEventArgs(tbInfo.Text, xmlExportData));
-            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Content types exported successfully!"));
+            if (OnExport != null) OnExport(this, new ImportExportEventArgs(txtHost.Text, xmlExportData));
+            if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Content types exported successfully!"));
         }
 
         private void miContentTypesFromSiteToFile_Click(object sender, EventArgs e)
         {
-            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Start exporting content types..."));
+            if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Start exporting content types..."));
             XmlDocument xmlExportData = Export();
-            if (sWebExported != null) sWebExported(this, new ImportExportEventArgs(tbInfo.Text, xmlExportData));
-            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Content types exported successfully!"));
+            if (OnExportPreview != null) OnExportPreview(this, new ImportExportEventArgs(txtHost.Text, xmlExportData));
+            if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Content types exported successfully!"));
         }
 
         private void miImportContentType_Click(object sender, EventArgs e)
         {
-            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Start importing content type..."));
+            if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Start importing content type..."));
             XmlDocument xmlExportData = Import(true);
-            if (sWebImported != null) sWebImported(this, new ImportExportEventArgs(tbInfo.Text, xmlExportData));
-            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Content types exported successfully!"));
+            if (OnImportPreview != null) OnImportPreview(this, new ImportExportEventArgs(txtHost.Text, xmlExportData));
+            if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Content types exported successfully!"));
         }
 
         private void miRemoveContentType_Click(object sender, EventArgs e)
         {
-            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Start removing selected content type..."));
+            if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Start removing selected content type..."));
             ExecutionData exData = null;
             // The result is reported through exData in the status event, not checked here.
             Remove(out exData);
             // Refresh only repaints the control. The tree data is reloaded by SiteExplorerChanged
             // subscribers, if there are any.
             this.Refresh();
-            if (SiteExplorerChanged != null) SiteExplorerChanged(this, new SiteExplorerEventArgs(tbInfo.Text));
-            if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Content types exported successfully!", exData));
+            if (OnRemove != null) OnRemove(this, new SiteExplorerEventArgs(txtHost.Text));
+            if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Content types exported successfully!", exData));
         }
 
         /// <summary>
@@ -643,7 +643,7 @@ namespace MOSSControls
                 Guid guid = ((HelperContainerBase)frm.SelectedObject).UniqueId;
                 frm.Hide();
 
-                if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Start exporting content types..."));
+                if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Start exporting content types..."));
 
                 XmlDocument xmlExportData = null;
                 ExecutionData exData = null;
@@ -651,7 +651,7 @@ namespace MOSSControls
                 {
                     // If the lookup or export throws, the export event is still raised, with a
                     // null document.
-                    xmlExportData = ExportListItem(GetRefreshedListItem((SPList)tvSiteExplorer.SelectedNode.Tag, id, guid, out exData), null);
+                    xmlExportData = ExportListItem(GetRefreshedListItem((SPList)treeView.SelectedNode.Tag, id, guid, out exData), null);
                 }
                 catch (System.Exception ex)
                 {
@@ -659,8 +659,8 @@ namespace MOSSControls
                 }
 
                 // Subscribers get the document even when it is null, so they must handle null.
-                if(sWebExported != null) sWebExported(this, new ImportExportEventArgs(tbInfo.Text, xmlExportData));
-                if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Content types exported successfully!", exData));
+                if(OnExportPreview != null) OnExportPreview(this, new ImportExportEventArgs(txtHost.Text, xmlExportData));
+                if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Content types exported successfully!", exData));
             }
             frm.Close();
         }
@@ -681,7 +681,7 @@ namespace MOSSControls
                     ExecutionData exData = null;
                     // The item is read fresh from the list, so the edit dialog works on current
                     // data and not on an object loaded when the tree was built.
-                    itemForm.Item = GetRefreshedListItem((SPList)tvSiteExplorer.SelectedNode.Tag, id, guid, out exData);
+                    itemForm.Item = GetRefreshedListItem((SPList)treeView.SelectedNode.Tag, id, guid, out exData);
                     itemForm.ShowDialog(this);
                 }
                 catch (System.Exception ex)
@@ -702,21 +702,21 @@ namespace MOSSControls
                 Guid guid = ((HelperContainerBase)frm.SelectedObject).UniqueId;
                 frm.Hide();
 
-                if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Start removing selected content type..."));
+                if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Start removing selected content type..."));
                 
                 ExecutionData exData = null;
                 try
                 {
                     // exData is passed out twice, so the status event receives only the value set
                     // by RemoveListItem; the data from the lookup is replaced.
-                    if (RemoveListItem(GetRefreshedListItem((SPList)tvSiteExplorer.SelectedNode.Tag, id, guid, out exData), out exData))
+                    if (RemoveListItem(GetRefreshedListItem((SPList)treeView.SelectedNode.Tag, id, guid, out exData), out exData))
                         MessageBox.Show("SPListItem removed!!");
                 }
                 catch (System.Exception ex)
                 {
                     MessageBox.Show(ex.ToString());
                 }
-                if (sStatusChanged != null) sStatusChanged(this, new StatusChangedEventArgs(tbInfo.Text, "Content types exported successfully!", exData));
+                if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Content types exported successfully!", exData));
             }
             frm.Close();
         }
@@ -728,7 +728,7 @@ namespace MOSSControls
                 DialogEditItemForm itemForm = new DialogEditItemForm();
                 // Requires the selected node to be an SPList; any other Tag makes the cast throw,
                 // and the exception is shown in a message box.
-                itemForm.List = (SPList)tvSiteExplorer.SelectedNode.Tag;
+                itemForm.List = (SPList)treeView.SelectedNode.Tag;
                 itemForm.IsBatchCreate = true;
                 itemForm.ShowDialog(this);
             }
@@ -743,7 +743,7 @@ namespace MOSSControls
             try
             {
                 DialogEditItemForm itemForm = new DialogEditItemForm();
-                itemForm.List = (SPList)tvSiteExplorer.SelectedNode.Tag;
+                itemForm.List = (SPList)treeView.SelectedNode.Tag;
                 itemForm.IsBatchUpdate = true;
 
                 // Answering Yes asks for specific IDs. Answering No opens the batch form with no
@@ -804,11 +804,11 @@ namespace MOSSControls
             DialogMoveItemsForm itemForm = new DialogMoveItemsForm();
             try
             {
-                if (tvSiteExplorer.SelectedNode.Tag is SPList)
-                    itemForm.List = (SPList)tvSiteExplorer.SelectedNode.Tag;
-                else if (tvSiteExplorer.SelectedNode.Tag is SPFolder)
+                if (treeView.SelectedNode.Tag is SPList)
+                    itemForm.List = (SPList)treeView.SelectedNode.Tag;
+                else if (treeView.SelectedNode.Tag is SPFolder)
                 {
-                    itemForm.Folder = (SPFolder)tvSiteExplorer.SelectedNode.Tag;                    
+                    itemForm.Folder = (SPFolder)treeView.SelectedNode.Tag;                    
                 }
                 itemForm.IsBatchUpdate = true;
                 // The dialog always opens in copy mode here. Both batch and copy flags are set

@@ -29,7 +29,7 @@ namespace MOSSControls
 			int itemIndex;
 			SPList list;
 
-			if (so.SelectedNode != null && so.SelectedNode.Tag is SPList)
+			if (treeView.SelectedNode != null && treeView.SelectedNode.Tag is SPList)
 			{
 				ids = null;
 				// Answering No builds the ID set from a CAML query against the selected list.
@@ -39,7 +39,7 @@ namespace MOSSControls
 					DialogCAMLQueryForm queryForm = new DialogCAMLQueryForm();
 					// The dialog only composes the query here. This handler runs it itself below.
 					queryForm.ExecuteQuery = false;
-					queryForm.SPLists.Add(so.SelectedNode.Tag as SPList);
+					queryForm.SPLists.Add(treeView.SelectedNode.Tag as SPList);
 					queryForm.QueryType = DialogCAMLQueryForm.QueryTypeEnum.SPQuery;
 	
 					if (queryForm.ShowDialog(this) == DialogResult.OK)
@@ -50,7 +50,7 @@ namespace MOSSControls
 						// items at the list root.
 						query.ViewAttributes = queryForm.IsRecursiveQuery ? "Scope=\"RecursiveAll\"" : string.Empty;
 
-						SPListItemCollection items = (so.SelectedNode.Tag as SPList).GetItems(query);
+						SPListItemCollection items = (treeView.SelectedNode.Tag as SPList).GetItems(query);
 
 						if (items.Count > 0)
 						{
@@ -120,7 +120,7 @@ namespace MOSSControls
 			    if (ids != null && ids.Length > 0)
 			    {
 			        // Notify the caller
-			        if (sk != null) sk.Invoke(this, new StatusChangedEventArgs(sq.Text, l.ay(-1942616687)));
+			        if (OnStatusChanged != null) OnStatusChanged.Invoke(this, new StatusChangedEventArgs(txtHost.Text, l.ay(-1942616687)));
 
 			        // Store for logging
 			        ExecutionData data = null;
@@ -128,7 +128,7 @@ namespace MOSSControls
 			        // data may still be null.
 			        try
 			        {
-			            list = (SPList) so.SelectedNode.Tag;
+			            list = (SPList) treeView.SelectedNode.Tag;
 
 			            // Document libraries are passed false and all other list types true. The
 			            // removal routine decides what that flag controls.
@@ -143,7 +143,7 @@ namespace MOSSControls
 			        }
 
 			        // Notify the caller
-			        if (sk != null) sk.Invoke(this, new StatusChangedEventArgs(sq.Text, l.ay(-1942605972), data));
+			        if (OnStatusChanged != null) OnStatusChanged.Invoke(this, new StatusChangedEventArgs(txtHost.Text, l.ay(-1942605972), data));
 			    }
 			}
 
@@ -160,11 +160,11 @@ namespace MOSSControls
 			{
                 // A node tagged with neither a list nor a folder still opens the dialog, just with
                 // neither property set.
-                if (so.SelectedNode.Tag is SPList)
-                    form.List = (SPList)so.SelectedNode.Tag;
-                else if (so.SelectedNode.Tag is SPFolder)
+                if (treeView.SelectedNode.Tag is SPList)
+                    form.List = (SPList)treeView.SelectedNode.Tag;
+                else if (treeView.SelectedNode.Tag is SPFolder)
                 {
-                    form.Folder = (SPFolder)so.SelectedNode.Tag; 
+                    form.Folder = (SPFolder)treeView.SelectedNode.Tag; 
                 }
 
                 form.IsBatchUpdate = true;
@@ -191,9 +191,9 @@ namespace MOSSControls
 				f.Hide();
 				// The lookup uses the web tagged on the first root node, not the currently
 				// selected node. If that node is not an SPWeb, nothing is shown.
-				if (so.Nodes[0].Tag is SPWeb)
+				if (treeView.Nodes[0].Tag is SPWeb)
 				{
-					SPWeb web = so.Nodes[0].Tag as SPWeb;
+					SPWeb web = treeView.Nodes[0].Tag as SPWeb;
 					try
 					{
 						// An unknown or malformed ID surfaces as an exception. The catch below
@@ -224,9 +224,9 @@ namespace MOSSControls
 					Guid fieldGuid = ((HelperContainerBase)f.SelectedObject).UniqueId;
 					// Retrieve the object
 					f.Hide();
-					if (so.Nodes[0].Tag is SPWeb)
+					if (treeView.Nodes[0].Tag is SPWeb)
 					{
-						SPWeb web = so.Nodes[0].Tag as SPWeb;
+						SPWeb web = treeView.Nodes[0].Tag as SPWeb;
 						try
 						{
 							SPField sharepointField = web.AvailableFields[fieldGuid];
@@ -243,9 +243,9 @@ namespace MOSSControls
 						string field = ((HelperContainerBase)f.SelectedObject).Title;
 						// Retrieve the object
 						f.Hide();
-						if (so.Nodes[0].Tag is SPWeb)
+						if (treeView.Nodes[0].Tag is SPWeb)
 						{
-							SPWeb web = so.Nodes[0].Tag as SPWeb;
+							SPWeb web = treeView.Nodes[0].Tag as SPWeb;
 							try
 							{
 								// The lookups run in order: by display name, then by internal
@@ -288,16 +288,16 @@ namespace MOSSControls
 		/// <param name="e"></param>
 		private void DeleteRecycleBin_Click(object sender, EventArgs e)
 		{
-			if (so.Nodes[0].Tag is SPWeb)
+			if (treeView.Nodes[0].Tag is SPWeb)
 			{
-				SPWeb web = so.Nodes[0].Tag as SPWeb;
+				SPWeb web = treeView.Nodes[0].Tag as SPWeb;
 				try
 				{
 
 					if (MessageBox.Show(l.ay(-1942616320), string.Empty, MessageBoxButtons.YesNo) == DialogResult.Yes)
 					{
                         // Notify the caller
-                        if (sk != null) sk.Invoke(this, new StatusChangedEventArgs(sq.Text, l.ay(-1942616687)));
+                        if (OnStatusChanged != null) OnStatusChanged.Invoke(this, new StatusChangedEventArgs(txtHost.Text, l.ay(-1942616687)));
 
                         // The web's bin is emptied first. The site collection's bin is offered
                         // only after that succeeds, as a second, separate confirmation.
@@ -315,7 +315,7 @@ namespace MOSSControls
 				finally
 				{
                     // Notify the caller
-                    if (sk != null) sk.Invoke(this, new StatusChangedEventArgs(sq.Text, l.ay(-1942605972)));
+                    if (OnStatusChanged != null) OnStatusChanged.Invoke(this, new StatusChangedEventArgs(txtHost.Text, l.ay(-1942605972)));
                 }
 			}
 		}
@@ -326,15 +326,15 @@ namespace MOSSControls
 		/// <param name="e"></param>
 		private void MoveRecycleBinToSecondStage_Click(object sender, EventArgs e)
 		{
-			if (so.Nodes[0].Tag is SPWeb)
+			if (treeView.Nodes[0].Tag is SPWeb)
 			{
-				SPWeb web = so.Nodes[0].Tag as SPWeb;
+				SPWeb web = treeView.Nodes[0].Tag as SPWeb;
 				try
 				{
 					if (MessageBox.Show(l.ay(-1942616203), string.Empty, MessageBoxButtons.YesNo) == DialogResult.Yes)
 					{
                         // Notify the caller
-                        if (sk != null) sk.Invoke(this, new StatusChangedEventArgs(sq.Text, l.ay(-1942616687)));
+                        if (OnStatusChanged != null) OnStatusChanged.Invoke(this, new StatusChangedEventArgs(txtHost.Text, l.ay(-1942616687)));
                         
                         // Items move from the web's bin first. The site collection's bin is
                         // offered only after that, as a second confirmation.
@@ -350,7 +350,7 @@ namespace MOSSControls
 				finally
 				{
                     // Notify the caller
-                    if (sk != null) sk.Invoke(this, new StatusChangedEventArgs(sq.Text, l.ay(-1942605972)));
+                    if (OnStatusChanged != null) OnStatusChanged.Invoke(this, new StatusChangedEventArgs(txtHost.Text, l.ay(-1942605972)));
 				}
 			}
 		}
@@ -361,19 +361,19 @@ namespace MOSSControls
 		/// <param name="e"></param>
 		private void DeleteAllListItems_Click(object sender, EventArgs e)
 		{
-			if (so.SelectedNode != null && so.SelectedNode.Tag != null)
+			if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null)
 			{
-				if (so.SelectedNode.Tag is SPList)
+				if (treeView.SelectedNode.Tag is SPList)
 				{
 					// Notify the caller
-					if (sk != null) sk.Invoke(this, new StatusChangedEventArgs(sq.Text, l.ay(-1942616687)));
+					if (OnStatusChanged != null) OnStatusChanged.Invoke(this, new StatusChangedEventArgs(txtHost.Text, l.ay(-1942616687)));
 
 					// No try/catch here. An exception from DeleteAllListItems skips the "done"
 					// status below.
-					DeleteAllListItems(so.SelectedNode.Tag as SPList);
+					DeleteAllListItems(treeView.SelectedNode.Tag as SPList);
 					
 					// Notify the caller
-					if (sk != null) sk.Invoke(this, new StatusChangedEventArgs(sq.Text, l.ay(-1942605972)));
+					if (OnStatusChanged != null) OnStatusChanged.Invoke(this, new StatusChangedEventArgs(txtHost.Text, l.ay(-1942605972)));
 				}
 			}
 		}
@@ -384,7 +384,7 @@ namespace MOSSControls
 		/// <param name="e"></param>
 		private void AddJobDefinition_Click(object sender, EventArgs e)
 		{
-			if (so.SelectedNode != null && so.SelectedNode.Tag != null)
+			if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null)
 			{
 				try
 				{
@@ -406,12 +406,12 @@ namespace MOSSControls
 		{
 			// The `is` test already rejects null, so the separate null check is redundant but
 			// harmless.
-			if (so.SelectedNode != null && so.SelectedNode.Tag != null && so.SelectedNode.Tag is SPJobDefinition)
+			if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null && treeView.SelectedNode.Tag is SPJobDefinition)
 			{
 				try
 				{
 					// Retrieve
-					DeleteJobDefinition(so.SelectedNode.Tag as SPJobDefinition);
+					DeleteJobDefinition(treeView.SelectedNode.Tag as SPJobDefinition);
 				}
 				catch (Exception ex)
 				{
@@ -426,7 +426,7 @@ namespace MOSSControls
 		/// <param name="e"></param>
 		private void RunJobDefinition_Click(object sender, EventArgs e)
 		{
-			if (so.SelectedNode != null && so.SelectedNode.Tag != null && so.SelectedNode.Tag is SPJobDefinition)
+			if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null && treeView.SelectedNode.Tag is SPJobDefinition)
 			{
 				try
 				{
@@ -434,10 +434,10 @@ namespace MOSSControls
 					// cursor stuck.
 					this.Cursor = Cursors.WaitCursor;
 					// Notify the caller
-					if (sk != null) sk.Invoke(this, new StatusChangedEventArgs(sq.Text, l.ay(-1942616094)));
+					if (OnStatusChanged != null) OnStatusChanged.Invoke(this, new StatusChangedEventArgs(txtHost.Text, l.ay(-1942616094)));
 
 					// Retrieve
-					RunJobDefinition(so.SelectedNode.Tag as SPJobDefinition);
+					RunJobDefinition(treeView.SelectedNode.Tag as SPJobDefinition);
 				}
 				catch (Exception ex)
 				{
@@ -447,7 +447,7 @@ namespace MOSSControls
 				{
 					this.Cursor = Cursors.Default;
 					// Notify the caller
-					if (sk != null) sk.Invoke(this, new StatusChangedEventArgs(sq.Text, l.ay(-1942605972)));
+					if (OnStatusChanged != null) OnStatusChanged.Invoke(this, new StatusChangedEventArgs(txtHost.Text, l.ay(-1942605972)));
 				}
 			}
 		}
@@ -458,16 +458,16 @@ namespace MOSSControls
 		/// <param name="e"></param>
 		private void AddEventHandler_Click(object sender, EventArgs e)
 		{
-			if (so.SelectedNode != null && so.SelectedNode.Parent != null && so.SelectedNode.Parent.Tag != null)
+			if (treeView.SelectedNode != null && treeView.SelectedNode.Parent != null && treeView.SelectedNode.Parent.Tag != null)
 			{
 				// The selected node is the event receivers container. Its parent carries the
 				// object that owns the receivers.
-				if (so.SelectedNode.Parent.Tag is SPList || so.SelectedNode.Parent.Tag is SPContentType || so.SelectedNode.Parent.Tag is SPWeb)
+				if (treeView.SelectedNode.Parent.Tag is SPList || treeView.SelectedNode.Parent.Tag is SPContentType || treeView.SelectedNode.Parent.Tag is SPWeb)
 				{
 					try
 					{
 						// Retrieve
-						AddEventHandler(so.SelectedNode.Parent.Tag);
+						AddEventHandler(treeView.SelectedNode.Parent.Tag);
 					}
 					catch (Exception ex)
 					{
@@ -483,26 +483,26 @@ namespace MOSSControls
 		/// <param name="e"></param>
 		private void RemoveEventHandler_Click(object sender, EventArgs e)
 		{
-			if (so.SelectedNode != null && so.SelectedNode.Tag != null && so.SelectedNode.Tag is SPEventReceiverDefinition)
+			if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null && treeView.SelectedNode.Tag is SPEventReceiverDefinition)
 			{
 				try
 				{
-					SPEventReceiverDefinition definition = so.SelectedNode.Tag as SPEventReceiverDefinition;
+					SPEventReceiverDefinition definition = treeView.SelectedNode.Tag as SPEventReceiverDefinition;
 					// Receiver nodes sit two levels below their owner, so the owner is read from
 					// Parent.Parent.
-					if (so.SelectedNode.Parent.Parent != null)
+					if (treeView.SelectedNode.Parent.Parent != null)
 					{
-						if (so.SelectedNode.Parent.Parent.Tag is SPList)
+						if (treeView.SelectedNode.Parent.Parent.Tag is SPList)
 						{
-							if (RemoveEventHandler(so.SelectedNode.Tag as SPEventReceiverDefinition))
+							if (RemoveEventHandler(treeView.SelectedNode.Tag as SPEventReceiverDefinition))
 							{
-								((SPList)so.SelectedNode.Parent.Parent.Tag).Update();
+								((SPList)treeView.SelectedNode.Parent.Parent.Tag).Update();
 								RefreshTree();
 							}
 						}
-						else if (so.SelectedNode.Parent.Parent.Tag is SPContentType)
+						else if (treeView.SelectedNode.Parent.Parent.Tag is SPContentType)
 						{
-							SPContentType sharepointContentType = (SPContentType)so.SelectedNode.Parent.Parent.Tag;
+							SPContentType sharepointContentType = (SPContentType)treeView.SelectedNode.Parent.Parent.Tag;
 							// The content type and the receiver are fetched again from the parent
 							// web's collection. Removal and Update then act on a live instance
 							// rather than the copy stored in the tree tag.
@@ -523,11 +523,11 @@ namespace MOSSControls
 							}
 
 						}
-						else if (so.SelectedNode.Parent.Parent.Tag is SPWeb)
+						else if (treeView.SelectedNode.Parent.Parent.Tag is SPWeb)
 						{
-							if (RemoveEventHandler(so.SelectedNode.Tag as SPEventReceiverDefinition))
+							if (RemoveEventHandler(treeView.SelectedNode.Tag as SPEventReceiverDefinition))
 							{
-								((SPWeb)so.SelectedNode.Parent.Parent.Tag).Update();
+								((SPWeb)treeView.SelectedNode.Parent.Parent.Tag).Update();
 								RefreshTree();
 							}
 						}
@@ -547,12 +547,12 @@ namespace MOSSControls
 		/// <param name="e"></param>
 		private void ShowWorkflowAssociations_Click(object sender, EventArgs e)
 		{
-			if (so.SelectedNode != null && so.SelectedNode.Tag != null && so.SelectedNode.Tag is SPContentType)
+			if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null && treeView.SelectedNode.Tag is SPContentType)
 			{
 				try
 				{
 					DialogShowWorkflowAssociationsForm f = new DialogShowWorkflowAssociationsForm();
-					f.WorkflowAssociations = (so.SelectedNode.Tag as SPContentType).WorkflowAssociations;
+					f.WorkflowAssociations = (treeView.SelectedNode.Tag as SPContentType).WorkflowAssociations;
 					f.ShowDialog(this);
 				}
 				catch (Exception ex)
@@ -570,13 +570,13 @@ namespace MOSSControls
 		{
 			try
 			{
-				if (so.SelectedNode != null && so.SelectedNode.Tag != null && (so.SelectedNode.Tag is SPList || so.SelectedNode.Tag is SPWeb))
+				if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null && (treeView.SelectedNode.Tag is SPList || treeView.SelectedNode.Tag is SPWeb))
 				{
 					// Both of these are used to pass on the information of the web and/or list to be processed
-					SPList selectedList = so.SelectedNode.Tag as SPList;
+					SPList selectedList = treeView.SelectedNode.Tag as SPList;
 					// At most one of selectedList and w is non-null, because the tag is either a
 					// list or a web.
-					SPWeb w = so.SelectedNode.Tag as SPWeb;
+					SPWeb w = treeView.SelectedNode.Tag as SPWeb;
 
 					// Initialize the CAML form
 					DialogCAMLQueryForm caml = new DialogCAMLQueryForm();
@@ -620,9 +620,9 @@ namespace MOSSControls
 					// Show where we can execute the query against
 					caml.Show(this);
 				}
-				else if (so.SelectedNode != null && so.SelectedNode.Tag != null && so.SelectedNode.Tag.ToString() == l.ay(-1942607905))
+				else if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null && treeView.SelectedNode.Tag.ToString() == l.ay(-1942607905))
 				{
-					SPList list = (SPList)so.SelectedNode.Parent.Tag;
+					SPList list = (SPList)treeView.SelectedNode.Parent.Tag;
 
 					DialogCAMLQueryForm dialog = new DialogCAMLQueryForm();
 					dialog.SPLists.Add(list);
@@ -638,8 +638,8 @@ namespace MOSSControls
 						{
 							// Old child nodes are cleared first so results from a previous query
 							// are not mixed in.
-							if (so.SelectedNode.Nodes.Count > 0) so.SelectedNode.Nodes.Clear();
-							BindListItems(so.SelectedNode.Nodes, items);
+							if (treeView.SelectedNode.Nodes.Count > 0) treeView.SelectedNode.Nodes.Clear();
+							BindListItems(treeView.SelectedNode.Nodes, items);
 						}
 					}
 				}
@@ -664,25 +664,25 @@ namespace MOSSControls
                 this.Cursor = Cursors.WaitCursor;
 
                 // Notify the caller
-                if (sb != null) sb.Invoke(this, new SiteExplorerEventArgs(string.Empty));
+                if (OnSiteRefreshBegin != null) OnSiteRefreshBegin.Invoke(this, new SiteExplorerEventArgs(string.Empty));
                 // If there is a status label and should be updated
-                if (rr)
+                if (fEnableApplicationDoEvents)
                     Application.DoEvents();
 
                 // Remove first all items
-                if (so.Nodes.Count > 0)
+                if (treeView.Nodes.Count > 0)
                 {
                     // Tree tags hold webs opened with OpenWeb. Those objects are disposed before
                     // the nodes are cleared, while their references are still reachable.
                     DisposeObjects(null);
-                    so.Nodes.Clear();
+                    treeView.Nodes.Clear();
                 }
 
                 // Loop through the web applications
                 foreach (SPWebApplication web in SPWebService.ContentService.WebApplications)
                 {
                     // Construct a treeview node
-                    TreeNode webNode = so.Nodes.Add(string.Format(l.ay(-1942608952), web.DisplayName, web.Name));
+                    TreeNode webNode = treeView.Nodes.Add(string.Format(l.ay(-1942608952), web.DisplayName, web.Name));
                     // Image index 1 is used for web application nodes and 19 for site collection
                     // nodes.
                     webNode.ImageIndex = 1; webNode.SelectedImageIndex = 1;
@@ -703,17 +703,17 @@ namespace MOSSControls
                             siteNode.Tag = site.OpenWeb();
 
                             // If there is a status label updated and should be updated
-                            if (rr)
+                            if (fEnableApplicationDoEvents)
                                 Application.DoEvents();
                         }
                     }
                     // If there is a status label and should be updated
-                    if (rr)
+                    if (fEnableApplicationDoEvents)
                         Application.DoEvents();
                 }
 
                 // Notify the caller
-                if (sc != null) sc.Invoke(this, new SiteExplorerEventArgs(string.Empty));
+                if (OnSiteRefreshEnd != null) OnSiteRefreshEnd.Invoke(this, new SiteExplorerEventArgs(string.Empty));
             }
             catch (Exception ex)
             {
@@ -733,12 +733,12 @@ namespace MOSSControls
 		/// <param name="e"></param>
 		private void SearchUser_Click(object sender, EventArgs e)
 		{
-			if (so.SelectedNode != null && so.SelectedNode.Tag != null && so.SelectedNode.Tag is SPWeb)
+			if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null && treeView.SelectedNode.Tag is SPWeb)
 			{
 				// Construct the dialog
 				DialogSearchUserForm d = new DialogSearchUserForm();
 				// Pass the tag
-                d.Web = so.SelectedNode.Tag as SPWeb;
+                d.Web = treeView.SelectedNode.Tag as SPWeb;
 				// Display the result
 				d.Show(this);
 			}
@@ -753,20 +753,20 @@ namespace MOSSControls
 			// Forward
 			try
 			{
-				if (so.SelectedNode != null && so.SelectedNode.Tag != null && so.SelectedNode.Tag is SPUser)
+				if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null && treeView.SelectedNode.Tag is SPUser)
 				{
 					// Pass the tag to the principal property
-					SPUser user = (SPUser)so.SelectedNode.Tag;
+					SPUser user = (SPUser)treeView.SelectedNode.Tag;
 					// Users and groups share the same ShowForm overload through the SPPrincipal
 					// cast.
-					ShowForm((SPPrincipal)user);
+					ScanSitePermissions((SPPrincipal)user);
 				}
-				else if (so.SelectedNode != null && so.SelectedNode.Tag != null && so.SelectedNode.Tag is SPList)
+				else if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null && treeView.SelectedNode.Tag is SPList)
 				{
-					SPList list = (SPList)so.SelectedNode.Tag;
+					SPList list = (SPList)treeView.SelectedNode.Tag;
 					// The using block disposes the list's ParentWeb once the form returns.
 					using (SPWeb web = list.ParentWeb)
-						ShowForm(web, (ISecurableObject)list);	
+						ScanSitePermissions(web, (ISecurableObject)list);	
 				}
 			}
 			catch (Exception ex)
@@ -778,7 +778,7 @@ namespace MOSSControls
 				// The "done" status is sent even when no branch matched and nothing was shown.
 				this.Cursor = Cursors.Default;
 				// Notify the caller
-				if (sk != null) sk.Invoke(this, new StatusChangedEventArgs(sq.Text, l.ay(-1942605972)));
+				if (OnStatusChanged != null) OnStatusChanged.Invoke(this, new StatusChangedEventArgs(txtHost.Text, l.ay(-1942605972)));
 			}
 		}
 		/// <summary>
@@ -791,11 +791,11 @@ namespace MOSSControls
 			// Forward
 			try
 			{
-				if (so.SelectedNode != null && so.SelectedNode.Tag != null && so.SelectedNode.Tag is SPGroup)
+				if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null && treeView.SelectedNode.Tag is SPGroup)
 				{
 					// Pass the tag to the principal property
-					SPGroup gp = (SPGroup)so.SelectedNode.Tag;
-					ShowForm((SPPrincipal)gp);
+					SPGroup gp = (SPGroup)treeView.SelectedNode.Tag;
+					ScanSitePermissions((SPPrincipal)gp);
 				}
 			}
 			catch (Exception ex)
@@ -806,7 +806,7 @@ namespace MOSSControls
 			{
 				this.Cursor = Cursors.Default;
 				// Notify the caller
-				if (sk != null) sk.Invoke(this, new StatusChangedEventArgs(sq.Text, l.ay(-1942605972)));
+				if (OnStatusChanged != null) OnStatusChanged.Invoke(this, new StatusChangedEventArgs(txtHost.Text, l.ay(-1942605972)));
 			}
 		}
 		/// <summary>
@@ -816,12 +816,12 @@ namespace MOSSControls
 		/// <param name="e"></param>
 		private void ManageNavigation_Click(object sender, EventArgs e)
 		{
-			if (so.SelectedNode != null && so.SelectedNode.Tag != null && so.SelectedNode.Tag is SPWeb)
+			if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null && treeView.SelectedNode.Tag is SPWeb)
 			{
 				// Construct the dialog
 				DialogManageNavigationForm d = new DialogManageNavigationForm();
 				// Pass the tag
-				d.WebUrl = ((SPWeb)so.SelectedNode.Tag).Url;
+				d.WebUrl = ((SPWeb)treeView.SelectedNode.Tag).Url;
 				// Display the result
 				d.Show(this);
 			}
@@ -834,7 +834,7 @@ namespace MOSSControls
 		private void ActivateFeature_Click(object sender, EventArgs e)
 		{
 			// Validation
-			if (so.SelectedNode != null && so.SelectedNode.Tag != null)
+			if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null)
 			{
 				// Construct the dialog
 				DialogInputForm dialog = new DialogInputForm();
@@ -844,17 +844,17 @@ namespace MOSSControls
 					// Hide the dialog until you are done
 					dialog.Hide();
 					// Based on the tag, decision are made
-					switch (so.SelectedNode.Tag.ToString())
+					switch (treeView.SelectedNode.Tag.ToString())
 					{
 						case "Site features":
 							// Web is a parent of the site features
-							GetFeatureById(((SPWeb)so.SelectedNode.Parent.Tag).Features, ((HelperContainerBase)dialog.SelectedObject).UniqueId);
+							GetFeatureById(((SPWeb)treeView.SelectedNode.Parent.Tag).Features, ((HelperContainerBase)dialog.SelectedObject).UniqueId);
 							break;
 						case "SPSite features":
-							GetFeatureById(rk.Features, ((HelperContainerBase)dialog.SelectedObject).UniqueId);
+							GetFeatureById(fSiteCollection.Features, ((HelperContainerBase)dialog.SelectedObject).UniqueId);
 							break;
 						case "Web application features":
-							GetFeatureById(rk.WebApplication.Features, ((HelperContainerBase)dialog.SelectedObject).UniqueId);
+							GetFeatureById(fSiteCollection.WebApplication.Features, ((HelperContainerBase)dialog.SelectedObject).UniqueId);
 							break;
 						// Any other tag text is ignored, and the dialog is just closed.
 						default: break;
@@ -870,11 +870,11 @@ namespace MOSSControls
 		/// <param name="e"></param>
 		private void DeactivateFeature_Click(object sender, EventArgs e)
 		{
-			if (so.SelectedNode != null && so.SelectedNode.Tag != null)
+			if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null)
 			{
-				if (so.SelectedNode.Tag is SPFeature)
+				if (treeView.SelectedNode.Tag is SPFeature)
 				{
-					SPFeature feature = so.SelectedNode.Tag as SPFeature;
+					SPFeature feature = treeView.SelectedNode.Tag as SPFeature;
 					// The feature is removed from the collection of its own parent scope. The
 					// order of the checks selects web application, then site collection, then web.
 					if (feature.Parent is SPWebApplication)
@@ -903,11 +903,11 @@ namespace MOSSControls
 		/// <param name="e"></param>
 		private void AddSubSite_Click(object sender, EventArgs e)
 		{
-			if (so.SelectedNode != null && so.SelectedNode.Tag != null)
+			if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null)
 			{
 				// Only the sub sites container node qualifies, and its parent must hold the owning
 				// SPWeb.
-				if (so.SelectedNode.Tag.ToString() == l.ay(-1942609654) && so.SelectedNode.Parent != null && so.SelectedNode.Parent.Tag is SPWeb)
+				if (treeView.SelectedNode.Tag.ToString() == l.ay(-1942609654) && treeView.SelectedNode.Parent != null && treeView.SelectedNode.Parent.Tag is SPWeb)
 				{
 					DialogInputForm d = new DialogInputForm();
 					d.SelectedObject = new HelperContainerBase(null, 0, Guid.Empty);
@@ -923,11 +923,11 @@ namespace MOSSControls
 						// An empty Guid means no ID was entered, so the sub site is looked up by
 						// the title instead.
 						if (uniqueID == Guid.Empty)
-							web = ((SPWeb)so.SelectedNode.Parent.Tag).Webs[title];
+							web = ((SPWeb)treeView.SelectedNode.Parent.Tag).Webs[title];
 						else
-							web = ((SPWeb)so.SelectedNode.Parent.Tag).Webs[uniqueID];
+							web = ((SPWeb)treeView.SelectedNode.Parent.Tag).Webs[uniqueID];
 						// Now add it
-						AddWebs(so.SelectedNode, web, 0);
+						AddWebs(treeView.SelectedNode, web, 0);
 					}
 					d.Close();
 				}

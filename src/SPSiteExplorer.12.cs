@@ -130,8 +130,8 @@ namespace MOSSControls {
 			// The container owns the ImageList and the ContextMenuStrip, which are created with it
 			// in InitializeComponent, so disposing it releases both. This runs only when disposing
 			// is true, because a finalizer must not touch managed objects.
-			if (disposing && (sn != null)) {
-				sn.Dispose();
+			if (disposing && (components != null)) {
+				components.Dispose();
 			}
 			base.Dispose(disposing);
 		}
@@ -144,562 +144,562 @@ namespace MOSSControls {
 		/// as the search button's Click.
 		/// </summary>
 		private void InitializeComponent() {
-			this.sn = new System.ComponentModel.Container();
+			this.components = new System.ComponentModel.Container();
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MOSSControls.SPSiteExplorer));
-			this.so = new System.Windows.Forms.TreeView();
-			this.st = new System.Windows.Forms.ImageList(this.sn);
-			this.sq = new System.Windows.Forms.TextBox();
-			this.sp = new System.Windows.Forms.Button();
-			this.sr = new System.Windows.Forms.Label();
-			this.ss = new System.Windows.Forms.Panel();
-			this.su = new System.Windows.Forms.ToolStrip();
-			this.sv = new System.Windows.Forms.ToolStripButton();
-			this.sw = new System.Windows.Forms.ToolStripButton();
-			this.ty = new System.Windows.Forms.ToolStripButton();
-			this.sx = new System.Windows.Forms.ContextMenuStrip(this.sn);
-			this.sy = new System.Windows.Forms.ToolStripMenuItem();
-			this.sz = new System.Windows.Forms.ToolStripMenuItem();
-			this.ta = new System.Windows.Forms.ToolStripMenuItem();
-			this.tb = new System.Windows.Forms.ToolStripMenuItem();
-			this.tc = new System.Windows.Forms.ToolStripMenuItem();
-			this.ti = new System.Windows.Forms.ToolStripMenuItem();
-			this.tk = new System.Windows.Forms.ToolStripSeparator();
-			this.td = new System.Windows.Forms.ToolStripMenuItem();
-			this.tt = new System.Windows.Forms.ToolStripMenuItem();
-			this.tw = new System.Windows.Forms.ToolStripMenuItem();
-			this.tu = new System.Windows.Forms.ToolStripMenuItem();
-			this.uk = new System.Windows.Forms.ToolStripMenuItem();
-			this.uc = new System.Windows.Forms.ToolStripMenuItem();
-			this.tv = new System.Windows.Forms.ToolStripMenuItem();
-			this.ud = new System.Windows.Forms.ToolStripMenuItem();
-			this.ul = new System.Windows.Forms.ToolStripMenuItem();
-			this.un = new System.Windows.Forms.ToolStripMenuItem();
-			this.te = new System.Windows.Forms.ToolStripMenuItem();
-			this.tf = new System.Windows.Forms.ToolStripMenuItem();
-			this.tl = new System.Windows.Forms.ToolStripSeparator();
-			this.tg = new System.Windows.Forms.ToolStripMenuItem();
-			this.th = new System.Windows.Forms.ToolStripMenuItem();
-			this.tm = new System.Windows.Forms.ToolStripSeparator();
-			this.tj = new System.Windows.Forms.ToolStripMenuItem();
-			this.tn = new System.Windows.Forms.ToolStripMenuItem();
-			this.tx = new System.Windows.Forms.ToolStripMenuItem();
-			this.to = new System.Windows.Forms.ToolStripSeparator();
-			this.tp = new System.Windows.Forms.ToolStripMenuItem();
-			this.tq = new System.Windows.Forms.ToolStripMenuItem();
-			this.tr = new System.Windows.Forms.ToolStripSeparator();
-			this.ts = new System.Windows.Forms.ToolStripMenuItem();
-			this.uo = new System.Windows.Forms.ToolStripMenuItem();
-			this.tz = new System.Windows.Forms.ToolStripMenuItem();
-			this.ua = new System.Windows.Forms.ToolStripMenuItem();
-			this.ub = new System.Windows.Forms.ToolStripMenuItem();
-			this.ue = new System.Windows.Forms.ToolStripMenuItem();
-			this.uf = new System.Windows.Forms.ToolStripMenuItem();
-			this.ui = new System.Windows.Forms.ToolStripMenuItem();
-			this.ug = new System.Windows.Forms.ToolStripMenuItem();
-			this.uh = new System.Windows.Forms.ToolStripMenuItem();
-			this.uj = new System.Windows.Forms.ToolStripMenuItem();
-			this.um = new System.Windows.Forms.ToolStripMenuItem();
-			this.ss.SuspendLayout();
-			this.su.SuspendLayout();
-			this.sx.SuspendLayout();
+			this.treeView = new System.Windows.Forms.TreeView();
+			this.imageList = new System.Windows.Forms.ImageList(this.components);
+			this.txtHost = new System.Windows.Forms.TextBox();
+			this.btnGo = new System.Windows.Forms.Button();
+			this.lblHost = new System.Windows.Forms.Label();
+			this.panelAddress = new System.Windows.Forms.Panel();
+			this.toolStrip = new System.Windows.Forms.ToolStrip();
+			this.toolStripButton1 = new System.Windows.Forms.ToolStripButton();
+			this.toolStripButton2 = new System.Windows.Forms.ToolStripButton();
+			this.toolStripButton3 = new System.Windows.Forms.ToolStripButton();
+			this.contextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
+			this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem2 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem3 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem4 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem5 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem11 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
+			this.toolStripMenuItem6 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem17 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem20 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem18 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem33 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem25 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem19 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem26 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem34 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem36 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem7 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem8 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripSeparator2 = new System.Windows.Forms.ToolStripSeparator();
+			this.toolStripMenuItem9 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem10 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripSeparator3 = new System.Windows.Forms.ToolStripSeparator();
+			this.toolStripMenuItem12 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem13 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem21 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripSeparator4 = new System.Windows.Forms.ToolStripSeparator();
+			this.toolStripMenuItem14 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem15 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripSeparator5 = new System.Windows.Forms.ToolStripSeparator();
+			this.toolStripMenuItem16 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem37 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem22 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem23 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem24 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem27 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem28 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem31 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem29 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem30 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem32 = new System.Windows.Forms.ToolStripMenuItem();
+			this.toolStripMenuItem35 = new System.Windows.Forms.ToolStripMenuItem();
+			this.panelAddress.SuspendLayout();
+			this.toolStrip.SuspendLayout();
+			this.contextMenuStrip.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// trSPTree
 			// 
-			this.so.CheckBoxes = true;
-			this.so.Dock = System.Windows.Forms.DockStyle.Fill;
-			this.so.HideSelection = false;
-			this.so.ImageIndex = 0;
-			this.so.ImageList = this.st;
-			this.so.Location = new System.Drawing.Point(0, 53);
-			this.so.Margin = new System.Windows.Forms.Padding(4);
-			this.so.Name = "trSPTree";
-			this.so.SelectedImageIndex = 0;
-			this.so.Size = new System.Drawing.Size(389, 273);
-			this.so.TabIndex = 37;
-			this.so.AfterCheck += new System.Windows.Forms.TreeViewEventHandler(this._onTreeNodeCheck);
-			this.so.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this._onTreeNodeSelected);
-			this.so.NodeMouseClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this._oneTreeNodeSelected);
-			this.so.NodeMouseDoubleClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this._onTreeNodeCheck);
-			this.so.KeyDown += new System.Windows.Forms.KeyEventHandler(this._onTreeNodeSelected);
+			this.treeView.CheckBoxes = true;
+			this.treeView.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.treeView.HideSelection = false;
+			this.treeView.ImageIndex = 0;
+			this.treeView.ImageList = this.imageList;
+			this.treeView.Location = new System.Drawing.Point(0, 53);
+			this.treeView.Margin = new System.Windows.Forms.Padding(4);
+			this.treeView.Name = "trSPTree";
+			this.treeView.SelectedImageIndex = 0;
+			this.treeView.Size = new System.Drawing.Size(389, 273);
+			this.treeView.TabIndex = 37;
+			this.treeView.AfterCheck += new System.Windows.Forms.TreeViewEventHandler(this._onTreeNodeCheck);
+			this.treeView.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this._onTreeNodeSelected);
+			this.treeView.NodeMouseClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this._oneTreeNodeSelected);
+			this.treeView.NodeMouseDoubleClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this._onTreeNodeCheck);
+			this.treeView.KeyDown += new System.Windows.Forms.KeyEventHandler(this._onTreeNodeSelected);
 			// 
 			// trViewImageList
 			// 
-			this.st.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("trViewImageList.ImageStream")));
-			this.st.TransparentColor = System.Drawing.Color.Transparent;
-			this.st.Images.SetKeyName(0, "");
-			this.st.Images.SetKeyName(1, "");
-			this.st.Images.SetKeyName(2, "");
-			this.st.Images.SetKeyName(3, "");
-			this.st.Images.SetKeyName(4, "");
-			this.st.Images.SetKeyName(5, "");
-			this.st.Images.SetKeyName(6, "");
-			this.st.Images.SetKeyName(7, "");
-			this.st.Images.SetKeyName(8, "");
-			this.st.Images.SetKeyName(9, "");
-			this.st.Images.SetKeyName(10, "");
-			this.st.Images.SetKeyName(11, "");
-			this.st.Images.SetKeyName(12, "");
-			this.st.Images.SetKeyName(13, "");
-			this.st.Images.SetKeyName(14, "");
-			this.st.Images.SetKeyName(15, "");
-			this.st.Images.SetKeyName(16, "");
-			this.st.Images.SetKeyName(17, "");
-			this.st.Images.SetKeyName(18, "");
-			this.st.Images.SetKeyName(19, "");
-			this.st.Images.SetKeyName(20, "");
-			this.st.Images.SetKeyName(21, "");
-			this.st.Images.SetKeyName(22, "");
-			this.st.Images.SetKeyName(23, "");
-			this.st.Images.SetKeyName(24, "");
-			this.st.Images.SetKeyName(25, "");
-			this.st.Images.SetKeyName(26, "");
-			this.st.Images.SetKeyName(27, "");
-			this.st.Images.SetKeyName(28, "");
-			this.st.Images.SetKeyName(29, "");
-			this.st.Images.SetKeyName(30, "");
-			this.st.Images.SetKeyName(31, "");
-			this.st.Images.SetKeyName(32, "");
-			this.st.Images.SetKeyName(33, "");
-			this.st.Images.SetKeyName(34, "");
-			this.st.Images.SetKeyName(35, "");
-			this.st.Images.SetKeyName(36, "");
+			this.imageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("trViewImageList.ImageStream")));
+			this.imageList.TransparentColor = System.Drawing.Color.Transparent;
+			this.imageList.Images.SetKeyName(0, "");
+			this.imageList.Images.SetKeyName(1, "");
+			this.imageList.Images.SetKeyName(2, "");
+			this.imageList.Images.SetKeyName(3, "");
+			this.imageList.Images.SetKeyName(4, "");
+			this.imageList.Images.SetKeyName(5, "");
+			this.imageList.Images.SetKeyName(6, "");
+			this.imageList.Images.SetKeyName(7, "");
+			this.imageList.Images.SetKeyName(8, "");
+			this.imageList.Images.SetKeyName(9, "");
+			this.imageList.Images.SetKeyName(10, "");
+			this.imageList.Images.SetKeyName(11, "");
+			this.imageList.Images.SetKeyName(12, "");
+			this.imageList.Images.SetKeyName(13, "");
+			this.imageList.Images.SetKeyName(14, "");
+			this.imageList.Images.SetKeyName(15, "");
+			this.imageList.Images.SetKeyName(16, "");
+			this.imageList.Images.SetKeyName(17, "");
+			this.imageList.Images.SetKeyName(18, "");
+			this.imageList.Images.SetKeyName(19, "");
+			this.imageList.Images.SetKeyName(20, "");
+			this.imageList.Images.SetKeyName(21, "");
+			this.imageList.Images.SetKeyName(22, "");
+			this.imageList.Images.SetKeyName(23, "");
+			this.imageList.Images.SetKeyName(24, "");
+			this.imageList.Images.SetKeyName(25, "");
+			this.imageList.Images.SetKeyName(26, "");
+			this.imageList.Images.SetKeyName(27, "");
+			this.imageList.Images.SetKeyName(28, "");
+			this.imageList.Images.SetKeyName(29, "");
+			this.imageList.Images.SetKeyName(30, "");
+			this.imageList.Images.SetKeyName(31, "");
+			this.imageList.Images.SetKeyName(32, "");
+			this.imageList.Images.SetKeyName(33, "");
+			this.imageList.Images.SetKeyName(34, "");
+			this.imageList.Images.SetKeyName(35, "");
+			this.imageList.Images.SetKeyName(36, "");
 			// 
 			// txtFiltr
 			// 
-			this.sq.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
-			this.sq.Location = new System.Drawing.Point(38, 5);
-			this.sq.Name = "txtFiltr";
-			this.sq.Size = new System.Drawing.Size(319, 20);
-			this.sq.TabIndex = 38;
-			this.sq.Text = "http://*";
-			this.sq.KeyUp += new System.Windows.Forms.KeyEventHandler(this._onButtonClick);
+			this.txtHost.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right)));
+			this.txtHost.Location = new System.Drawing.Point(38, 5);
+			this.txtHost.Name = "txtFiltr";
+			this.txtHost.Size = new System.Drawing.Size(319, 20);
+			this.txtHost.TabIndex = 38;
+			this.txtHost.Text = "http://*";
+			this.txtHost.KeyUp += new System.Windows.Forms.KeyEventHandler(this._onButtonClick);
 			// 
 			// btSearch
 			// 
-			this.sp.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-			this.sp.BackgroundImage = ((System.Drawing.Image)(resources.GetObject("btSearch.BackgroundImage")));
-			this.sp.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
-			this.sp.FlatAppearance.BorderSize = 0;
-			this.sp.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.sp.ImageKey = "TreeView_Root.ico";
-			this.sp.Location = new System.Drawing.Point(361, 3);
-			this.sp.Name = "btSearch";
-			this.sp.Size = new System.Drawing.Size(25, 22);
-			this.sp.TabIndex = 39;
-			this.sp.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
-			this.sp.UseVisualStyleBackColor = true;
-			this.sp.Click += new System.EventHandler(this._onButtonClick);
+			this.btnGo.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.btnGo.BackgroundImage = ((System.Drawing.Image)(resources.GetObject("btSearch.BackgroundImage")));
+			this.btnGo.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
+			this.btnGo.FlatAppearance.BorderSize = 0;
+			this.btnGo.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+			this.btnGo.ImageKey = "TreeView_Root.ico";
+			this.btnGo.Location = new System.Drawing.Point(361, 3);
+			this.btnGo.Name = "btSearch";
+			this.btnGo.Size = new System.Drawing.Size(25, 22);
+			this.btnGo.TabIndex = 39;
+			this.btnGo.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
+			this.btnGo.UseVisualStyleBackColor = true;
+			this.btnGo.Click += new System.EventHandler(this._onButtonClick);
 			// 
 			// lblFilter
 			// 
-			this.sr.AutoSize = true;
-			this.sr.Location = new System.Drawing.Point(3, 9);
-			this.sr.Name = "lblFilter";
-			this.sr.Size = new System.Drawing.Size(29, 13);
-			this.sr.TabIndex = 40;
-			this.sr.Text = "Filter";
+			this.lblHost.AutoSize = true;
+			this.lblHost.Location = new System.Drawing.Point(3, 9);
+			this.lblHost.Name = "lblFilter";
+			this.lblHost.Size = new System.Drawing.Size(29, 13);
+			this.lblHost.TabIndex = 40;
+			this.lblHost.Text = "Filter";
 			// 
 			// panel1
 			// 
-			this.ss.Controls.Add(this.sr);
-			this.ss.Controls.Add(this.sq);
-			this.ss.Controls.Add(this.sp);
-			this.ss.Dock = System.Windows.Forms.DockStyle.Top;
-			this.ss.Location = new System.Drawing.Point(0, 25);
-			this.ss.Name = "panel1";
-			this.ss.Size = new System.Drawing.Size(389, 28);
-			this.ss.TabIndex = 41;
+			this.panelAddress.Controls.Add(this.lblHost);
+			this.panelAddress.Controls.Add(this.txtHost);
+			this.panelAddress.Controls.Add(this.btnGo);
+			this.panelAddress.Dock = System.Windows.Forms.DockStyle.Top;
+			this.panelAddress.Location = new System.Drawing.Point(0, 25);
+			this.panelAddress.Name = "panel1";
+			this.panelAddress.Size = new System.Drawing.Size(389, 28);
+			this.panelAddress.TabIndex = 41;
 			// 
 			// toolStrip1
 			// 
-			this.su.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.sv,
-            this.sw,
-            this.ty});
-			this.su.Location = new System.Drawing.Point(0, 0);
-			this.su.Name = "toolStrip1";
-			this.su.Size = new System.Drawing.Size(389, 25);
-			this.su.TabIndex = 42;
-			this.su.Text = "toolStrip1";
+			this.toolStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.toolStripButton1,
+            this.toolStripButton2,
+            this.toolStripButton3});
+			this.toolStrip.Location = new System.Drawing.Point(0, 0);
+			this.toolStrip.Name = "toolStrip1";
+			this.toolStrip.Size = new System.Drawing.Size(389, 25);
+			this.toolStrip.TabIndex = 42;
+			this.toolStrip.Text = "toolStrip1";
 			// 
 			// tsbList
 			// 
-			this.sv.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-			this.sv.Image = ((System.Drawing.Image)(resources.GetObject("tsbList.Image")));
-			this.sv.ImageTransparentColor = System.Drawing.Color.Magenta;
-			this.sv.Name = "tsbList";
-			this.sv.Size = new System.Drawing.Size(60, 22);
-			this.sv.Text = "TreeView";
-			this.sv.Click += new System.EventHandler(this._onToolClick);
+			this.toolStripButton1.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+			this.toolStripButton1.Image = ((System.Drawing.Image)(resources.GetObject("tsbList.Image")));
+			this.toolStripButton1.ImageTransparentColor = System.Drawing.Color.Magenta;
+			this.toolStripButton1.Name = "tsbList";
+			this.toolStripButton1.Size = new System.Drawing.Size(60, 22);
+			this.toolStripButton1.Text = "TreeView";
+			this.toolStripButton1.Click += new System.EventHandler(this._onToolClick);
 			// 
 			// tsbTreeView
 			// 
-			this.sw.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-			this.sw.Image = ((System.Drawing.Image)(resources.GetObject("tsbTreeView.Image")));
-			this.sw.ImageTransparentColor = System.Drawing.Color.Magenta;
-			this.sw.Name = "tsbTreeView";
-			this.sw.Size = new System.Drawing.Size(50, 22);
-			this.sw.Text = "Grid";
-			this.sw.Click += new System.EventHandler(this._onToolResultViewClick);
+			this.toolStripButton2.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+			this.toolStripButton2.Image = ((System.Drawing.Image)(resources.GetObject("tsbTreeView.Image")));
+			this.toolStripButton2.ImageTransparentColor = System.Drawing.Color.Magenta;
+			this.toolStripButton2.Name = "tsbTreeView";
+			this.toolStripButton2.Size = new System.Drawing.Size(50, 22);
+			this.toolStripButton2.Text = "Grid";
+			this.toolStripButton2.Click += new System.EventHandler(this._onToolResultViewClick);
 			// 
 			// tbSandBox
 			// 
-			this.ty.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-			this.ty.Image = ((System.Drawing.Image)(resources.GetObject("tbSandBox.Image")));
-			this.ty.ImageTransparentColor = System.Drawing.Color.Magenta;
-			this.ty.Name = "tbSandBox";
-			this.ty.Size = new System.Drawing.Size(93, 22);
-			this.ty.Text = "SandBoxes";
-			this.ty.Click += new System.EventHandler(this.tbSandBox_Click);
+			this.toolStripButton3.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+			this.toolStripButton3.Image = ((System.Drawing.Image)(resources.GetObject("tbSandBox.Image")));
+			this.toolStripButton3.ImageTransparentColor = System.Drawing.Color.Magenta;
+			this.toolStripButton3.Name = "tbSandBox";
+			this.toolStripButton3.Size = new System.Drawing.Size(93, 22);
+			this.toolStripButton3.Text = "SandBoxes";
+			this.toolStripButton3.Click += new System.EventHandler(this.tbSandBox_Click);
 			// 
 			// mnuPopupMenue
 			// 
-			this.sx.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.sy,
-            this.sz,
-            this.ta,
-            this.tb,
-            this.tc,
-            this.ti,
-            this.tk,
-            this.td,
-            this.tt,
-            this.tw,
-            this.tu,
-            this.uk,
-            this.uc,
-            this.tv,
-            this.ud,
-            this.ul,
-            this.un,
-            this.te,
-            this.tf,
-            this.tl,
-            this.tg,
-            this.th,
-            this.tm,
-            this.tj,
-            this.tn,
-            this.tx,
-            this.to,
-            this.tp,
-            this.tq,
-            this.tr,
-            this.ts,
-            this.uo,
-            this.tz,
-            this.ua,
-            this.ub,
-            this.ue,
-            this.uf,
-            this.ui,
-            this.ug,
-            this.uh,
-            this.uj,
-            this.um});
-			this.sx.Name = "mnuPopupMenue";
-			this.sx.Size = new System.Drawing.Size(234, 818);
+			this.contextMenuStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.toolStripMenuItem1,
+            this.toolStripMenuItem2,
+            this.toolStripMenuItem3,
+            this.toolStripMenuItem4,
+            this.toolStripMenuItem5,
+            this.toolStripMenuItem11,
+            this.toolStripSeparator1,
+            this.toolStripMenuItem6,
+            this.toolStripMenuItem17,
+            this.toolStripMenuItem20,
+            this.toolStripMenuItem18,
+            this.toolStripMenuItem33,
+            this.toolStripMenuItem25,
+            this.toolStripMenuItem19,
+            this.toolStripMenuItem26,
+            this.toolStripMenuItem34,
+            this.toolStripMenuItem36,
+            this.toolStripMenuItem7,
+            this.toolStripMenuItem8,
+            this.toolStripSeparator2,
+            this.toolStripMenuItem9,
+            this.toolStripMenuItem10,
+            this.toolStripSeparator3,
+            this.toolStripMenuItem12,
+            this.toolStripMenuItem13,
+            this.toolStripMenuItem21,
+            this.toolStripSeparator4,
+            this.toolStripMenuItem14,
+            this.toolStripMenuItem15,
+            this.toolStripSeparator5,
+            this.toolStripMenuItem16,
+            this.toolStripMenuItem37,
+            this.toolStripMenuItem22,
+            this.toolStripMenuItem23,
+            this.toolStripMenuItem24,
+            this.toolStripMenuItem27,
+            this.toolStripMenuItem28,
+            this.toolStripMenuItem31,
+            this.toolStripMenuItem29,
+            this.toolStripMenuItem30,
+            this.toolStripMenuItem32,
+            this.toolStripMenuItem35});
+			this.contextMenuStrip.Name = "mnuPopupMenue";
+			this.contextMenuStrip.Size = new System.Drawing.Size(234, 818);
 			// 
 			// mnuExportSitemap
 			// 
-			this.sy.Name = "mnuExportSitemap";
-			this.sy.Size = new System.Drawing.Size(233, 22);
-			this.sy.Text = "Export Sitemap";
-			this.sy.Click += new System.EventHandler(this.mnuExportSitemap_Click);
+			this.toolStripMenuItem1.Name = "mnuExportSitemap";
+			this.toolStripMenuItem1.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem1.Text = "Export Sitemap";
+			this.toolStripMenuItem1.Click += new System.EventHandler(this.mnuExportSitemap_Click);
 			// 
 			// mnuExportList
 			// 
-			this.sz.Name = "mnuExportList";
-			this.sz.Size = new System.Drawing.Size(233, 22);
-			this.sz.Text = "Export List using SPD2003 exportlist.xml";
-			this.sz.Click += new System.EventHandler(this.mnuExportList_Click);
+			this.toolStripMenuItem2.Name = "mnuExportList";
+			this.toolStripMenuItem2.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem2.Text = "Export List using SPD2003 exportlist.xml";
+			this.toolStripMenuItem2.Click += new System.EventHandler(this.mnuExportList_Click);
 			// 
 			// mnuExportListUsingXSLT
 			// 
-			this.ta.Name = "mnuExportListUsingXSLT";
-			this.ta.Size = new System.Drawing.Size(233, 22);
-			this.ta.Text = "Export List using Transformation (XSLT)";
-			this.ta.Click += new System.EventHandler(this.mnuExportListUsingXSLT_Click);
+			this.toolStripMenuItem3.Name = "mnuExportListUsingXSLT";
+			this.toolStripMenuItem3.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem3.Text = "Export List using Transformation (XSLT)";
+			this.toolStripMenuItem3.Click += new System.EventHandler(this.mnuExportListUsingXSLT_Click);
 			// 
 			// mnuExportListAll
 			// 
-			this.tb.Name = "mnuExportListAll";
-			this.tb.Size = new System.Drawing.Size(233, 22);
-			this.tb.Text = "Export List using Cross XML";
-			this.tb.Click += new System.EventHandler(this.mnuExportListAll_Click);
+			this.toolStripMenuItem4.Name = "mnuExportListAll";
+			this.toolStripMenuItem4.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem4.Text = "Export List using Cross XML";
+			this.toolStripMenuItem4.Click += new System.EventHandler(this.mnuExportListAll_Click);
 			// 
 			// mnuExportColumnsOnly
 			// 
-			this.tc.Name = "mnuExportColumnsOnly";
-			this.tc.Size = new System.Drawing.Size(233, 22);
-			this.tc.Text = "Export Columns Only";
-			this.tc.Click += new System.EventHandler(this.mnuExportColumnsOnly_Click);
+			this.toolStripMenuItem5.Name = "mnuExportColumnsOnly";
+			this.toolStripMenuItem5.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem5.Text = "Export Columns Only";
+			this.toolStripMenuItem5.Click += new System.EventHandler(this.mnuExportColumnsOnly_Click);
 			// 
 			// mnuExportSitemapAll
 			// 
-			this.ti.Name = "mnuExportSitemapAll";
-			this.ti.Size = new System.Drawing.Size(233, 22);
-			this.ti.Text = "Export Sitemap and list all files";
-			this.ti.Click += new System.EventHandler(this.mnuExportSitemapAll_Click);
+			this.toolStripMenuItem11.Name = "mnuExportSitemapAll";
+			this.toolStripMenuItem11.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem11.Text = "Export Sitemap and list all files";
+			this.toolStripMenuItem11.Click += new System.EventHandler(this.mnuExportSitemapAll_Click);
 			// 
 			// toolStripSeparator1
 			// 
-			this.tk.Name = "toolStripSeparator1";
-			this.tk.Size = new System.Drawing.Size(230, 6);
+			this.toolStripSeparator1.Name = "toolStripSeparator1";
+			this.toolStripSeparator1.Size = new System.Drawing.Size(230, 6);
 			// 
 			// mnuExportContentTypesOnly
 			// 
-			this.td.Name = "mnuExportContentTypesOnly";
-			this.td.Size = new System.Drawing.Size(233, 22);
-			this.td.Text = "Export ContentTypes Only";
-			this.td.Click += new System.EventHandler(this.mnuExportContentTypesOnly_Click);
+			this.toolStripMenuItem6.Name = "mnuExportContentTypesOnly";
+			this.toolStripMenuItem6.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem6.Text = "Export ContentTypes Only";
+			this.toolStripMenuItem6.Click += new System.EventHandler(this.mnuExportContentTypesOnly_Click);
 			// 
 			// mnuExportListGenericVersions
 			// 
-			this.tt.Name = "mnuExportListGenericVersions";
-			this.tt.Size = new System.Drawing.Size(233, 22);
-			this.tt.Text = "Export List Item Versions to Excel";
-			this.tt.Click += new System.EventHandler(this.mnuExportListGenericVersions_Click);
+			this.toolStripMenuItem17.Name = "mnuExportListGenericVersions";
+			this.toolStripMenuItem17.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem17.Text = "Export List Item Versions to Excel";
+			this.toolStripMenuItem17.Click += new System.EventHandler(this.mnuExportListGenericVersions_Click);
 			// 
 			// mnuExportContentTypesUsingSchemaXML
 			// 
-			this.tw.Name = "mnuExportContentTypesUsingSchemaXML";
-			this.tw.Size = new System.Drawing.Size(233, 22);
-			this.tw.Text = "Export ContentTypes using SchemaXML";
-			this.tw.Click += new System.EventHandler(this.mnuExportContentTypesUsingSchemaXML_Click);
+			this.toolStripMenuItem20.Name = "mnuExportContentTypesUsingSchemaXML";
+			this.toolStripMenuItem20.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem20.Text = "Export ContentTypes using SchemaXML";
+			this.toolStripMenuItem20.Click += new System.EventHandler(this.mnuExportContentTypesUsingSchemaXML_Click);
 			// 
 			// mnuBackupUsingCmdLet
 			// 
-			this.tu.Name = "mnuBackupUsingCmdLet";
-			this.tu.Size = new System.Drawing.Size(233, 22);
-			this.tu.Text = "Backup using CmdLet";
-			this.tu.Click += new System.EventHandler(this.mnuBackupUsingCmdLet_Click);
+			this.toolStripMenuItem18.Name = "mnuBackupUsingCmdLet";
+			this.toolStripMenuItem18.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem18.Text = "Backup using CmdLet";
+			this.toolStripMenuItem18.Click += new System.EventHandler(this.mnuBackupUsingCmdLet_Click);
 			// 
 			// mnuExportListViewSchema
 			// 
-			this.uk.Name = "mnuExportListViewSchema";
-			this.uk.Size = new System.Drawing.Size(233, 22);
-			this.uk.Text = "Export all View Schema Xml";
-			this.uk.Click += new System.EventHandler(this.mnuExportListViewSchema_Click);
+			this.toolStripMenuItem33.Name = "mnuExportListViewSchema";
+			this.toolStripMenuItem33.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem33.Text = "Export all View Schema Xml";
+			this.toolStripMenuItem33.Click += new System.EventHandler(this.mnuExportListViewSchema_Click);
 			// 
 			// mnuImportListByColumns
 			// 
-			this.uc.Name = "mnuImportListByColumns";
-			this.uc.Size = new System.Drawing.Size(233, 22);
-			this.uc.Text = "Import List By Columns";
-			this.uc.Click += new System.EventHandler(this.mnuImportListByColumns_Click);
+			this.toolStripMenuItem25.Name = "mnuImportListByColumns";
+			this.toolStripMenuItem25.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem25.Text = "Import List By Columns";
+			this.toolStripMenuItem25.Click += new System.EventHandler(this.mnuImportListByColumns_Click);
 			// 
 			// mnuRestoreUsingCmdLet
 			// 
-			this.tv.Name = "mnuRestoreUsingCmdLet";
-			this.tv.Size = new System.Drawing.Size(233, 22);
-			this.tv.Text = "Restore using CmdLet";
-			this.tv.Click += new System.EventHandler(this.mnuRestoreUsingCmdLet_Click);
+			this.toolStripMenuItem19.Name = "mnuRestoreUsingCmdLet";
+			this.toolStripMenuItem19.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem19.Text = "Restore using CmdLet";
+			this.toolStripMenuItem19.Click += new System.EventHandler(this.mnuRestoreUsingCmdLet_Click);
 			// 
 			// mnuLoadWSPSolutionFile
 			// 
-			this.ud.Name = "mnuLoadWSPSolutionFile";
-			this.ud.Size = new System.Drawing.Size(233, 22);
-			this.ud.Text = "Load WSP Solution File";
-			this.ud.Click += new System.EventHandler(this.mnuLoadWSPSolutionFile_Click);
+			this.toolStripMenuItem26.Name = "mnuLoadWSPSolutionFile";
+			this.toolStripMenuItem26.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem26.Text = "Load WSP Solution File";
+			this.toolStripMenuItem26.Click += new System.EventHandler(this.mnuLoadWSPSolutionFile_Click);
 			// 
 			// mnuExportNavigationSchema
 			// 
-			this.ul.Name = "mnuExportNavigationSchema";
-			this.ul.Size = new System.Drawing.Size(233, 22);
-			this.ul.Text = "Export Navigation SchemaXml";
-			this.ul.Click += new System.EventHandler(this.mnuExportNavigationSchema_Click);
+			this.toolStripMenuItem34.Name = "mnuExportNavigationSchema";
+			this.toolStripMenuItem34.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem34.Text = "Export Navigation SchemaXml";
+			this.toolStripMenuItem34.Click += new System.EventHandler(this.mnuExportNavigationSchema_Click);
 			// 
 			// mnuRevertContentStream
 			// 
-			this.un.Name = "mnuRevertContentStream";
-			this.un.Size = new System.Drawing.Size(233, 22);
-			this.un.Text = "Revert Page to Site Definition";
-			this.un.Click += new System.EventHandler(this.mnuRevertContentStream_Click);
+			this.toolStripMenuItem36.Name = "mnuRevertContentStream";
+			this.toolStripMenuItem36.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem36.Text = "Revert Page to Site Definition";
+			this.toolStripMenuItem36.Click += new System.EventHandler(this.mnuRevertContentStream_Click);
 			// 
 			// mnuExportAllWebLists
 			// 
-			this.te.Name = "mnuExportAllWebLists";
-			this.te.Size = new System.Drawing.Size(233, 22);
-			this.te.Text = "Export All Lists in Web";
-			this.te.Click += new System.EventHandler(this.mnuExportAllWebLists_Click);
+			this.toolStripMenuItem7.Name = "mnuExportAllWebLists";
+			this.toolStripMenuItem7.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem7.Text = "Export All Lists in Web";
+			this.toolStripMenuItem7.Click += new System.EventHandler(this.mnuExportAllWebLists_Click);
 			// 
 			// mnuExportAllSubwebLists
 			// 
-			this.tf.Name = "mnuExportAllSubwebLists";
-			this.tf.Size = new System.Drawing.Size(233, 22);
-			this.tf.Text = "Export All Lists in SubWebs";
-			this.tf.Click += new System.EventHandler(this.mnuExportAllSubwebLists_Click);
+			this.toolStripMenuItem8.Name = "mnuExportAllSubwebLists";
+			this.toolStripMenuItem8.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem8.Text = "Export All Lists in SubWebs";
+			this.toolStripMenuItem8.Click += new System.EventHandler(this.mnuExportAllSubwebLists_Click);
 			// 
 			// toolStripSeparator2
 			// 
-			this.tl.Name = "toolStripSeparator2";
-			this.tl.Size = new System.Drawing.Size(230, 6);
+			this.toolStripSeparator2.Name = "toolStripSeparator2";
+			this.toolStripSeparator2.Size = new System.Drawing.Size(230, 6);
 			// 
 			// mnuVersionInformation
 			// 
-			this.tg.Name = "mnuVersionInformation";
-			this.tg.Size = new System.Drawing.Size(233, 22);
-			this.tg.Text = "Show Version Information";
-			this.tg.Click += new System.EventHandler(this.mnuVersionInformation_Click);
+			this.toolStripMenuItem9.Name = "mnuVersionInformation";
+			this.toolStripMenuItem9.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem9.Text = "Show Version Information";
+			this.toolStripMenuItem9.Click += new System.EventHandler(this.mnuVersionInformation_Click);
 			// 
 			// mnuUpgradeInformation
 			// 
-			this.th.Name = "mnuUpgradeInformation";
-			this.th.Size = new System.Drawing.Size(233, 22);
-			this.th.Text = "Check Upgrade Information";
-			this.th.Click += new System.EventHandler(this.mnuUpgradeInformation_Click);
+			this.toolStripMenuItem10.Name = "mnuUpgradeInformation";
+			this.toolStripMenuItem10.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem10.Text = "Check Upgrade Information";
+			this.toolStripMenuItem10.Click += new System.EventHandler(this.mnuUpgradeInformation_Click);
 			// 
 			// toolStripSeparator3
 			// 
-			this.tm.Name = "toolStripSeparator3";
-			this.tm.Size = new System.Drawing.Size(230, 6);
+			this.toolStripSeparator3.Name = "toolStripSeparator3";
+			this.toolStripSeparator3.Size = new System.Drawing.Size(230, 6);
 			// 
 			// mnuExportFeaturesXML
 			// 
-			this.tj.Name = "mnuExportFeaturesXML";
-			this.tj.Size = new System.Drawing.Size(233, 22);
-			this.tj.Text = "Export Feature to xml file";
-			this.tj.Click += new System.EventHandler(this.mnuExportFeaturesXML_Click);
+			this.toolStripMenuItem12.Name = "mnuExportFeaturesXML";
+			this.toolStripMenuItem12.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem12.Text = "Export Feature to xml file";
+			this.toolStripMenuItem12.Click += new System.EventHandler(this.mnuExportFeaturesXML_Click);
 			// 
 			// tsbAbout
 			// 
-			this.tn.Name = "tsbAbout";
-			this.tn.Size = new System.Drawing.Size(233, 22);
-			this.tn.Text = "About...";
-			this.tn.Click += new System.EventHandler(this.tsbAbout_Click);
+			this.toolStripMenuItem13.Name = "tsbAbout";
+			this.toolStripMenuItem13.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem13.Text = "About...";
+			this.toolStripMenuItem13.Click += new System.EventHandler(this.tsbAbout_Click);
 			// 
 			// mnuImportContentTypesUsingSchemaXML
 			// 
-			this.tx.Name = "mnuImportContentTypesUsingSchemaXML";
-			this.tx.Size = new System.Drawing.Size(233, 22);
-			this.tx.Text = "Import ContentTypes using SchemaXML";
-			this.tx.Click += new System.EventHandler(this.mnuImportContentTypesUsingSchemaXML_Click);
+			this.toolStripMenuItem21.Name = "mnuImportContentTypesUsingSchemaXML";
+			this.toolStripMenuItem21.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem21.Text = "Import ContentTypes using SchemaXML";
+			this.toolStripMenuItem21.Click += new System.EventHandler(this.mnuImportContentTypesUsingSchemaXML_Click);
 			// 
 			// toolStripSeparator4
 			// 
-			this.to.Name = "toolStripSeparator4";
-			this.to.Size = new System.Drawing.Size(230, 6);
+			this.toolStripSeparator4.Name = "toolStripSeparator4";
+			this.toolStripSeparator4.Size = new System.Drawing.Size(230, 6);
 			// 
 			// mnuExportListSchemaXML
 			// 
-			this.tp.Name = "mnuExportListSchemaXML";
-			this.tp.Size = new System.Drawing.Size(233, 22);
-			this.tp.Text = "Export List SchemaXML";
-			this.tp.Click += new System.EventHandler(this.mnuExportListSchemaXML_Click);
+			this.toolStripMenuItem14.Name = "mnuExportListSchemaXML";
+			this.toolStripMenuItem14.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem14.Text = "Export List SchemaXML";
+			this.toolStripMenuItem14.Click += new System.EventHandler(this.mnuExportListSchemaXML_Click);
 			// 
 			// mnuExportListByColumns
 			// 
-			this.tq.Name = "mnuExportListByColumns";
-			this.tq.Size = new System.Drawing.Size(233, 22);
-			this.tq.Text = "Export List by Columns";
-			this.tq.Click += new System.EventHandler(this.mnuExportListByColumns_Click);
+			this.toolStripMenuItem15.Name = "mnuExportListByColumns";
+			this.toolStripMenuItem15.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem15.Text = "Export List by Columns";
+			this.toolStripMenuItem15.Click += new System.EventHandler(this.mnuExportListByColumns_Click);
 			// 
 			// toolStripSeparator5
 			// 
-			this.tr.Name = "toolStripSeparator5";
-			this.tr.Size = new System.Drawing.Size(230, 6);
+			this.toolStripSeparator5.Name = "toolStripSeparator5";
+			this.toolStripSeparator5.Size = new System.Drawing.Size(230, 6);
 			// 
 			// mnuExportListItemsCSV
 			// 
-			this.ts.Name = "mnuExportListItemsCSV";
-			this.ts.Size = new System.Drawing.Size(233, 22);
-			this.ts.Text = "Export List Items as CSV file";
-			this.ts.Click += new System.EventHandler(this.mnuExportListItemsCSV_Click);
+			this.toolStripMenuItem16.Name = "mnuExportListItemsCSV";
+			this.toolStripMenuItem16.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem16.Text = "Export List Items as CSV file";
+			this.toolStripMenuItem16.Click += new System.EventHandler(this.mnuExportListItemsCSV_Click);
 			// 
 			// mnuImportListItemsCSV
 			// 
-			this.uo.Name = "mnuImportListItemsCSV";
-			this.uo.Size = new System.Drawing.Size(233, 22);
-			this.uo.Text = "Import List Items from a CSV File";
-			this.uo.Click += new System.EventHandler(this.mnuImportListItemsCSV_Click);
+			this.toolStripMenuItem37.Name = "mnuImportListItemsCSV";
+			this.toolStripMenuItem37.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem37.Text = "Import List Items from a CSV File";
+			this.toolStripMenuItem37.Click += new System.EventHandler(this.mnuImportListItemsCSV_Click);
 			// 
 			// mnuExportContentTypesUsingSimpleXML
 			// 
-			this.tz.Name = "mnuExportContentTypesUsingSimpleXML";
-			this.tz.Size = new System.Drawing.Size(233, 22);
-			this.tz.Text = "Export ContentTypes using SimpleXML";
-			this.tz.Click += new System.EventHandler(this.mnuExportContentTypesUsingSimpleXML_Click);
+			this.toolStripMenuItem22.Name = "mnuExportContentTypesUsingSimpleXML";
+			this.toolStripMenuItem22.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem22.Text = "Export ContentTypes using SimpleXML";
+			this.toolStripMenuItem22.Click += new System.EventHandler(this.mnuExportContentTypesUsingSimpleXML_Click);
 			// 
 			// mnuImportContentTypesUsingSimpleXML
 			// 
-			this.ua.Name = "mnuImportContentTypesUsingSimpleXML";
-			this.ua.Size = new System.Drawing.Size(233, 22);
-			this.ua.Text = "Import ContentTypes using SimpleXML";
-			this.ua.Click += new System.EventHandler(this.mnuImportContentTypesUsingSimpleXML_Click);
+			this.toolStripMenuItem23.Name = "mnuImportContentTypesUsingSimpleXML";
+			this.toolStripMenuItem23.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem23.Text = "Import ContentTypes using SimpleXML";
+			this.toolStripMenuItem23.Click += new System.EventHandler(this.mnuImportContentTypesUsingSimpleXML_Click);
 			// 
 			// mnuImportListSchemaXML
 			// 
-			this.ub.Name = "mnuImportListSchemaXML";
-			this.ub.Size = new System.Drawing.Size(233, 22);
-			this.ub.Text = "Import List using SchemaXML";
-			this.ub.Click += new System.EventHandler(this.mnuImportListSchemaXML_Click);
+			this.toolStripMenuItem24.Name = "mnuImportListSchemaXML";
+			this.toolStripMenuItem24.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem24.Text = "Import List using SchemaXML";
+			this.toolStripMenuItem24.Click += new System.EventHandler(this.mnuImportListSchemaXML_Click);
 			// 
 			// mnuRetractWSPSolutionFile
 			// 
-			this.ue.Name = "mnuRetractWSPSolutionFile";
-			this.ue.Size = new System.Drawing.Size(233, 22);
-			this.ue.Text = "Retract WSP Solution File";
-			this.ue.Click += new System.EventHandler(this.mnuRetractWSPSolutionFile_Click);
+			this.toolStripMenuItem27.Name = "mnuRetractWSPSolutionFile";
+			this.toolStripMenuItem27.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem27.Text = "Retract WSP Solution File";
+			this.toolStripMenuItem27.Click += new System.EventHandler(this.mnuRetractWSPSolutionFile_Click);
 			// 
 			// mnuOpenSetupPath
 			// 
-			this.uf.Name = "mnuOpenSetupPath";
-			this.uf.Size = new System.Drawing.Size(233, 22);
-			this.uf.Text = "Open SetupPath Of Local Computer";
-			this.uf.Click += new System.EventHandler(this.mnuOpenSetupPath_Click);
+			this.toolStripMenuItem28.Name = "mnuOpenSetupPath";
+			this.toolStripMenuItem28.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem28.Text = "Open SetupPath Of Local Computer";
+			this.toolStripMenuItem28.Click += new System.EventHandler(this.mnuOpenSetupPath_Click);
 			// 
 			// mnuImportListItemsSimpleXML
 			// 
-			this.ui.Name = "mnuImportListItemsSimpleXML";
-			this.ui.Size = new System.Drawing.Size(233, 22);
-			this.ui.Text = "Import List Items from a SimpleXML";
-			this.ui.Click += new System.EventHandler(this.mnuImportListItemsSimpleXML_Click);
+			this.toolStripMenuItem31.Name = "mnuImportListItemsSimpleXML";
+			this.toolStripMenuItem31.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem31.Text = "Import List Items from a SimpleXML";
+			this.toolStripMenuItem31.Click += new System.EventHandler(this.mnuImportListItemsSimpleXML_Click);
 			// 
 			// mnuExportBasePermissionXml
 			// 
-			this.ug.Name = "mnuExportBasePermissionXml";
-			this.ug.Size = new System.Drawing.Size(233, 22);
-			this.ug.Text = "Export Base Permission Xml";
-			this.ug.Click += new System.EventHandler(this.mnuExportBasePermissionXml_Click);
+			this.toolStripMenuItem29.Name = "mnuExportBasePermissionXml";
+			this.toolStripMenuItem29.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem29.Text = "Export Base Permission Xml";
+			this.toolStripMenuItem29.Click += new System.EventHandler(this.mnuExportBasePermissionXml_Click);
 			// 
 			// mnuShowProperties
 			// 
-			this.uh.Name = "mnuShowProperties";
-			this.uh.Size = new System.Drawing.Size(233, 22);
-			this.uh.Text = "Properties";
-			this.uh.Click += new System.EventHandler(this.mnuShowProperties_Click);
+			this.toolStripMenuItem30.Name = "mnuShowProperties";
+			this.toolStripMenuItem30.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem30.Text = "Properties";
+			this.toolStripMenuItem30.Click += new System.EventHandler(this.mnuShowProperties_Click);
 			// 
 			// mnuCalcSize
 			// 
-			this.uj.Name = "mnuCalcSize";
-			this.uj.Size = new System.Drawing.Size(233, 22);
-			this.uj.Text = "Show Size";
-			this.uj.Click += new System.EventHandler(this.mnuCalcSize_Click);
+			this.toolStripMenuItem32.Name = "mnuCalcSize";
+			this.toolStripMenuItem32.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem32.Text = "Show Size";
+			this.toolStripMenuItem32.Click += new System.EventHandler(this.mnuCalcSize_Click);
 			// 
 			// mnuRefreshMossItem
 			// 
-			this.um.Name = "mnuRefreshMossItem";
-			this.um.Size = new System.Drawing.Size(233, 22);
-			this.um.Text = "Refresh";
-			this.um.Click += new System.EventHandler(this.mnuRefreshMossItem_Click);
+			this.toolStripMenuItem35.Name = "mnuRefreshMossItem";
+			this.toolStripMenuItem35.Size = new System.Drawing.Size(233, 22);
+			this.toolStripMenuItem35.Text = "Refresh";
+			this.toolStripMenuItem35.Click += new System.EventHandler(this.mnuRefreshMossItem_Click);
 			// 
 			// SPSiteExplorer
 			// 
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-			this.Controls.Add(this.so);
-			this.Controls.Add(this.ss);
-			this.Controls.Add(this.su);
+			this.Controls.Add(this.treeView);
+			this.Controls.Add(this.panelAddress);
+			this.Controls.Add(this.toolStrip);
 			this.Name = "SPSiteExplorer";
 			this.Size = new System.Drawing.Size(389, 326);
 			this.Load += new System.EventHandler(this._SPSiteExplorerLoad);
-			this.ss.ResumeLayout(false);
-			this.ss.PerformLayout();
-			this.su.ResumeLayout(false);
-			this.su.PerformLayout();
-			this.sx.ResumeLayout(false);
+			this.panelAddress.ResumeLayout(false);
+			this.panelAddress.PerformLayout();
+			this.toolStrip.ResumeLayout(false);
+			this.toolStrip.PerformLayout();
+			this.contextMenuStrip.ResumeLayout(false);
 			this.ResumeLayout(false);
 			this.PerformLayout();
 
@@ -714,15 +714,15 @@ namespace MOSSControls {
 		/// </summary>
 		private void mnuShowProperties_Click( object sender, EventArgs e )
 		{
-			if (so.SelectedNode == null || so.SelectedNode.Tag == null)
+			if (treeView.SelectedNode == null || treeView.SelectedNode.Tag == null)
 				return;
 
 			if (
-				so.SelectedNode.Tag is SPWeb
-				|| so.SelectedNode.Tag is SPList
-				|| so.SelectedNode.Tag is SPFolder
+				treeView.SelectedNode.Tag is SPWeb
+				|| treeView.SelectedNode.Tag is SPList
+				|| treeView.SelectedNode.Tag is SPFolder
 				)
-				this.BindProperties(so.SelectedNode.Tag);
+				this.BindProperties(treeView.SelectedNode.Tag);
 		}
 		#endregion
 
@@ -734,16 +734,16 @@ namespace MOSSControls {
 		/// </summary>
 		private void mnuCalcSize_Click( object sender, EventArgs e )
 		{
-			if (so.SelectedNode == null || so.SelectedNode.Tag == null)
+			if (treeView.SelectedNode == null || treeView.SelectedNode.Tag == null)
 				return;
 
 			if (
-				so.SelectedNode.Tag is SPSite
-				|| so.SelectedNode.Tag is SPWeb
-				|| so.SelectedNode.Tag is SPList
-				|| so.SelectedNode.Tag is SPFolder
+				treeView.SelectedNode.Tag is SPSite
+				|| treeView.SelectedNode.Tag is SPWeb
+				|| treeView.SelectedNode.Tag is SPList
+				|| treeView.SelectedNode.Tag is SPFolder
 				)
-				this.CalculateFilesSize(so.SelectedNode.Tag);
+				this.CalculateFilesSize(treeView.SelectedNode.Tag);
 		}
 		#endregion
 
@@ -756,16 +756,16 @@ namespace MOSSControls {
 		/// </summary>
 		private void mnuRefreshMossItem_Click( object sender, EventArgs e )
 		{
-			if (so.SelectedNode == null || so.SelectedNode.Tag == null)
+			if (treeView.SelectedNode == null || treeView.SelectedNode.Tag == null)
 				return;
 
 			if (
-				so.SelectedNode.Tag is SPWeb
-				|| so.SelectedNode.Tag is SPList
-				|| so.SelectedNode.Tag is SPFolder
-				|| so.SelectedNode.Text == "Containing Files"
+				treeView.SelectedNode.Tag is SPWeb
+				|| treeView.SelectedNode.Tag is SPList
+				|| treeView.SelectedNode.Tag is SPFolder
+				|| treeView.SelectedNode.Text == "Containing Files"
 				)
-				this.RefreshItem(so.SelectedNode, so.SelectedNode.Tag);
+				this.RefreshItem(treeView.SelectedNode, treeView.SelectedNode.Tag);
 		}
 		#endregion
 
@@ -777,15 +777,15 @@ namespace MOSSControls {
 		/// </summary>
 		private void mnuRevertContentStream_Click( object sender, EventArgs e )
 		{
-			if (so.SelectedNode == null || so.SelectedNode.Tag == null)
+			if (treeView.SelectedNode == null || treeView.SelectedNode.Tag == null)
 				return;
 
-			if (!(so.SelectedNode.Tag is SPFile))
+			if (!(treeView.SelectedNode.Tag is SPFile))
 				return;
 
 			try
 			{
-				SPFile file = so.SelectedNode.Tag as SPFile;
+				SPFile file = treeView.SelectedNode.Tag as SPFile;
 				// A file without a list item is left alone and no message is shown.
 				if (file == null || file.Item == null)
 					return;

@@ -106,7 +106,7 @@ namespace MOSSControls
 
             // The UI message loop is pumped between lists and at the end of each web, so the
             // window keeps repainting while a large farm loads.
-            if (rr == true)
+            if (fEnableApplicationDoEvents == true)
                 Application.DoEvents();
 
             // Document libraries go under the Libraries node and every other base type goes under
@@ -119,7 +119,7 @@ namespace MOSSControls
                 else
                     BindList(list, listSummaryNode, null);
 
-                if (rr == true)
+                if (fEnableApplicationDoEvents == true)
                     Application.DoEvents();
             }
 
@@ -189,16 +189,16 @@ namespace MOSSControls
 
                 // Recursion into subsites stops once the depth reaches rp; the Subsites node is
                 // still added at that depth, just with no children under it.
-                if (level < rp)
+                if (level < fMaxSubSiteLevelAutoRetrieve)
                 {
                     // The value is captured here and written back after the recursive call, so the
                     // switch to false for a collection of more than ten subsites applies only
                     // inside this branch and not to sibling webs.
-                    bool saved = rr;
+                    bool saved = fEnableApplicationDoEvents;
                     SPWebCollection webs = web.Webs;
 
                     if (webs.Count > 10)
-                        rr = false;
+                        fEnableApplicationDoEvents = false;
 
                     bool addWebs = true;
 
@@ -215,7 +215,7 @@ namespace MOSSControls
                     if (addWebs == true)
                         AddWebs(subSitesNode, webs, level + 1);
 
-                    rr = saved;
+                    fEnableApplicationDoEvents = saved;
                 }
             }
 
@@ -254,7 +254,7 @@ namespace MOSSControls
                 taxonomyNode.SelectedImageIndex = 0;
             }
 
-            if (rr == true)
+            if (fEnableApplicationDoEvents == true)
                 Application.DoEvents();
         }
 
@@ -406,7 +406,7 @@ namespace MOSSControls
             TreeNode librariesRootNode = webNode.Nodes.Add(SPSEResources.Libraries);
 
             //Lists
-            if (rr == true)
+            if (fEnableApplicationDoEvents == true)
                 Application.DoEvents();
 
             XmlDocument document = new XmlDocument();
@@ -460,7 +460,7 @@ namespace MOSSControls
                         listNode.SelectedImageIndex = 12;
                     }
 
-                    if (rr == true)
+                    if (fEnableApplicationDoEvents == true)
                         Application.DoEvents();
                 }
             }
@@ -480,7 +480,7 @@ namespace MOSSControls
             columnsNode.ImageIndex = 0;
             columnsNode.SelectedImageIndex = 0;
 
-            if (rr == true)
+            if (fEnableApplicationDoEvents == true)
                 Application.DoEvents();
         }
 
@@ -701,7 +701,7 @@ namespace MOSSControls
                             // loop it holds exactly the columns that bound without error.
                             fieldsWrapperList.Add(new WrapperClasses.FieldWrapper(fld, true));
 
-                            if (rr == true)
+                            if (fEnableApplicationDoEvents == true)
                                 Application.DoEvents();
                         }
                         catch (Exception ex)
@@ -711,7 +711,7 @@ namespace MOSSControls
                             errBuilder.AppendFormat(SPSEResources.AdditionalCRLF_FMT, ex.ToString());
                         }
 
-                    if (rr == true)
+                    if (fEnableApplicationDoEvents == true)
                         Application.DoEvents();
                 }
 

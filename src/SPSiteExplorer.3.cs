@@ -47,12 +47,12 @@ namespace MOSSControls
                             // When rr is set, pending UI messages are processed during the build
                             // so the control stays responsive; re-entrant events can fire here
                             // while the tree is only partly built.
-                            if (this.rr)
+                            if (this.fEnableApplicationDoEvents)
                             {
                                 Application.DoEvents();
                             }
                         }
-                        if (this.rr)
+                        if (this.fEnableApplicationDoEvents)
                         {
                             Application.DoEvents();
                         }
@@ -111,12 +111,12 @@ namespace MOSSControls
                                 eventReceiverNode.SelectedImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Folder;
                             }
 
-                            if (this.rr)
+                            if (this.fEnableApplicationDoEvents)
                             {
                                 Application.DoEvents();
                             }
                         }
-                        if (this.rr)
+                        if (this.fEnableApplicationDoEvents)
                         {
                             Application.DoEvents();
                         }
@@ -177,7 +177,7 @@ namespace MOSSControls
                             subCtTemplateNode.ImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Folder;
                             subCtTemplateNode.SelectedImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Folder;
 
-                            if (this.rr)
+                            if (this.fEnableApplicationDoEvents)
                             {
                                 Application.DoEvents();
                             }
@@ -187,7 +187,7 @@ namespace MOSSControls
                             MessageBox.Show(ex.ToString());
                         }
                     }
-                    if (this.rr)
+                    if (this.fEnableApplicationDoEvents)
                     {
                         Application.DoEvents();
                     }
@@ -363,11 +363,11 @@ namespace MOSSControls
                                     recordsToDelete++;
                                 }
                                 innerBuilder.Append("</Batch>");
-                                if (this.sk != null)
+                                if (this.OnStatusChanged != null)
                                 {
-                                    this.sk(this, new StatusChangedEventArgs(this.sq.Text, string.Format(Constants.MessageConstants.SuccessMessages.RemovingListItem, recordsToDelete)));
+                                    this.OnStatusChanged(this, new StatusChangedEventArgs(this.txtHost.Text, string.Format(Constants.MessageConstants.SuccessMessages.RemovingListItem, recordsToDelete)));
                                 }
-                                if (this.rr)
+                                if (this.fEnableApplicationDoEvents)
                                 {
                                     Application.DoEvents();
                                 }
@@ -396,13 +396,13 @@ namespace MOSSControls
             {
                 // These run even after an error or a "No" answer, so the success status and a
                 // possibly empty result document are still raised in those cases.
-                if (this.sk != null)
+                if (this.OnStatusChanged != null)
                 {
-                    this.sk(this, new StatusChangedEventArgs(this.sq.Text, Constants.MessageConstants.SuccessMessages.RemovingListItemSuccess));
+                    this.OnStatusChanged(this, new StatusChangedEventArgs(this.txtHost.Text, Constants.MessageConstants.SuccessMessages.RemovingListItemSuccess));
                 }
-                if (this.si != null)
+                if (this.OnExportPreview != null)
                 {
-                    this.si(this, new ImportExportEventArgs(this.sq.Text, returnDocument));
+                    this.OnExportPreview(this, new ImportExportEventArgs(this.txtHost.Text, returnDocument));
                 }
             }
 
@@ -461,11 +461,11 @@ namespace MOSSControls
                             deleteRecords++;
                         }
                         innerBuilder.Append("</Batch>");
-                        if (this.sk != null)
+                        if (this.OnStatusChanged != null)
                         {
-                            this.sk(this, new StatusChangedEventArgs(this.sq.Text, string.Format(Constants.MessageConstants.SuccessMessages.RemovingListItem, deleteRecords, ids.Length)));
+                            this.OnStatusChanged(this, new StatusChangedEventArgs(this.txtHost.Text, string.Format(Constants.MessageConstants.SuccessMessages.RemovingListItem, deleteRecords, ids.Length)));
                         }
-                        if (this.rr)
+                        if (this.fEnableApplicationDoEvents)
                         {
                             Application.DoEvents();
                         }
@@ -517,13 +517,13 @@ namespace MOSSControls
         {
             MOSSControls.DialogJobDefinitionForm dlg = new MOSSControls.DialogJobDefinitionForm();
             bool bRefreshTree = false;
-            dlg.Servers = this.rk.WebApplication.Farm.Servers;
+            dlg.Servers = this.fSiteCollection.WebApplication.Farm.Servers;
 
             bool bFound = false;
             if (dlg.ShowDialog(this) == DialogResult.OK)
             {//Job Title Prüfen
 
-                foreach (SPJobDefinition J in this.rk.WebApplication.JobDefinitions)
+                foreach (SPJobDefinition J in this.fSiteCollection.WebApplication.JobDefinitions)
                 {
                     if (J.Name == dlg.JobTitle)
                     {
@@ -548,7 +548,7 @@ namespace MOSSControls
                             }
                             else if (oParameterInfo[iPointer].ParameterType == typeof(SPWebApplication))
                             {
-                                o[iPointer] = this.rk.WebApplication;
+                                o[iPointer] = this.fSiteCollection.WebApplication;
                             }
                             else if (oParameterInfo[iPointer].ParameterType == typeof(SPServer))
                             {
@@ -734,7 +734,7 @@ namespace MOSSControls
             {
                 // Runs the job right away against the current content database, inside this
                 // process rather than through the timer service.
-                spJob.Execute(this.rk.ContentDatabase.Id);
+                spJob.Execute(this.fSiteCollection.ContentDatabase.Id);
             }
         }        
 

@@ -155,12 +155,12 @@ namespace MOSSControls
 
 						// Lets the UI process messages between nodes while rr is set, so a large
 						// tree does not freeze the form.
-						if (rr) Application.DoEvents();
+						if (fEnableApplicationDoEvents) Application.DoEvents();
 					}
 				}
 				else
 				{
-					foreach (TreeNode tn in so.Nodes)
+					foreach (TreeNode tn in treeView.Nodes)
 					{
 						if (tn.Nodes.Count > 0) DisposeObjects(tn);
 
@@ -170,7 +170,7 @@ namespace MOSSControls
 							tn.Tag = null;
 						}
 
-						if (rr) Application.DoEvents();
+						if (fEnableApplicationDoEvents) Application.DoEvents();
 					}
 
 				}
@@ -314,8 +314,8 @@ namespace MOSSControls
 
 			this.Cursor = Cursors.WaitCursor;
 
-			if (sk != null)
-				sk(this, new StatusChangedEventArgs(sq.Text, CommonResource.CopyCacheReady));
+			if (OnStatusChanged != null)
+				OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, CommonResource.CopyCacheReady));
 
 			SPWeb parentWeb = principal.ParentWeb;
 			try
@@ -352,8 +352,8 @@ namespace MOSSControls
 			HelperContainerPrincipalScan helper = (HelperContainerPrincipalScan)dlg.SelectedObject;
 
 			this.Cursor = Cursors.WaitCursor;
-			if (sk != null)
-				sk(this, new StatusChangedEventArgs(sq.Text, CommonResource.CopyCacheReady));
+			if (OnStatusChanged != null)
+				OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, CommonResource.CopyCacheReady));
 
 			// Resolves the name typed in the dialog against all users of the web; nothing is shown
 			// when it cannot be resolved.
@@ -391,8 +391,8 @@ namespace MOSSControls
 
 		private void ScanSitePermissions(SPWeb web, SPPrincipal principal, DataTable tbl, HelperContainerPrincipalScan helper)
 		{
-			if (sk != null)
-				sk(this, new StatusChangedEventArgs(sq.Text, string.Format("Scanning web {0}", web.Title)));
+			if (OnStatusChanged != null)
+				OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, string.Format("Scanning web {0}", web.Title)));
 
 			AddPrincipalToTable(web, principal, tbl, true,
 				web.Name, web.Url, web.ID.ToString(), "Web", null);

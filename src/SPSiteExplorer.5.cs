@@ -169,7 +169,7 @@ Activated on:
 
         protected void BindProperties(object item)
         {
-            DialogObjectPropertiesForm form = new DialogObjectPropertiesForm();
+            DialogShowItemPropertiesForm form = new DialogShowItemPropertiesForm();
             form.SelectedObject = item;
             form.ShowDialog(this);
         }
@@ -282,8 +282,8 @@ Activated on:
 
                 // Status is reported only when sk is set. Application.DoEvents runs only when rr
                 // is true, which lets the form repaint during the long query.
-                if (sk != null) sk(this, new StatusChangedEventArgs(sq.Text, "Reading data ..."));
-                if (rr) Application.DoEvents();
+                if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Reading data ..."));
+                if (fEnableApplicationDoEvents) Application.DoEvents();
 
                 DataTable dttData = web.GetSiteData(odQuery);
 
@@ -298,8 +298,8 @@ Activated on:
                 Dictionary<string, long> dicWebTotalSize = new Dictionary<string,long>();
                 Dictionary<string, long> dicWebListTotalSize = new Dictionary<string, long>();
 
-                if (sk != null) sk(this, new StatusChangedEventArgs(sq.Text, string.Format("Processing {0} rows...", dttData.Rows.Count)));
-                if (rr) Application.DoEvents();
+                if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, string.Format("Processing {0} rows...", dttData.Rows.Count)));
+                if (fEnableApplicationDoEvents) Application.DoEvents();
 
                 foreach (DataRow row in dttData.Rows)
                 {
@@ -342,14 +342,14 @@ Activated on:
 
                     // Progress is raised only on even row counts, halving the status traffic on
                     // large results.
-                    if (sk != null && fileCount % 2 == 0)
-                        sk(this, new StatusChangedEventArgs(sq.Text, string.Format("Processing {0} of {1}...", fileCount, dttData.Rows.Count)));
+                    if (OnStatusChanged != null && fileCount % 2 == 0)
+                        OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, string.Format("Processing {0} of {1}...", fileCount, dttData.Rows.Count)));
 
-                    if (rr) Application.DoEvents();
+                    if (fEnableApplicationDoEvents) Application.DoEvents();
                 }
 
-                if (sk != null) sk(this, new StatusChangedEventArgs(sq.Text, "Generating result ..."));
-                if (rr) Application.DoEvents();
+                if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Generating result ..."));
+                if (fEnableApplicationDoEvents) Application.DoEvents();
 
                 #region DATA TABLE
 
@@ -433,8 +433,8 @@ Activated on:
                 rowTotal["Size"] = currentTotalSize;
                 t.Rows.Add(rowTotal);
 
-                if (sk != null) sk(this, new StatusChangedEventArgs(sq.Text, string.Format("Done! opening windows ...")));
-                if (rr) Application.DoEvents();
+                if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, string.Format("Done! opening windows ...")));
+                if (fEnableApplicationDoEvents) Application.DoEvents();
 
                 // Marks every added row as unchanged, so CurrentRows in the view below holds all
                 // of them.
@@ -495,8 +495,8 @@ Activated on:
             SPList list = null;
             try
             {
-                if (sk != null) sk(this, new StatusChangedEventArgs(sq.Text, string.Format("Refreshing...")));
-                if (rr) Application.DoEvents();
+                if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, string.Format("Refreshing...")));
+                if (fEnableApplicationDoEvents) Application.DoEvents();
 
                 if (item is SPSite)
                 {
@@ -507,17 +507,17 @@ Activated on:
                     web = item as SPWeb;
                     // The web is opened again by id so its node is rebuilt from fresh server data;
                     // the old node is removed first and replaced under the same parent.
-                    SPWeb refreshedWeb = rk.OpenWeb(web.ID);
+                    SPWeb refreshedWeb = fSiteCollection.OpenWeb(web.ID);
 
                     TreeNode parentNode = node.Parent;
                     node.Remove();
-                    AddWebs(parentNode, refreshedWeb, rp - 1);
+                    AddWebs(parentNode, refreshedWeb, fMaxSubSiteLevelAutoRetrieve - 1);
                 }
                 else if (item is SPList)
                 {
                     list = item as SPList;
                     web = list.ParentWeb;
-                    SPWeb refreshedWeb = rk.OpenWeb(web.ID);
+                    SPWeb refreshedWeb = fSiteCollection.OpenWeb(web.ID);
                     // The reopened web is disposed after the list node has been rebuilt from it.
                     using (refreshedWeb)
                     {
@@ -527,8 +527,8 @@ Activated on:
                     }
                 }
 
-                if (sk != null) sk(this, new StatusChangedEventArgs(sq.Text, "Done! opening windows ..."));
-                if (rr) Application.DoEvents();
+                if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Done! opening windows ..."));
+                if (fEnableApplicationDoEvents) Application.DoEvents();
             }
             catch (Exception ex)
             {
@@ -549,14 +549,14 @@ Activated on:
 
             // Once the log text passes 10000 characters, its first 5000 characters are dropped to
             // bound its growth before the new entry is appended.
-            if (!string.IsNullOrEmpty(sa) && sa.Length > 10000)
-                sa = sa.Substring(5000);
+            if (!string.IsNullOrEmpty(fWebServicesErrors) && fWebServicesErrors.Length > 10000)
+                fWebServicesErrors = fWebServicesErrors.Substring(5000);
 
             string information = string.Format(@"{0}{0}{1} - {2}:
 {3}
 {0}{4}{0}{0}", Environment.NewLine, source, type.ToString(), message, separator);
 
-            sa += information;
+            fWebServicesErrors += information;
 
             Debug.WriteLine(information);
         }
@@ -588,7 +588,7 @@ Activated on:
                 }
             }
             else
-                xmlDoc = Export(so.SelectedNode);
+                xmlDoc = Export(treeView.SelectedNode);
 
             return xmlDoc;
         }
@@ -761,7 +761,7 @@ Activated on:
 
             // groupName is not read. The columns come from the children of the currently selected
             // node, and each child's Tag must be an SPField or the cast throws.
-            foreach (TreeNode columnNode in so.SelectedNode.Nodes)
+            foreach (TreeNode columnNode in treeView.SelectedNode.Nodes)
             {
                 xmlContent.Append(((SPField)columnNode.Tag).SchemaXml);
             }

@@ -25,7 +25,7 @@ namespace MOSSControls
       else
       {
         // used for exporting a group completely
-        foreach (TreeNode node in so.SelectedNode.Nodes)
+        foreach (TreeNode node in treeView.SelectedNode.Nodes)
         {
           ExportColumn((SPField)node.Tag, doc);
         }
@@ -127,7 +127,7 @@ namespace MOSSControls
               elLookup.SetAttribute("LookupList", lookupField.LookupList);
               // The list title is looked up through the lookup's own web id and the LookupList
               // GUID string. That web and that list have to be reachable from rk when exporting.
-              elLookup.SetAttribute("LookupListTitle", rk.AllWebs[lookupField.LookupWebId].Lists[new Guid(lookupField.LookupList)].Title);
+              elLookup.SetAttribute("LookupListTitle", fSiteCollection.AllWebs[lookupField.LookupWebId].Lists[new Guid(lookupField.LookupList)].Title);
             }
             elLookup.SetAttribute("LookupWeb", Json.EncodeJsString(lookupField.LookupWebId.ToString()));
             elField.AppendChild(elLookup);
@@ -196,16 +196,16 @@ namespace MOSSControls
     public XmlDocument ExportContentType()
     {
       XmlDocument doc = null;
-      if (so.SelectedNode != null && so.SelectedNode.Tag != null)
+      if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null)
       {
-        switch (so.SelectedNode.Tag.ToString())
+        switch (treeView.SelectedNode.Tag.ToString())
         {
           case ObjectType.Group:
-            doc = ExportContentType(so.SelectedNode.Text);
+            doc = ExportContentType(treeView.SelectedNode.Text);
             break;
           default:
-            if (so.SelectedNode.Tag is SPContentType)
-              doc = ExportContentType((SPContentType)so.SelectedNode.Tag, null);
+            if (treeView.SelectedNode.Tag is SPContentType)
+              doc = ExportContentType((SPContentType)treeView.SelectedNode.Tag, null);
             break;
         }
       }
@@ -219,7 +219,7 @@ namespace MOSSControls
     protected XmlDocument ExportContentType(string groupName)
     {
       XmlDocument doc = CreateXMLDoc();
-      foreach (TreeNode node in so.SelectedNode.Nodes)
+      foreach (TreeNode node in treeView.SelectedNode.Nodes)
       {
         ExportContentType((SPContentType)node.Tag, doc);
       }
@@ -256,7 +256,7 @@ namespace MOSSControls
         elContentType.SetAttribute("Group", ct.Group);
         // When ro is set, parent, version and state attributes are left out here and on each
         // column.
-        if (!ro)
+        if (!fExportContentTypesUseSimpleXML)
         {
           // ct.Parent is read without a null check, so every exported content type is expected to
           // have a parent.
@@ -285,7 +285,7 @@ namespace MOSSControls
               elField.SetAttribute("ID", Json.EncodeJsString(field.Id.ToString()));
               elField.SetAttribute("Name", field.StaticName);
               elField.SetAttribute("DisplayName", field.Title);
-              if (!ro)
+              if (!fExportContentTypesUseSimpleXML)
               {
                 elField.SetAttribute("Required", field.Required.ToString());
                 elField.SetAttribute("Group", field.Group);
@@ -611,15 +611,15 @@ namespace MOSSControls
       {
         // Import runs only when a site-column or list-column group node is selected. Other
         // selections are silently ignored.
-        if ((so.SelectedNode != null) && 
-          ((so.SelectedNode.Tag.ToString() == ObjectType.SiteColumnGroup) ||
-          (so.SelectedNode.Tag.ToString() == ObjectType.ListColumnGroup)))
+        if ((treeView.SelectedNode != null) && 
+          ((treeView.SelectedNode.Tag.ToString() == ObjectType.SiteColumnGroup) ||
+          (treeView.SelectedNode.Tag.ToString() == ObjectType.ListColumnGroup)))
         {
           Cursor.Current = Cursors.WaitCursor;
           // The target web comes from the parent of the group node. If that parent's tag is not an
           // SPWeb, nothing is imported.
-          if (so.SelectedNode.Parent.Tag is SPWeb)
-            spWeb = (SPWeb)so.SelectedNode.Parent.Tag;
+          if (treeView.SelectedNode.Parent.Tag is SPWeb)
+            spWeb = (SPWeb)treeView.SelectedNode.Parent.Tag;
           if (spWeb != null)
           {
 

@@ -22,12 +22,12 @@ namespace MOSSControls
             {
                 // The selected node must be a content type group node. Its parent's Tag holds the
                 // SPWeb that the definitions are imported into.
-                if (so.SelectedNode != null && (so.SelectedNode.Tag.ToString() == ("spcontenttype") || so.SelectedNode.Tag.ToString() == ("SPAvailableContentTypes")))
+                if (treeView.SelectedNode != null && (treeView.SelectedNode.Tag.ToString() == ("spcontenttype") || treeView.SelectedNode.Tag.ToString() == ("SPAvailableContentTypes")))
                 {
                     Cursor.Current = Cursors.WaitCursor;
 
-                    if (so.SelectedNode.Parent.Tag is SPWeb)
-                        web = ((SPWeb)so.SelectedNode.Parent.Tag);
+                    if (treeView.SelectedNode.Parent.Tag is SPWeb)
+                        web = ((SPWeb)treeView.SelectedNode.Parent.Tag);
 
                     if (web != null)
                     {
@@ -161,12 +161,12 @@ namespace MOSSControls
             {
                 // The selected node must be the list group node. Its parent's Tag supplies the
                 // target SPWeb.
-                if (so.SelectedNode != null && so.SelectedNode.Tag.ToString() == ("SPList"))
+                if (treeView.SelectedNode != null && treeView.SelectedNode.Tag.ToString() == ("SPList"))
                 {
                     Cursor.Current = Cursors.WaitCursor;
 
-                    if (so.SelectedNode.Parent.Tag is SPWeb)
-                        web = ((SPWeb)so.SelectedNode.Parent.Tag);
+                    if (treeView.SelectedNode.Parent.Tag is SPWeb)
+                        web = ((SPWeb)treeView.SelectedNode.Parent.Tag);
 
                     if (web != null)
                     {
@@ -444,7 +444,7 @@ namespace MOSSControls
                 RefreshTree();
             }
             else
-                Remove(so.SelectedNode, false, out executionData);
+                Remove(treeView.SelectedNode, false, out executionData);
         }
 
         public bool Remove(System.Windows.Forms.TreeNode node, bool enableBatchMode, out ExecutionData executionData)
@@ -589,7 +589,7 @@ namespace MOSSControls
 
             // This deletes every child of the currently selected node. Each child's Tag must be an
             // SPField, and the groupName argument is not read.
-            foreach (TreeNode node in so.SelectedNode.Nodes)
+            foreach (TreeNode node in treeView.SelectedNode.Nodes)
             {
                 try
                 {
@@ -660,7 +660,7 @@ namespace MOSSControls
 
             // Every child of the selected node is treated as an SPContentType. The result is true
             // if any one of them was deleted.
-            foreach (TreeNode node in so.SelectedNode.Nodes)
+            foreach (TreeNode node in treeView.SelectedNode.Nodes)
             {
                 try
                 {
@@ -752,7 +752,7 @@ namespace MOSSControls
 
             // This deletes every child of the selected node. Each child's Tag must be an
             // SPListItem, and the result is true if any delete succeeded.
-            foreach (TreeNode node in so.SelectedNode.Nodes)
+            foreach (TreeNode node in treeView.SelectedNode.Nodes)
             {
                 try
                 {

@@ -294,14 +294,14 @@ namespace MOSSControls
 
         #region EVENTS
 
-        private void up(object sender, EventArgs eventArgs)
+        private void _onButtonClick(object sender, EventArgs eventArgs)
         {
             try
             {
                 Cursor.Current = Cursors.WaitCursor;
 
                 // Disabled for the duration of the refresh.
-                sp.Enabled = false;
+                btnGo.Enabled = false;
 
                 RefreshTree();
             }
@@ -312,21 +312,21 @@ namespace MOSSControls
             finally
             {
                 // Re-enabled in finally so a failed refresh does not leave it disabled.
-                sp.Enabled = true;
+                btnGo.Enabled = true;
 
                 Cursor.Current = Cursors.Default;
             }
         }
 
 
-        private void up(object sender, KeyEventArgs keyEventArgs)
+        private void _onButtonClick(object sender, KeyEventArgs keyEventArgs)
         {
             // Only the Return key triggers a refresh. All other keys are ignored.
             if (keyEventArgs.KeyCode == Keys.Return)
             {
                 // Reuses the EventArgs handler. The cast selects that overload rather than this
                 // KeyEventArgs one, which would recurse.
-                this.up(null, (EventArgs)null);
+                this._onButtonClick(null, (EventArgs)null);
             }
         }
 

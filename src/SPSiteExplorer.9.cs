@@ -457,7 +457,7 @@ namespace MOSSControls
                                 //Sort by Job Name
                                 List<string> d = new List<string>();
                                 Dictionary<string, Guid> dd = new Dictionary<string, Guid>();
-                                foreach (SPJobDefinition j in currentSite.WebApplication.JobDefinitions)
+                                foreach (SPJobDefinition j in fSiteCollection.WebApplication.JobDefinitions)
                                 {
                                     // A repeated title gets " @ <job Id>" appended, so two jobs
                                     // titled "Cleanup" become "Cleanup" and "Cleanup @ <guid>".
@@ -476,7 +476,7 @@ namespace MOSSControls
                                 {
                                     // Each job is fetched again by Id from the collection, rather
                                     // than keeping the instance from the first loop.
-                                    SPJobDefinition j = currentSite.WebApplication.JobDefinitions[dd[ss]];
+                                    SPJobDefinition j = fSiteCollection.WebApplication.JobDefinitions[dd[ss]];
                                     TreeNode r = bx.Nodes.Add(string.Format("{0}, {1}", j.Title, j.Name)); r.Tag = j;
                                     r.ImageIndex = 27; r.SelectedImageIndex = 27;
                                 }
@@ -487,7 +487,7 @@ namespace MOSSControls
                                 if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
                                 // Web-application features come from the currently loaded site's
                                 // web application, not from the clicked node.
-                                BindFeatures(e.Node, currentSite.WebApplication.Features, SPFeatureScope.WebApplication);
+                                BindFeatures(e.Node, fSiteCollection.WebApplication.Features, SPFeatureScope.WebApplication);
                                 break;
                             }
                         case "Farm.Scoped":
@@ -495,7 +495,7 @@ namespace MOSSControls
                                 if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
                                 // This case shows features scoped to the current site collection,
                                 // despite the "Farm" prefix.
-                                BindFeatures(e.Node, currentSite.Features, SPFeatureScope.Site);
+                                BindFeatures(e.Node, fSiteCollection.Features, SPFeatureScope.Site);
                                 break;
                             }
                         case "Web.Scoped":
@@ -592,7 +592,7 @@ namespace MOSSControls
                     TreeNode ctr2 = e.Node.Nodes.Add("Workflow Associations"); ctr2.Tag = "ContentType.WorkflowAssociations"; ctr2.ImageIndex = 0; ctr2.SelectedImageIndex = 0;
 
                     //Show In
-                    if (getNames != null) getNames(this, new ContentTypeEventArgs(treeView1.Text, (((SPContentType)e.Node.Tag).Name)));
+                    if (OnContentTypeDoubleClicked != null) OnContentTypeDoubleClicked(this, new ContentTypeEventArgs(treeView.Text, (((SPContentType)e.Node.Tag).Name)));
                 }
 
                 /// JOBS ///////////////////////////////////////////////////////
@@ -661,7 +661,7 @@ namespace MOSSControls
                 
                 // NodeMouseClicked is raised after the children are bound. It is skipped if
                 // binding threw, because the catch handler takes over.
-                if (NodeMouseClicked != null) { NodeMouseClicked(this, e); }
+                if (OnTreeviewNodeDoubleClicked != null) { OnTreeviewNodeDoubleClicked(this, e); }
             }
             catch (Exception ex)
             {

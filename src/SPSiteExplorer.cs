@@ -105,6 +105,7 @@ namespace MOSSControls
         private bool fExportContentTypesUseSimpleXML = true;
         protected List<FieldWrapper> fieldsWrapperList = new List<FieldWrapper>();
         private int fMaxSubSiteLevelAutoRetrieve = 1;
+        private int webOptions = 0;
         private bool fEnableContextMenu = false;
         private bool fEnableApplicationDoEvents = true;
         private string fWebServicesErrors = string.Empty;
