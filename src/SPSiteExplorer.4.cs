@@ -237,9 +237,9 @@ namespace MOSSControls
 				usersSubnode.SelectedImageIndex = 25;
 
 				TreeNode alertsNode = usersSubnode.Nodes.Add(CommonResource.PrincipalAlert);
-				// Placeholder child carrying the string "Alert" as its Tag, so the user node shows
-				// an expander and the alerts can be bound later.
-				alertsNode.Tag = "Alert";
+				// Placeholder child carrying the string "User.Alerts" as its Tag, so the user node
+				// shows an expander and the alerts are bound when it is clicked.
+				alertsNode.Tag = "User.Alerts";
 			}
 
 

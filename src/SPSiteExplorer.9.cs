@@ -562,6 +562,12 @@ namespace MOSSControls
 
                         /// PROPERTIES /////////////////////////////////////////
 
+                        case "Web.Taxonomy":
+                            {
+                                if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
+                                BindTaxonomy(e.Node.Parent.Tag as SPWeb, e.Node);
+                                break;
+                            }
                         case "Web.P":
                         // Properties cases do not clear or add children. They only show the parent
                         // object's properties.

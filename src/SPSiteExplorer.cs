@@ -110,6 +110,31 @@ namespace MOSSControls
         private bool fEnableApplicationDoEvents = true;
         private string fWebServicesErrors = string.Empty;
         private System.ComponentModel.IContainer components = null;
+        private string wsTreeRefreshException = "The tree could not be refreshed: {0}";
+        private string strSiteCollections = "Site Collections of {0}";
+        private string strWorkflows = "Workflows";
+        private string strWorkflowsAndIDs = "Workflows and IDs";
+        private string strWebApplications = "Web Applications";
+
+        /// <summary>
+        /// Indices into the tree's image list.
+        /// </summary>
+        public static class Helper
+        {
+            public static class Utils
+            {
+                public static class Enumerations
+                {
+                    public enum ImageIndex
+                    {
+                        Folder = 0,
+                        Field = 8,
+                        Item = 14,
+                        Protected = 36
+                    }
+                }
+            }
+        }
         ///<summary>
         /// Property ExportColumnsUseSchemaXML
         ///</summary>
@@ -504,7 +529,7 @@ namespace MOSSControls
                 if ((fMOSSObjects & MOSSObjectsEnum.ContentTypes) == MOSSObjectsEnum.ContentTypes)
                 {
                     contentTypesNode = parentNode.Nodes.Add("Content Types");
-                    contentTypesNode.Tag = "Content Types";
+                    contentTypesNode.Tag = "SPAvailableContentTypes";
                     contentTypesNode.ImageIndex = 32;
                     contentTypesNode.SelectedImageIndex = 32;
                 }
@@ -572,6 +597,18 @@ namespace MOSSControls
                 scWorkflowsAndIDsNode.Tag = "WorkflowsAndIDs";
                 scWorkflowsAndIDsNode.ImageIndex = 22;
                 scWorkflowsAndIDsNode.SelectedImageIndex = 22;
+                TreeNode jobsNode = parentNode.Nodes.Add("Timer Jobs");
+                jobsNode.Tag = "Farm.JobDefinitions";
+                jobsNode.ImageIndex = 27;
+                jobsNode.SelectedImageIndex = 27;
+                TreeNode waFeaturesNode = parentNode.Nodes.Add("Web Application Features");
+                waFeaturesNode.Tag = "Farm.Features";
+                waFeaturesNode.ImageIndex = 23;
+                waFeaturesNode.SelectedImageIndex = 23;
+                TreeNode siteFeaturesNode = parentNode.Nodes.Add("Site Collection Features");
+                siteFeaturesNode.Tag = "Farm.Scoped";
+                siteFeaturesNode.ImageIndex = 23;
+                siteFeaturesNode.SelectedImageIndex = 23;
                 //Adding webapps node
                 TreeNode waNode = parentNode.Nodes.Add(strWebApplications);
                 waNode.Tag = "WebApplication";
