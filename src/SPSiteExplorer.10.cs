@@ -149,26 +149,26 @@ namespace MOSSControls
                     miCopyItem.Enabled = false;
                     miCopyText.Enabled = false;
                     miMoveItem.Enabled = false;
-                    miExportList.Enabled = false;
+                    toolStripMenuItem2.Enabled = false;
                     miImportContentTypes.Enabled = false;
-                    miImportListToWeb.Enabled = false;
-                    miUpdateListFromWeb.Enabled = false;
-                    miImportListToSite.Enabled = false;
-                    miUpdateListFromSite.Enabled = false;
+                    toolStripMenuItem24.Enabled = false;
+                    toolStripMenuItem35.Enabled = false;
+                    toolStripMenuItem24.Enabled = false;
+                    toolStripMenuItem35.Enabled = false;
                     miCreateNewItem.Enabled = false;
                     miUpdateItem.Enabled = false;
-                    miImportList.Enabled = false;
+                    toolStripMenuItem24.Enabled = false;
                     miUpdateList.Enabled = false;
-                    miImportAllListsToWeb.Enabled = false;
-                    miUpdateAllListsFromWeb.Enabled = false;
+                    toolStripMenuItem24.Enabled = false;
+                    toolStripMenuItem35.Enabled = false;
                     miTriggerDispose.Enabled = false;
                     // Export, import and permission entries are hidden rather than disabled. Each
                     // case below shows only the ones it supports.
-                    miExportContentTypes.Visible = false;
+                    toolStripMenuItem6.Visible = false;
                     miSepItemsAndContentTypes.Visible = false;
-                    miExportAllListsFromSite.Visible = false;
-                    miExportAllListsFromWeb.Visible = false;
-                    miExportColumns.Visible = false;
+                    toolStripMenuItem8.Visible = false;
+                    toolStripMenuItem7.Visible = false;
+                    toolStripMenuItem5.Visible = false;
                     miExportContentTypesFromSite.Visible = false;
                     miSepExportColumnsAndContentTypes.Visible = false;
                     miImportColumns.Visible = false;
@@ -177,11 +177,11 @@ namespace MOSSControls
                     miAddListPermission.Visible = false;
                     miAddUserToGroup.Visible = false;
                     miAddWebPermission.Visible = false;
-                    miExportAllColumnsFromSite.Visible = false;
+                    toolStripMenuItem5.Visible = false;
                     miEnableDisableFeature.Visible = false;
-                    miExportAllContentTypesFromSite.Visible = false;
+                    toolStripMenuItem6.Visible = false;
                     miCopyMoveItems.Visible = false;
-                    miImportListItem.Visible = false;
+                    toolStripMenuItem31.Visible = false;
                     miDownload.Visible = false;
 
                     // Placeholder nodes carry a plain string Tag such as "type_List", so ToString
@@ -209,7 +209,7 @@ namespace MOSSControls
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_List":
-                            miImportList.Enabled = true;
+                            toolStripMenuItem24.Enabled = true;
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_DocumentLibrary":
@@ -217,7 +217,7 @@ namespace MOSSControls
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_ListItem":
-                            miExportContentTypes.Visible = true;
+                            toolStripMenuItem6.Visible = true;
                             miSepItemsAndContentTypes.Visible = true;
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
@@ -225,22 +225,22 @@ namespace MOSSControls
                         case "type_File":
                         case "type_Folder":
                         case "type_Web":
-                            miExportColumns.Visible = true;
+                            toolStripMenuItem5.Visible = true;
                             miSepExportColumnsAndContentTypes.Visible = true;
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_Site":
-                            miExportList.Enabled = true;
+                            toolStripMenuItem2.Enabled = true;
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_JobDefinition":
                         case "type_EventReceiver":
                         case "type_User":
-                            miExportAllColumnsFromSite.Visible = true;
+                            toolStripMenuItem5.Visible = true;
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_Alert":
-                            miExportAllContentTypesFromSite.Visible = true;
+                            toolStripMenuItem6.Visible = true;
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_Group":
@@ -276,18 +276,18 @@ namespace MOSSControls
                         miCopyItemToClipboard.Enabled = true;
                         miCopyText.Enabled = true;
                         miMoveItem.Enabled = true;
-                        miImportListToWeb.Enabled = true;
-                        miUpdateListFromWeb.Enabled = true;
-                        miImportListToSite.Enabled = true;
-                        miUpdateListFromSite.Enabled = true;
+                        toolStripMenuItem24.Enabled = true;
+                        toolStripMenuItem35.Enabled = true;
+                        toolStripMenuItem24.Enabled = true;
+                        toolStripMenuItem35.Enabled = true;
                         miCreateNewItem.Enabled = true;
                         miUpdateItem.Enabled = true;
-                        miExportList.Enabled = true;
+                        toolStripMenuItem2.Enabled = true;
                         miImportContentTypes.Enabled = true;
                         miTriggerDispose.Enabled = true;
                         miAddListPermission.Visible = true;
                         miCopyMoveItems.Visible = true;
-                        miImportListItem.Visible = true;
+                        toolStripMenuItem31.Visible = true;
                         treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPListItem
@@ -325,28 +325,28 @@ namespace MOSSControls
                     //SPWeb
                     else if (treeView.SelectedNode.Tag is SPWeb)
                     {
-                        miImportAllListsToWeb.Enabled = true;
-                        miUpdateAllListsFromWeb.Enabled = true;
+                        toolStripMenuItem24.Enabled = true;
+                        toolStripMenuItem35.Enabled = true;
                         miExportContentTypesFromWeb.Visible = true;
-                        miExportList.Enabled = true;
+                        toolStripMenuItem2.Enabled = true;
                         miCopyText.Enabled = true;
                         miAddWebPermission.Visible = true;
                         miCopyMoveItems.Visible = true;
-                        miImportListItem.Visible = true;
+                        toolStripMenuItem31.Visible = true;
                         treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPSite
                     else if (treeView.SelectedNode.Tag is SPSite)
                     {
                         miCopyText.Enabled = true;
-                        miImportListItem.Visible = true;
+                        toolStripMenuItem31.Visible = true;
                         treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPJobDefinition
                     else if (treeView.SelectedNode.Tag is SPJobDefinition)
                     {
-                        miExportAllListsFromSite.Visible = true;
-                        miExportAllListsFromWeb.Visible = true;
+                        toolStripMenuItem8.Visible = true;
+                        toolStripMenuItem7.Visible = true;
                         miSepItemsAndContentTypes.Visible = true;
                         treeView.ContextMenuStrip = contextMenuStrip;
                     }

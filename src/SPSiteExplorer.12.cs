@@ -813,8 +813,29 @@ namespace MOSSControls {
 
 		#region private void mnuImportListItemsCSV_Click( object sender, EventArgs e )
 
+		/// <summary>
+		/// Adds one item per row of a CSV file whose first row names the fields.
+		/// </summary>
 		private void mnuImportListItemsCSV_Click( object sender, EventArgs e )
 		{
+			SPList list = SelectedList();
+			if (list == null)
+				return;
+			using (OpenFileDialog dialog = new OpenFileDialog())
+			{
+				dialog.Filter = "CSV Files (*.csv)|*.csv";
+				if (dialog.ShowDialog(this) != DialogResult.OK)
+					return;
+				List<List<string>> rows = ReadCsvFile(dialog.FileName);
+				for (int i = 1; i < rows.Count; i++)
+				{
+					Dictionary<string, string> values = new Dictionary<string, string>();
+					for (int j = 0; j < rows[0].Count && j < rows[i].Count; j++)
+						values[rows[0][j]] = rows[i][j];
+					AddListItem(list, values);
+				}
+				MessageBox.Show(string.Format("{0} items added to {1}.", Math.Max(rows.Count - 1, 0), list.Title));
+			}
 		}
 		#endregion
 

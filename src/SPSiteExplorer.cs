@@ -329,6 +329,7 @@ namespace MOSSControls
         {
             // This call is required by the Windows.Forms Designer.
             InitializeComponent();
+            InitializeContextMenu();
         }
 
         #region Support methods
