@@ -136,7 +136,7 @@ namespace MOSSControls
             this.findPreviousButton.TabIndex = 18;
             this.findPreviousButton.Text = "Previous";
             this.findPreviousButton.UseVisualStyleBackColor = true;
-            this.findPreviousButton.Click += new System.EventHandler(this.findNextButton_Click);
+            this.findPreviousButton.Click += new System.EventHandler(this.findPreviousButton_Click);
             // 
             // findNextButton
             // 
@@ -146,7 +146,7 @@ namespace MOSSControls
             this.findNextButton.TabIndex = 17;
             this.findNextButton.Text = "&Next";
             this.findNextButton.UseVisualStyleBackColor = true;
-            this.findNextButton.Click += new System.EventHandler(this.findButton_Click);
+            this.findNextButton.Click += new System.EventHandler(this.findNextButton_Click);
             // 
             // eventIdLabel
             // 
@@ -200,7 +200,7 @@ namespace MOSSControls
             this.findButton.TabIndex = 14;
             this.findButton.Text = "&Find...";
             this.findButton.UseVisualStyleBackColor = true;
-            this.findButton.Click += new System.EventHandler(this.FilterDataView);
+            this.findButton.Click += new System.EventHandler(this.findButton_Click);
             // 
             // correlationTextBox
             // 
@@ -429,9 +429,9 @@ namespace MOSSControls
 
         private void uLSDataGridView_RowEnter(object sender, DataGridViewCellEventArgs e)
         {
-            // A row with a null MessageDetail leaves the previous row's text in the detail box.
-            if (uLSDataGridView.Rows[e.RowIndex].Cells["MessageDetail"].Value != null)
-                this.messageDetailTextBox.Text = uLSDataGridView.Rows[e.RowIndex].Cells["MessageDetail"].Value.ToString();
+            // A row with a null Message leaves the previous row's text in the detail box.
+            if (uLSDataGridView.Rows[e.RowIndex].Cells["Message"].Value != null)
+                this.messageDetailTextBox.Text = uLSDataGridView.Rows[e.RowIndex].Cells["Message"].Value.ToString();
         }
 
         /// <summary>
@@ -459,19 +459,17 @@ namespace MOSSControls
                     {
                         string shortname = process.ToString();
 
-                        // A process name is cut just after its first colon, and the colon is kept.
-                        // So "abc:12" becomes "abc:" and LIKE matches every entry containing that
-                        // prefix.
-                        int yo = shortname.IndexOf(":");
+                        // The " (ID: n" the parser appends is cut off, and '[' is escaped for LIKE.
+                        int yo = shortname.IndexOf(" (ID:");
 
                         if (yo > -1)
                         {
-                            shortname = shortname.Substring(0, yo+1);
+                            shortname = shortname.Substring(0, yo);
                         }
 
                         processFilter.AppendFormat("{0}(Process LIKE '*{1}*')",
                             (filterProcessSpectified) ? " OR " : String.Empty,
-                                shortname);
+                                shortname.Replace("[", "[[]"));
 
                         filterProcessSpectified = true;
                     }
@@ -497,7 +495,7 @@ namespace MOSSControls
 
                 if (!String.IsNullOrEmpty(this.categoryComboBox.Text))
                 {
-                    filter.AppendFormat("{0}(Category = '{1}')",
+                    filter.AppendFormat("{0}(Cat = '{1}')",
                         (filterStatementSpecified) ? " AND " : String.Empty,
                             this.categoryComboBox.Text);
 
@@ -537,7 +535,7 @@ namespace MOSSControls
 
                 if (!String.IsNullOrEmpty(this.correlationTextBox.Text))
                 {
-                    filter.AppendFormat("{0}(Correlation = '{1}')",
+                    filter.AppendFormat("{0}(Session = '{1}')",
                         (filterStatementSpecified) ? " AND " : String.Empty,
                             this.correlationTextBox.Text.Replace("{", String.Empty));
 
@@ -546,7 +544,7 @@ namespace MOSSControls
 
                 if (!String.IsNullOrEmpty(this.threadIdTextBox.Text))
                 {
-                    filter.AppendFormat("{0}(ThreadId = '{1}')",
+                    filter.AppendFormat("{0}(TID = '{1}')",
                         (filterStatementSpecified) ? " AND " : String.Empty,
                             this.threadIdTextBox.Text);
 
@@ -594,6 +592,7 @@ namespace MOSSControls
             this.areaComboBox.Text = string.Empty;
             this.categoryComboBox.Text = string.Empty;    
             this.levelComboBox.Text = string.Empty;
+            this.eventIdComboBox.Text = string.Empty;
             this.correlationTextBox.Text = string.Empty;
             this.threadIdTextBox.Text = string.Empty;
 
@@ -683,9 +682,9 @@ namespace MOSSControls
 
                     this.uLSDataGridView.DataSource = this.uLSDataView;
 
-                    // Shows the Ticks column in the culture's universal sortable date-time
+                    // Shows the Timestamp column in the culture's universal sortable date-time
                     // pattern.
-                    this.uLSDataGridView.Columns["Ticks"].DefaultCellStyle.Format =
+                    this.uLSDataGridView.Columns["Timestamp"].DefaultCellStyle.Format =
                         CultureInfo.CurrentUICulture.DateTimeFormat.UniversalSortableDateTimePattern;
 
                     this.uLSDataGridView.AllowUserToResizeColumns = true;
@@ -739,7 +738,7 @@ namespace MOSSControls
 
                 for (int index = startIndex; index < uLSDataGridView.Rows.Count; index++)
                 {
-                    string messageDetail = uLSDataGridView.Rows[index].Cells["MessageDetail"].Value as string;
+                    string messageDetail = uLSDataGridView.Rows[index].Cells["Message"].Value as string;
 
                     if (!String.IsNullOrEmpty(messageDetail) && messageDetail.IndexOf(text,
                         StringComparison.InvariantCultureIgnoreCase) > -1)
@@ -769,15 +768,14 @@ namespace MOSSControls
         }
 
         /// <summary>
-        /// Searches only when the detail box has text. Starts one row after the current row; from
-        /// row 0 it starts at 0, so row 0 itself is checked again.
+        /// Searches only when the detail box has text. Starts one row after the current row.
         /// </summary>
         private void findNextButton_Click(object sender, EventArgs e)
         {
             // find next from current
             if (!String.IsNullOrEmpty(this.messageDetailTextBox.Text))
             {
-                int index = FindFirst(this.correlationTextBox.Text, this.uLSDataGridView.CurrentRow.Index > 0 ?
+                int index = FindFirst(this.correlationTextBox.Text, this.uLSDataGridView.CurrentRow.Index >= 0 ?
                     this.uLSDataGridView.CurrentRow.Index+ 1 : 0);
 
                 if (index > -1)
@@ -786,6 +784,28 @@ namespace MOSSControls
                     this.uLSDataGridView.CurrentCell = uLSDataGridView.Rows[index].Cells[0];
                 }
 
+            }
+        }
+
+        /// <summary>
+        /// Like Next, but searches upwards from the row above the current row and stops at the top.
+        /// </summary>
+        private void findPreviousButton_Click(object sender, EventArgs e)
+        {
+            if (!String.IsNullOrEmpty(this.messageDetailTextBox.Text))
+            {
+                for (int index = this.uLSDataGridView.CurrentRow.Index - 1; index >= 0; index--)
+                {
+                    string messageDetail = uLSDataGridView.Rows[index].Cells["Message"].Value as string;
+
+                    if (!String.IsNullOrEmpty(messageDetail) && messageDetail.IndexOf(this.correlationTextBox.Text,
+                        StringComparison.InvariantCultureIgnoreCase) > -1)
+                    {
+                        this.uLSDataGridView.FirstDisplayedScrollingRowIndex = index;
+                        this.uLSDataGridView.CurrentCell = uLSDataGridView.Rows[index].Cells[0];
+                        return;
+                    }
+                }
             }
         }
 
