@@ -186,7 +186,7 @@ namespace MOSSControls
             table.Columns.Add("Name");
             table.Columns.Add("SolutionId");
             table.Columns.Add("Status");
-            foreach (Microsoft.SharePoint.UserCode.SPUserSolution solution in fSiteCollection.Solutions)
+            foreach (SPUserSolution solution in fSiteCollection.Solutions)
                 table.Rows.Add(solution.Name, solution.SolutionId, solution.Status);
             GridForm grid = new GridForm();
             grid.DataSource = table;
