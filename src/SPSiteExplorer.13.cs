@@ -143,12 +143,13 @@ namespace MOSSControls
         }
 
         /// <summary>
-        /// Every click sets up the context menu; a left click also fills the clicked node.
+        /// Every click sets up the context menu; a left click on a node (not on its expander, which
+        /// only opens or closes it) also fills the clicked node.
         /// </summary>
         private void _oneTreeNodeSelected(object sender, TreeNodeMouseClickEventArgs e)
         {
             tvSiteExplorer_NodeMouseClick(sender, e);
-            if (e.Button == MouseButtons.Left)
+            if (e.Button == MouseButtons.Left && treeView.HitTest(e.Location).Location != TreeViewHitTestLocations.PlusMinus)
                 treeView1_NodeMouseClick(sender, e);
         }
 

@@ -425,6 +425,7 @@ namespace MOSSControls
                 else
                     RefreshSharepointTreeinternal(url);
                 if (OnSiteRefreshEnd != null) OnSiteRefreshEnd(this, new SiteExplorerEventArgs(url));
+                if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(url, string.Format("{0} loaded", url)));
                 if (fEnableApplicationDoEvents) Application.DoEvents();
             }
             catch (UnauthorizedAccessException e)
