@@ -49,69 +49,76 @@ namespace MOSSControls
 
         /// <summary>
         /// Adds the entries of the other variants' menu to the one context menu, each wired to the
-        /// handler of its purpose.
+        /// handler of its purpose. They stand in four sub menus, since the designer's entries
+        /// already fill a screen.
         /// </summary>
         private void InitializeContextMenu()
         {
-            miSepItemsAndContentTypes = AddMenuSeparator();
-            miShowProperties = AddMenuItem("Object Properties...", miShowProperties_Click);
-            miCopyText = AddMenuItem("Copy Text", miCopyText_Click);
-            miCopyItem = AddMenuItem("Copy Export XML", miCopyItem_Click);
-            miCopyItemToClipboard = AddMenuItem("Export Selected Objects", miContentTypesFromSiteToClipboard_Click);
-            miDeleteItem = AddMenuItem("Delete", miRemoveContentType_Click);
-            miTriggerDispose = AddMenuItem("Dispose Objects", miTriggerDispose_Click);
-            miSepExportColumnsAndContentTypes = AddMenuSeparator();
-            miExportContentTypesFromWeb = AddMenuItem("Import ContentTypes into Web", miContentTypesFromWebToClipboard_Click);
-            miExportContentTypesFromSite = AddMenuItem("Export ContentTypes from Site", miContentTypesFromSiteToFile_Click);
-            miImportContentTypes = AddMenuItem("Preview ContentTypes Import", miImportContentType_Click);
-            miImportColumns = AddMenuItem("Import Columns", miImportColumns_Click);
-            miSepColumnsAndLists = AddMenuSeparator();
-            miExportListItem = AddMenuItem("Export List Item...", miListItemToClipboard_Click);
-            miUpdateItem = AddMenuItem("Update List Item...", miUpdateListItem_Click);
-            AddMenuItem("Remove List Item...", miRemoveListItem_Click);
-            miCreateNewItem = AddMenuItem("Create List Items in Batch...", miCreateListItemsFromBatch_Click);
-            miUpdateList = AddMenuItem("Update List Items in Batch...", miUpdateListItemsFromBatch_Click);
-            AddMenuItem("Delete Items in Batch...", DeleteItemsBatch_Click);
-            AddMenuItem("Delete All List Items", DeleteAllListItems_Click);
-            miMoveItem = AddMenuItem("Move Items...", MoveItems_Click);
-            miCopyMoveItems = AddMenuItem("Copy Items...", miCopyMoveItems_Click);
-            miDownload = AddMenuItem("Download File...", miDownload_Click);
-            AddMenuItem("CAML Query...", CamlQuery_Click);
-            AddMenuSeparator();
-            AddMenuItem("Content Type Information...", ContentTypeInfo_Click);
-            AddMenuItem("Field Information...", FieldInfo_Click);
-            AddMenuItem("Workflow Associations...", ShowWorkflowAssociations_Click);
-            AddMenuItem("Search User...", SearchUser_Click);
-            miAddListPermission = AddMenuItem("List Permissions...", ManagePermissions_Click);
-            miAddWebPermission = AddMenuItem("Web Permissions...", ManagePermissions_Click);
-            miAddUserToGroup = AddMenuItem("Group Permissions...", ManageGroupPermissions_Click);
-            AddMenuItem("Manage Navigation...", ManageNavigation_Click);
-            AddMenuSeparator();
-            AddMenuItem("Add Timer Job...", AddJobDefinition_Click);
-            AddMenuItem("Delete Timer Job", DeleteJobDefinition_Click);
-            AddMenuItem("Run Timer Job", RunJobDefinition_Click);
-            AddMenuItem("Add Event Receiver...", AddEventHandler_Click);
-            AddMenuItem("Remove Event Receiver", RemoveEventHandler_Click);
-            AddMenuItem("Feature Dependencies...", ActivateFeature_Click);
-            miEnableDisableFeature = AddMenuItem("Deactivate Feature", DeactivateFeature_Click);
-            AddMenuItem("Add Sub Site...", AddSubSite_Click);
-            AddMenuItem("Delete Recycle Bin", DeleteRecycleBin_Click);
-            AddMenuItem("Move Recycle Bin to Second Stage", MoveRecycleBinToSecondStage_Click);
-            AddMenuItem("Refresh All", Refresh_Click);
-            AddMenuItem("Settings...", miSiteExplorerSettings_Click);
+            contextMenuStrip.Items.Add(new ToolStripSeparator());
+            ToolStripMenuItem objectMenu = AddMenuItem(contextMenuStrip.Items, "Selected Object", null);
+            miShowProperties = AddMenuItem(objectMenu.DropDownItems, "Object Properties...", miShowProperties_Click);
+            miCopyText = AddMenuItem(objectMenu.DropDownItems, "Copy Text", miCopyText_Click);
+            miCopyItem = AddMenuItem(objectMenu.DropDownItems, "Copy Export XML", miCopyItem_Click);
+            miCopyItemToClipboard = AddMenuItem(objectMenu.DropDownItems, "Export Selected Objects", miContentTypesFromSiteToClipboard_Click);
+            miDeleteItem = AddMenuItem(objectMenu.DropDownItems, "Delete", miRemoveContentType_Click);
+            miTriggerDispose = AddMenuItem(objectMenu.DropDownItems, "Dispose Objects", miTriggerDispose_Click);
+            miSepExportColumnsAndContentTypes = AddMenuSeparator(objectMenu.DropDownItems);
+            miExportContentTypesFromWeb = AddMenuItem(objectMenu.DropDownItems, "Import ContentTypes into Web", miContentTypesFromWebToClipboard_Click);
+            miExportContentTypesFromSite = AddMenuItem(objectMenu.DropDownItems, "Export ContentTypes from Site", miContentTypesFromSiteToFile_Click);
+            miImportContentTypes = AddMenuItem(objectMenu.DropDownItems, "Preview ContentTypes Import", miImportContentType_Click);
+            miSepColumnsAndLists = AddMenuSeparator(objectMenu.DropDownItems);
+            miImportColumns = AddMenuItem(objectMenu.DropDownItems, "Import Columns", miImportColumns_Click);
+            miDownload = AddMenuItem(objectMenu.DropDownItems, "Download File...", miDownload_Click);
+
+            ToolStripMenuItem itemsMenu = AddMenuItem(contextMenuStrip.Items, "List Items", null);
+            miExportListItem = AddMenuItem(itemsMenu.DropDownItems, "Export List Item...", miListItemToClipboard_Click);
+            miUpdateItem = AddMenuItem(itemsMenu.DropDownItems, "Update List Item...", miUpdateListItem_Click);
+            AddMenuItem(itemsMenu.DropDownItems, "Remove List Item...", miRemoveListItem_Click);
+            miSepItemsAndContentTypes = AddMenuSeparator(itemsMenu.DropDownItems);
+            miCreateNewItem = AddMenuItem(itemsMenu.DropDownItems, "Create List Items in Batch...", miCreateListItemsFromBatch_Click);
+            miUpdateList = AddMenuItem(itemsMenu.DropDownItems, "Update List Items in Batch...", miUpdateListItemsFromBatch_Click);
+            AddMenuItem(itemsMenu.DropDownItems, "Delete Items in Batch...", DeleteItemsBatch_Click);
+            AddMenuItem(itemsMenu.DropDownItems, "Delete All List Items", DeleteAllListItems_Click);
+            miMoveItem = AddMenuItem(itemsMenu.DropDownItems, "Move Items...", MoveItems_Click);
+            miCopyMoveItems = AddMenuItem(itemsMenu.DropDownItems, "Copy Items...", miCopyMoveItems_Click);
+            AddMenuItem(itemsMenu.DropDownItems, "CAML Query...", CamlQuery_Click);
+
+            ToolStripMenuItem siteMenu = AddMenuItem(contextMenuStrip.Items, "Site Information", null);
+            AddMenuItem(siteMenu.DropDownItems, "Content Type Information...", ContentTypeInfo_Click);
+            AddMenuItem(siteMenu.DropDownItems, "Field Information...", FieldInfo_Click);
+            AddMenuItem(siteMenu.DropDownItems, "Workflow Associations...", ShowWorkflowAssociations_Click);
+            AddMenuItem(siteMenu.DropDownItems, "Search User...", SearchUser_Click);
+            miAddListPermission = AddMenuItem(siteMenu.DropDownItems, "List Permissions...", ManagePermissions_Click);
+            miAddWebPermission = AddMenuItem(siteMenu.DropDownItems, "Web Permissions...", ManagePermissions_Click);
+            miAddUserToGroup = AddMenuItem(siteMenu.DropDownItems, "Group Permissions...", ManageGroupPermissions_Click);
+            AddMenuItem(siteMenu.DropDownItems, "Manage Navigation...", ManageNavigation_Click);
+
+            ToolStripMenuItem farmMenu = AddMenuItem(contextMenuStrip.Items, "Administration", null);
+            AddMenuItem(farmMenu.DropDownItems, "Add Timer Job...", AddJobDefinition_Click);
+            AddMenuItem(farmMenu.DropDownItems, "Delete Timer Job", DeleteJobDefinition_Click);
+            AddMenuItem(farmMenu.DropDownItems, "Run Timer Job", RunJobDefinition_Click);
+            AddMenuItem(farmMenu.DropDownItems, "Add Event Receiver...", AddEventHandler_Click);
+            AddMenuItem(farmMenu.DropDownItems, "Remove Event Receiver", RemoveEventHandler_Click);
+            AddMenuItem(farmMenu.DropDownItems, "Feature Dependencies...", ActivateFeature_Click);
+            miEnableDisableFeature = AddMenuItem(farmMenu.DropDownItems, "Deactivate Feature", DeactivateFeature_Click);
+            AddMenuItem(farmMenu.DropDownItems, "Add Sub Site...", AddSubSite_Click);
+            AddMenuItem(farmMenu.DropDownItems, "Delete Recycle Bin", DeleteRecycleBin_Click);
+            AddMenuItem(farmMenu.DropDownItems, "Move Recycle Bin to Second Stage", MoveRecycleBinToSecondStage_Click);
+            AddMenuItem(farmMenu.DropDownItems, "Refresh All", Refresh_Click);
+            AddMenuItem(farmMenu.DropDownItems, "Settings...", miSiteExplorerSettings_Click);
         }
 
-        private ToolStripMenuItem AddMenuItem(string text, EventHandler handler)
+        private ToolStripMenuItem AddMenuItem(ToolStripItemCollection items, string text, EventHandler handler)
         {
             ToolStripMenuItem item = new ToolStripMenuItem(text, null, handler);
-            contextMenuStrip.Items.Add(item);
+            items.Add(item);
             return item;
         }
 
-        private ToolStripSeparator AddMenuSeparator()
+        private ToolStripSeparator AddMenuSeparator(ToolStripItemCollection items)
         {
             ToolStripSeparator separator = new ToolStripSeparator();
-            contextMenuStrip.Items.Add(separator);
+            items.Add(separator);
             return separator;
         }
 
@@ -149,6 +156,10 @@ namespace MOSSControls
         private void _oneTreeNodeSelected(object sender, TreeNodeMouseClickEventArgs e)
         {
             tvSiteExplorer_NodeMouseClick(sender, e);
+            // Mono shows a control's menu before NodeMouseClick runs, so the menu just set up for
+            // the node is shown here.
+            if (e.Button == MouseButtons.Right && treeView.ContextMenuStrip != null && !treeView.ContextMenuStrip.Visible)
+                treeView.ContextMenuStrip.Show(treeView, e.Location);
             if (e.Button == MouseButtons.Left && treeView.HitTest(e.Location).Location != TreeViewHitTestLocations.PlusMinus)
                 treeView1_NodeMouseClick(sender, e);
         }

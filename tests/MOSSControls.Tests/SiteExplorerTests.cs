@@ -212,14 +212,18 @@ namespace MOSSControls.Tests
         }
 
         [Fact]
-        public void AWrongUrlShowsTheErrorAndLeavesTheControlUsable()
+        public void EnterLoadsTheTypedUrlAndAWrongUrlShowsTheErrorAndLeavesTheControlUsable()
         {
             WithExplorer(explorer =>
             {
-                List<string> boxes = Ui.Answering(f => DialogResult.OK, () => explorer.RefreshTree("http://nowhere/sites/x"), explorer.FindForm());
+                explorer.URL = "http://nowhere/sites/x";
+                KeyEventArgs enter = new KeyEventArgs(Keys.Return);
+                List<string> boxes = Ui.Answering(f => DialogResult.OK, () => Ui.Call(explorer, "_onButtonClick", explorer, enter), explorer.FindForm());
                 Assert.Equal(new[] { "MessageBoxForm" }, boxes);
-                explorer.RefreshTree(Url);
+                explorer.URL = Url + "/sub";
+                Ui.Call(explorer, "_onButtonClick", explorer, enter);
                 Assert.NotNull(Node(explorer, Url, "Webs", "Root"));
+                Assert.Equal("Sub", ((Microsoft.SharePoint.SPWeb)Node(explorer, Url).Tag).Title);
             });
         }
     }
