@@ -58,6 +58,24 @@ namespace MOSSControls.Tests
             return seen.Skip(keep.Length).Select(f => f.GetType().Name).ToList();
         }
 
+        /// <summary>
+        /// An answer for Answering that types path into Mono's open or save file dialog and presses
+        /// its Open or Save button; other forms are cancelled.
+        /// </summary>
+        public static Func<Form, DialogResult> FileName(string path, Func<Form, DialogResult> other = null)
+        {
+            return form =>
+            {
+                Control[] controls = form.Controls.Cast<Control>().ToArray();
+                Control label = controls.FirstOrDefault(c => c is Label && c.Text == "File name:");
+                if (label == null)
+                    return other == null ? DialogResult.Cancel : other(form);
+                controls.OfType<ComboBox>().OrderBy(c => Math.Abs(c.Top - label.Top)).First().Text = path;
+                controls.OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+                return form.DialogResult;
+            };
+        }
+
         public static object Call(object target, string method, params object[] args)
         {
             foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance))
