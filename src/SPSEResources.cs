@@ -76,9 +76,9 @@ namespace MOSSControls
         public const string BASETYPE = "BaseType";
         public const string D = "D";
         public const string True = "true";
-        public const string DISPLAYNAME = "DisplayName";
-        public const string NAME = "Name";
-        public const string GROUP = "Group";
+        public const string DISPLAYNAME = "ows_DisplayName";
+        public const string NAME = "ows_Name";
+        public const string GROUP = "ows_Group";
     }
 
     public static class CommonResource

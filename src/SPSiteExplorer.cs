@@ -466,13 +466,13 @@ namespace MOSSControls
                     fSiteCollection = new SPSite(spSiteId);
                 else
                     fSiteCollection = new SPSite(url);
+                foreach (CultureInfo lang in fSiteCollection.RootWeb.SupportedUICultures)
+                {
+                    System.Threading.Thread.CurrentThread.CurrentUICulture = lang;
+                    break;
+                }
             }
             checkedNodes = new List<TreeNode>();
-            foreach (CultureInfo lang in fSiteCollection.RootWeb.SupportedUICultures)
-            {
-                System.Threading.Thread.CurrentThread.CurrentUICulture = lang;
-                break;
-            }
             RefreshSharepointTreeinternal();
         }
 
@@ -564,7 +564,7 @@ namespace MOSSControls
                 MessageBox.Show(this, string.Format(wsTreeRefreshException, e.ToString()));
             }
            
-            if ((fMOSSObjects & MOSSObjectsEnum.SiteCollections) == MOSSObjectsEnum.SiteCollections)
+            if (!fUseWebServices && (fMOSSObjects & MOSSObjectsEnum.SiteCollections) == MOSSObjectsEnum.SiteCollections)
             {
                 //Adding sitecollections node with subnodes sitecollections web apps
                 TreeNode scNode = parentNode.Nodes.Add(string.Format(strSiteCollections, fSiteCollection.WebApplication.Name));

@@ -12,6 +12,7 @@ namespace MOSSControls
     public static class WSWrapper
     {
         const string SoapNamespace = "http://schemas.microsoft.com/sharepoint/soap/";
+        const string RowsetNamespace = "urn:schemas-microsoft-com:rowset";
 
         public static XmlNode GetWeb(string url, ICredentials credentials)
         {
@@ -31,12 +32,33 @@ namespace MOSSControls
 
         public static XmlNode GetCollumns(string url, ICredentials credentials)
         {
-            return Call(url, "Webs.asmx", "GetColumns", string.Empty, credentials);
+            return Rows(Call(url, "Webs.asmx", "GetColumns", string.Empty, credentials));
         }
 
         public static XmlNode GetContentTypes(string url, ICredentials credentials)
         {
-            return Call(url, "Webs.asmx", "GetContentTypes", string.Empty, credentials);
+            return Rows(Call(url, "Webs.asmx", "GetContentTypes", string.Empty, credentials));
+        }
+
+        /// <summary>
+        /// The reply's elements as rowset rows (z:row, each attribute as ows_ and its name), the
+        /// form the explorer reads columns and content types in.
+        /// </summary>
+        static XmlNode Rows(XmlNode reply)
+        {
+            XmlDocument doc = new XmlDocument();
+            XmlElement data = doc.CreateElement("rs", "data", RowsetNamespace);
+            doc.AppendChild(data);
+            foreach (XmlNode node in reply.ChildNodes)
+            {
+                if (node.NodeType != XmlNodeType.Element)
+                    continue;
+                XmlElement row = doc.CreateElement("z", "row", "#RowsetSchema");
+                foreach (XmlAttribute attribute in node.Attributes)
+                    row.SetAttribute("ows_" + attribute.LocalName, attribute.Value);
+                data.AppendChild(row);
+            }
+            return data;
         }
 
         static string SecurityElementEscape(string text)
