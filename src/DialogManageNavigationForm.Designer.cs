@@ -95,7 +95,7 @@ namespace MOSSControls
 			this.buttonMoveDown.TabIndex = 4;
 			this.buttonMoveDown.Text = "J";
 			this.buttonMoveDown.UseVisualStyleBackColor = true;
-			this.buttonMoveDown.Click += new System.EventHandler(this.ButtonRemoveNodeClick);
+			this.buttonMoveDown.Click += new System.EventHandler(this.ButtonMoveDownClick);
 			// 
 			// buttonMoveUp
 			// 
@@ -107,7 +107,7 @@ namespace MOSSControls
 			this.buttonMoveUp.TabIndex = 3;
 			this.buttonMoveUp.Text = "K";
 			this.buttonMoveUp.UseVisualStyleBackColor = true;
-			this.buttonMoveUp.Click += new System.EventHandler(this.ButtonAddClick);
+			this.buttonMoveUp.Click += new System.EventHandler(this.ButtonMoveUpClick);
 			// 
 			// spSiteExplorer
 			// 
@@ -151,7 +151,7 @@ namespace MOSSControls
 			this.buttonRemove.TabIndex = 2;
 			this.buttonRemove.Text = "Remove";
 			this.buttonRemove.UseVisualStyleBackColor = true;
-			this.buttonRemove.Click += new System.EventHandler(this.ButtonMoveDownClick);
+			this.buttonRemove.Click += new System.EventHandler(this.ButtonRemoveNodeClick);
 			// 
 			// buttonEdit
 			// 
@@ -162,7 +162,7 @@ namespace MOSSControls
 			this.buttonEdit.TabIndex = 1;
 			this.buttonEdit.Text = "Edit";
 			this.buttonEdit.UseVisualStyleBackColor = true;
-			this.buttonEdit.Click += new System.EventHandler(this.ButtonMoveUpClick);
+			this.buttonEdit.Click += new System.EventHandler(this.ButtonEditClick);
 			// 
 			// treeViewSharepointSite
 			// 
@@ -219,7 +219,7 @@ namespace MOSSControls
 			this.buttonAdd.TabIndex = 0;
 			this.buttonAdd.Text = "Add";
 			this.buttonAdd.UseVisualStyleBackColor = true;
-			this.buttonAdd.Click += new System.EventHandler(this.ButtonOkClick);
+			this.buttonAdd.Click += new System.EventHandler(this.ButtonAddClick);
 			// 
 			// buttonOK
 			// 

@@ -680,7 +680,7 @@ namespace MOSSControls
 
 							if (nodeToAdd == null) {
 								string url = element.HasAttribute("url") ? element.Attributes["url"].Value : string.Empty;
-								bool isExternal = element.HasAttribute("isExternal") ? element.Attributes["isExternal"].Value == ProfileConstants.LinkType_SimpleHeader : false;
+								bool isExternal = element.HasAttribute("isExternal") ? element.Attributes["isExternal"].Value == bool.TrueString : false;
 								bool isHeading = element.HasAttribute(ProfileConstants.PROPERTY_TYPE) ? element.Attributes[ProfileConstants.PROPERTY_TYPE].Value == ProfileConstants.Type_Heading : false;
 								string target = element.HasAttribute(ProfileConstants.PROPERTY_TARGET) ? element.Attributes[ProfileConstants.PROPERTY_TARGET].Value : string.Empty;
 								string audience = element.HasAttribute(ProfileConstants.PROPERTY_TARGET_AUDIENCE) ? element.Attributes[ProfileConstants.PROPERTY_TARGET_AUDIENCE].Value : string.Empty;

@@ -123,8 +123,10 @@ namespace Microsoft.SharePoint.Navigation
 {
     public class SPNavigation
     {
-        internal int nextId = 1000;
-        internal SPNavigation(SPWeb w) { QuickLaunch = new SPNavigationNodeCollection(this, null); TopNavigationBar = new SPNavigationNodeCollection(this, null); }
+        internal int nextId = 2000;
+        // As in SharePoint, the top-level nodes of each menu have the menu's root node as their parent.
+        internal SPNavigation(SPWeb w) { QuickLaunch = Root(1025); TopNavigationBar = Root(1002); }
+        SPNavigationNodeCollection Root(int id) { var root = new SPNavigationNode(id == 1025 ? "Quick launch" : "SharePoint Top Navbar", "", false) { Id = id }; return root.Children = new SPNavigationNodeCollection(this, root); }
         public SPNavigationNodeCollection QuickLaunch { get; }
         public SPNavigationNodeCollection TopNavigationBar { get; }
         static IEnumerable<SPNavigationNode> All(SPNavigationNodeCollection c) => c.items.SelectMany(n => new[] { n }.Concat(All(n.Children)));
