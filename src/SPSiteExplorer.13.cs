@@ -746,31 +746,43 @@ namespace MOSSControls
 
         #region Farm menu
 
+        /// <summary>
+        /// The selected site collection, or the loaded one.
+        /// </summary>
+        private SPSite SelectedSite()
+        {
+            if (treeView.SelectedNode != null && treeView.SelectedNode.Tag is SPSite)
+                return (SPSite)treeView.SelectedNode.Tag;
+            return fSiteCollection;
+        }
+
         private void mnuBackupUsingCmdLet_Click(object sender, EventArgs e)
         {
-            if (fSiteCollection == null)
+            SPSite site = SelectedSite();
+            if (site == null)
                 return;
             using (SaveFileDialog dialog = new SaveFileDialog())
             {
                 dialog.Filter = "Backup Files (*.bak)|*.bak";
                 if (dialog.ShowDialog(this) != DialogResult.OK)
                     return;
-                fSiteCollection.WebApplication.Sites.Backup(fSiteCollection.Url, dialog.FileName, true);
-                MessageBox.Show(string.Format("{0} was backed up to {1}.", fSiteCollection.Url, dialog.FileName));
+                site.WebApplication.Sites.Backup(site.Url, dialog.FileName, true);
+                MessageBox.Show(string.Format("{0} was backed up to {1}.", site.Url, dialog.FileName));
             }
         }
 
         private void mnuRestoreUsingCmdLet_Click(object sender, EventArgs e)
         {
-            if (fSiteCollection == null)
+            SPSite site = SelectedSite();
+            if (site == null)
                 return;
             using (OpenFileDialog dialog = new OpenFileDialog())
             {
                 dialog.Filter = "Backup Files (*.bak)|*.bak";
                 if (dialog.ShowDialog(this) != DialogResult.OK)
                     return;
-                string url = fSiteCollection.Url;
-                fSiteCollection.WebApplication.Sites.Restore(url, dialog.FileName, true);
+                string url = site.Url;
+                site.WebApplication.Sites.Restore(url, dialog.FileName, true);
                 RefreshTree(url);
             }
         }
@@ -782,8 +794,15 @@ namespace MOSSControls
                 dialog.Filter = "Solution Files (*.wsp)|*.wsp";
                 if (dialog.ShowDialog(this) != DialogResult.OK)
                     return;
-                SPSolution solution = SPFarm.Local.Solutions.Add(dialog.FileName);
-                MessageBox.Show(string.Format("The solution {0} was added to the farm.", solution.Name));
+                try
+                {
+                    SPSolution solution = SPFarm.Local.Solutions.Add(dialog.FileName);
+                    MessageBox.Show(string.Format("The solution {0} was added to the farm.", solution.Name));
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
             }
         }
 
