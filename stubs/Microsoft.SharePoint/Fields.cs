@@ -343,8 +343,8 @@ public class SPContentType
         if (throwOnSealedOrReadOnly && (Sealed || ReadOnly)) throw new SPException("The content type \"" + Name + "\" is read only.");
         Update(updateChildren);
     }
-    /// <summary>Saves; with updateChildren the columns are pushed to the inheriting content
-    /// types in webs and lists (columns a list lacks are added to it).</summary>
+    /// <summary>Saves; with updateChildren the columns and event receivers are pushed to the
+    /// inheriting content types in webs and lists (columns a list lacks are added to it).</summary>
     public void Update(bool updateChildren)
     {
         Version++;
@@ -355,6 +355,9 @@ public class SPContentType
                 c.links.Add(k.Clone());
                 if (c.list != null && !c.list.fields.Any(f => f.Id == k.Id)) c.list.AddFieldCopy(web.AvailableFields[k.Id]);
             }
+        foreach (var c in Children)
+            c.EventReceivers.items.AddRange(EventReceivers.Where(r => !c.EventReceivers.Any(o => o.Class == r.Class && o.Type == r.Type)).Select(r => new SPEventReceiverDefinition
+            { owner = c.EventReceivers.items, Name = r.Name, Assembly = r.Assembly, Class = r.Class, Type = r.Type, SequenceNumber = r.SequenceNumber, Data = r.Data }).ToList());
     }
     public void Delete()
     {
