@@ -156,6 +156,10 @@ namespace MOSSControls
         private void _oneTreeNodeSelected(object sender, TreeNodeMouseClickEventArgs e)
         {
             tvSiteExplorer_NodeMouseClick(sender, e);
+            // The menu set-up attaches the menu for objects only; a category node (string tag) gets
+            // it too, since the jobs on its contents (event receivers, timer jobs) start there.
+            if (e.Button == MouseButtons.Right && fAllowContextMenu && treeView.ContextMenuStrip == null && e.Node.Tag is string)
+                treeView.ContextMenuStrip = contextMenuStrip;
             // Mono shows a control's menu before NodeMouseClick runs, so the menu just set up for
             // the node is shown here.
             if (e.Button == MouseButtons.Right && treeView.ContextMenuStrip != null && !treeView.ContextMenuStrip.Visible)

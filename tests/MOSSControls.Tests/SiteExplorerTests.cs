@@ -198,6 +198,25 @@ namespace MOSSControls.Tests
         }
 
         [Fact]
+        public void ARightClickShowsTheMenuOnObjectAndCategoryNodes()
+        {
+            WithExplorer(explorer =>
+            {
+                TreeView tree = Ui.Field<TreeView>(explorer, "treeView");
+                TreeNode receivers = Node(explorer, Url, "Webs", "Root", "Event Receivers");
+                Click(explorer, receivers);
+                Assert.Null(tree.ContextMenuStrip);
+                foreach (TreeNode node in new[] { receivers, Node(explorer, Url, "Webs", "Root", "SPList", "Tasks") })
+                {
+                    Ui.Call(explorer, "_oneTreeNodeSelected", explorer, new TreeNodeMouseClickEventArgs(node, MouseButtons.Right, 1, 0, 0));
+                    Assert.Same(node, tree.SelectedNode);
+                    Assert.True(tree.ContextMenuStrip != null && tree.ContextMenuStrip.Visible);
+                    tree.ContextMenuStrip.Close();
+                }
+            });
+        }
+
+        [Fact]
         public void RefreshRebuildsTheSelectedNodeFromTheFarm()
         {
             WithExplorer(explorer =>
