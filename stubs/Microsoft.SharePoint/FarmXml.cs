@@ -26,7 +26,7 @@
 //           <FieldRef Name="site column"/>  <Field .../> (Lookup: List="title")  <ContentType Ref="site content type"/>
 //           <View Title="" Url="x.aspx" Fields="Title;Status" RowLimit="" Default="TRUE"> CAML Where/OrderBy </View>
 //           <EventReceiver/> <WorkflowAssociation/> <Role/>
-//           <Item ID="" Title="" column="value" ModerationStatus="Pending"> <Value Name="column">text</Value>
+//           <Item ID="" Title="" column="value" ModerationStatus="Pending" Recycled="TRUE"> <Value Name="column">text</Value>
 //             <Version Label="1.0" Comment="" column="older value"/> (oldest first; the Item itself is the current version)
 //             <Workflow Association="name" State="Running"/> </Item>
 //           <Folder Name=""> ... </Folder>  <File Name="" Content="text" ContentBase64="" Customized="None|Uncustomized|Customized"
@@ -244,7 +244,7 @@ internal static class FarmXml
             }
     }
 
-    static readonly HashSet<string> reserved = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "ID", "Name", "Content", "ContentBase64", "Customized", "Template", "CheckedOutBy", "ModerationStatus", "ModerationComment", "Label", "Comment" };
+    static readonly HashSet<string> reserved = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "ID", "Name", "Content", "ContentBase64", "Customized", "Template", "CheckedOutBy", "ModerationStatus", "ModerationComment", "Label", "Comment", "Recycled" };
     /// <summary>An item with its versions: each Version element (oldest first), then the element
     /// itself, is a version; values carry over from one version to the next.</summary>
     static SPListItem Item(XElement e, SPList l, SPFolder folder, SPFileSystemObjectType type, SPFile file)
@@ -277,6 +277,7 @@ internal static class FarmXml
             item.Workflows.items.Add(wfl);
             if (assoc != null && !wfl.IsCompleted) assoc.RunningInstances++;
         }
+        if (B(e, "Recycled")) item.Recycle();
         return item;
     }
     /// <summary>Sets a value from the file: users by login; lookups stay as IDs until the site is read.</summary>

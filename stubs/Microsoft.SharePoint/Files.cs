@@ -111,6 +111,8 @@ public class SPFile
     {
         var (target, leaf) = folder.web.Target(newUrl);
         Clear(target, leaf, (flags & SPMoveOperations.Overwrite) != 0);
+        // A list item's own file: the item moves to the folder, inside its list only.
+        if (item != null && item.file != this) { if (target.list != item.list) throw new SPException("A list item can only be moved to a folder of its list."); item.folder = target; item.Save(true, false); return; }
         if (target.list != folder.list) { CopyTo(newUrl, true); Delete(); return; }
         folder.files.Remove(this); folder = target; name = leaf; target.files.Add(this);
         if (item != null) { item.folder = target; item.Save(true, false); }

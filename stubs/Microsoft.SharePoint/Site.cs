@@ -222,7 +222,10 @@ public class SPWeb : SPSecurableObject, IDisposable
         var folder = GetFolder(i < 0 ? "" : rel.Substring(0, i));
         return folder.files.FirstOrDefault(x => SPBase.Eq(x.Name, rel.Substring(i + 1))) ?? new SPFile(folder, rel.Substring(i + 1), null) { missing = true };
     }
-    public SPFile GetFile(Guid uniqueId) => AllFolders(root).SelectMany(f => f.files).FirstOrDefault(f => f.UniqueId == uniqueId || f.Item?.UniqueId == uniqueId) ?? throw new FileNotFoundException(uniqueId.ToString());
+    /// <summary>A file by its or its item's id; a list item without a file gives its own file ("1_.000"), as the real one does.</summary>
+    public SPFile GetFile(Guid uniqueId) => AllFolders(root).SelectMany(f => f.files).FirstOrDefault(f => f.UniqueId == uniqueId || f.Item?.UniqueId == uniqueId)
+        ?? lists.SelectMany(l => l.all).Where(i => i.UniqueId == uniqueId && i.FileSystemObjectType == SPFileSystemObjectType.File).Select(i => new SPFile(i.folder, i.Name, null) { item = i }).FirstOrDefault()
+        ?? throw new FileNotFoundException(uniqueId.ToString());
     public SPList GetList(string strUrl)
     {
         string rel = Rel(strUrl);
