@@ -746,7 +746,7 @@ namespace MOSSControls
             // OnError='Continue' lets the server carry on with later Method elements when one of
             // them fails.
             string xCaml = @"<Batch OnError='Continue'>{0}</Batch>";
-            string xUpdate = @"<Method ID='{0}'>{1}<Field Name='ID'>{2}</Field>{3}</Method>";
+            string xUpdate = @"<Method ID='{0}'>{1}{2}</Method>";
 
             SPWeb batchWeb = dbList.ParentWeb;
             try

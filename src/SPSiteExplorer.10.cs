@@ -248,6 +248,8 @@ namespace MOSSControls
                             return;
                     }
 
+                    // Remove handles the objects; the "type_" markers above are not tags of this tree.
+                    miDeleteItem.Enabled = !(treeView.SelectedNode.Tag is string);
                     //check for specific object types
                     //SPContentType
                     if (treeView.SelectedNode.Tag is SPContentType)
@@ -282,6 +284,7 @@ namespace MOSSControls
                         toolStripMenuItem35.Enabled = true;
                         miCreateNewItem.Enabled = true;
                         miUpdateItem.Enabled = true;
+                        miUpdateList.Enabled = true;
                         toolStripMenuItem2.Enabled = true;
                         miImportContentTypes.Enabled = true;
                         miTriggerDispose.Enabled = true;
@@ -319,6 +322,7 @@ namespace MOSSControls
                         miCopyText.Enabled = true;
                         miCreateNewItem.Enabled = true;
                         miUpdateItem.Enabled = true;
+                        miMoveItem.Enabled = true;
                         miCopyMoveItems.Visible = true;
                         treeView.ContextMenuStrip = contextMenuStrip;
                     }
@@ -756,13 +760,11 @@ namespace MOSSControls
                     {
                         string ids = ((HelperContainerItemsSearch)frm.SelectedObject).Ids;
                         string[] splitted;
-                        // A comma list is split on ','. Input that contains ';' is split on line
-                        // breaks instead of ';'. For example "1;2;3" on a single line gives one
-                        // entry, which fails to parse.
+                        // A comma list is split on ','; input that contains ';' is split on ';'.
                         if (ids.IndexOf(",") > -1)
                             splitted = ids.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                         else if (ids.IndexOf(";") > -1)
-                            splitted = ids.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                            splitted = ids.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                         else
                         {
                             // Input with neither separator, even a single ID such as "5", is

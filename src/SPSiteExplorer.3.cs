@@ -295,9 +295,9 @@ namespace MOSSControls
                 {
                     SPSiteDataQuery query = new SPSiteDataQuery();
                     query.Query = string.Empty;
-                    // Only the ID is requested as a view field; the document library branch also
+                    // FileRef is requested with the ID, since the document library branch also
                     // reads the FileRef column from each row.
-                    query.ViewFields = "<FieldRef Name='ID' />";
+                    query.ViewFields = "<FieldRef Name='ID' /><FieldRef Name='FileRef' />";
                     query.Lists = string.Format("<Lists> <List ID='{0}' /> </Lists>", spList.ID.ToString());
                     // Each GetSiteData call returns at most 1000 rows, so every batch holds at
                     // most 1000 delete methods and the loop refetches until the list is empty.
