@@ -253,7 +253,7 @@ Activated on:
 
                 if (item is SPList)
                 {
-                    odQuery.Lists = string.Format("<Lists ServerTemplate=\"{0}\" />", list.ID);
+                    odQuery.Lists = string.Format("<Lists><List ID=\"{0}\" /></Lists>", list.ID);
                 }
                 else
                 {
@@ -303,8 +303,8 @@ Activated on:
 
                 foreach (DataRow row in dttData.Rows)
                 {
-                    string webGuid = row["WRef"] as string;
-                    string listGuid = row["ListRef"] as string;
+                    string webGuid = row["WebId"] as string;
+                    string listGuid = row["ListId"] as string;
                     //// Create Dictionaries
                     if (!dicWebTotalSize.ContainsKey(webGuid))
                         dicWebTotalSize.Add(webGuid, 0);
