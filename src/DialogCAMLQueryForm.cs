@@ -274,11 +274,11 @@ namespace MOSSControls
                     querySuffix = "/Where";
                 }
 
-                // Remove the 'Where' or 'OrderBy' tags if they exist
+                // Keep the 'Where' element if it exists, without what follows it
                 XmlNode childNode = doc.SelectSingleNode(querySuffix + "/Where");
                 if (null != childNode)
                 {
-                    _query = childNode.InnerXml;
+                    _query = childNode.OuterXml;
                 }
 
                 // Get the view fields
