@@ -381,6 +381,12 @@ namespace MOSSControls
                         miEnableDisableFeature.Visible = true;
                         treeView.ContextMenuStrip = contextMenuStrip;
                     }
+                    //SPWorkflowAssociation and Term: miShowProperties_Click saves their changes
+                    else if (treeView.SelectedNode.Tag is SPWorkflowAssociation || treeView.SelectedNode.Tag is Term)
+                    {
+                        miShowProperties.Enabled = true;
+                        treeView.ContextMenuStrip = contextMenuStrip;
+                    }
                 }
             }
             else
