@@ -57,19 +57,23 @@ namespace MOSSControls.Tests
         static void Pick(ListControl list, string prefix) =>
             list.SelectedIndex = (list is ComboBox ? (IList)((ComboBox)list).Items : ((ListBox)list).Items).Cast<object>().ToList().FindIndex(o => o.ToString().StartsWith(prefix));
 
-        /// <summary>Runs action while answer fills each form it opens and gives the result to close it with.
-        /// Returns the forms seen (a message box as its text); a form shown modeless at the end stays open.</summary>
+        /// <summary>Runs action while answer fills each modal form it opens and gives the result to close it
+        /// with. Returns the forms seen (a message box as its text); modeless forms stay open.</summary>
         static List<object> Seen(Action action, Func<Form, DialogResult> answer = null)
         {
             List<object> seen = new List<object>();
             Form[] before = Application.OpenForms.Cast<Form>().ToArray();
+            FormClosingEventHandler keep = (s, e) => e.Cancel = true;
             Ui.Answering(f =>
             {
                 FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                if (!f.Modal) { f.FormClosing += keep; return DialogResult.None; }
                 seen.Add(text != null ? text.GetValue(f) : f);
                 return answer == null ? DialogResult.OK : answer(f);
             }, action, before);
-            seen.AddRange(Application.OpenForms.Cast<Form>().Except(before).Except(seen.OfType<Form>()));
+            Form[] modeless = Application.OpenForms.Cast<Form>().Except(before).Except(seen.OfType<Form>()).ToArray();
+            foreach (Form f in modeless) f.FormClosing -= keep;
+            seen.AddRange(modeless);
             return seen;
         }
 
