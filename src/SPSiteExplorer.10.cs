@@ -183,6 +183,7 @@ namespace MOSSControls
                     miCopyMoveItems.Visible = false;
                     toolStripMenuItem31.Visible = false;
                     miDownload.Visible = false;
+                    ShowExportImportEntries(treeView.SelectedNode);
 
                     // Placeholder nodes carry a plain string Tag such as "type_List", so ToString
                     // gives that marker. For SharePoint objects ToString gives their own text,

@@ -122,6 +122,24 @@ namespace MOSSControls
             return separator;
         }
 
+        /// <summary>
+        /// Shows the export entries on the nodes their jobs act on, and gives the group nodes
+        /// that those jobs select the menu: the set-up in SPSiteExplorer.10.cs shows them only for
+        /// "type_" tags that no node of this tree carries, or on other nodes.
+        /// </summary>
+        private void ShowExportImportEntries(TreeNode node)
+        {
+            string tag = node.Tag as string;
+            bool columnGroup = tag == SPSEResources.ContentTypeColumnGroup, typeGroup = tag == ObjectType.Group;
+            toolStripMenuItem5.Visible = node.Tag is SPField || columnGroup;
+            toolStripMenuItem6.Visible = miExportContentTypesFromSite.Visible = node.Tag is SPContentType || typeGroup;
+            toolStripMenuItem7.Visible = toolStripMenuItem8.Visible = node.Tag is SPWeb;
+            miExportListItem.Visible = node.Tag is SPList;
+            miCopyItemToClipboard.Enabled = columnGroup || typeGroup;
+            if (columnGroup || typeGroup)
+                treeView.ContextMenuStrip = contextMenuStrip;
+        }
+
         #endregion
 
         #region Tree and toolbar handlers

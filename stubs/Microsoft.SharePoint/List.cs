@@ -73,7 +73,7 @@ public class SPList : SPSecurableObject
     public void Update(bool bFromMigration) { }
     public void Delete() { web.lists.Remove(this); root.parent.subs.Remove(root); }
     /// <summary>The list's schema, built from its model.</summary>
-    public string SchemaXml => new XElement("List", new XAttribute("ID", ID.ToString("B")), new XAttribute("Title", Title), new XAttribute("Description", Description ?? ""),
+    public string SchemaXml => new XElement("List", new XAttribute("ID", ID.ToString("B")), new XAttribute("Title", Title), new XAttribute("Description", Description ?? ""), new XAttribute("DocTemplateUrl", ""),
         new XAttribute("BaseType", (int)BaseType), new XAttribute("ServerTemplate", (int)BaseTemplate), new XAttribute("Url", root.ServerRelativeUrl), new XAttribute("WebId", web.ID.ToString("B")),
         new XAttribute("ItemCount", ItemCount), new XAttribute("Hidden", Hidden), new XAttribute("EnableVersioning", EnableVersioning), new XAttribute("EnableMinorVersions", EnableMinorVersions),
         new XAttribute("EnableModeration", EnableModeration), new XAttribute("ForceCheckout", ForceCheckout), new XAttribute("AllowMultipleContentTypes", ContentTypesEnabled),

@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
+using Microsoft.SharePoint;
+using Xunit;
+using static MOSSControls.Tests.SiteExplorerTests;
+
+namespace MOSSControls.Tests
+{
+    /// <summary>Export jobs through the control's handlers, on a farm of two site collections.</summary>
+    public class ExportImportTests
+    {
+        const string A = "http://test/sites/a", B = "http://test/sites/b";
+        const string Farm = @"<Farm><FeatureDefinition Id='6e53d4c1-1e43-4c7c-9a2a-1b7c3f0a7e11' DisplayName='Branding' Scope='Web'/><WebApplication Name='W' Url='http://test'>
+  <Site Url='http://test/sites/a'><User ID='1' LoginName='T\ann' Name='Ann' SiteAdmin='TRUE'/>
+    <Web Title='A' Name=''><Feature Id='6e53d4c1-1e43-4c7c-9a2a-1b7c3f0a7e11'/><QuickLaunch><Node Title='Jobs' Url='/sites/a/Lists/Jobs'/></QuickLaunch>
+      <Field ID='{5a3d1c2b-1111-4a4a-9b9b-000000000001}' Name='Status' DisplayName='Status' Type='Choice' Group='Demo'/>
+      <ContentType ID='0x0100AA' Name='Job' Group='Demo Types'><FieldRef Name='Status'/></ContentType><ContentType ID='0x0100AA01' Name='Late Job' Group='Demo Types'/>
+      <List Title='Notes' Url='Lists/Notes' Template='100'/>
+      <List Title='Jobs' Url='Lists/Jobs' Template='100' ContentTypesEnabled='TRUE' EnableVersioning='TRUE'><ContentType Ref='Job'/>
+        <Field ID='{5a3d1c2b-1111-4a4a-9b9b-000000000002}' Name='Note' DisplayName='Note' Type='Lookup' List='Notes'/>
+        <Item ID='1' ContentType='Job' Title='One' Status='Open'><Version Title='Uno'/></Item><Item ID='2' ContentType='Job' Title='Two, ""2""'/><Folder Name='F'/></List>
+      <List Title='Docs' Url='Docs' Template='101'><File Name='a.txt' Content='new'><Version Label='1.0' Content='old' Title='Old'/></File></List>
+      <Web Name='sub' Title='Sub'><List Title='SubList' Url='Lists/SubList' Template='100'/></Web></Web></Site>
+  <Site Url='http://test/sites/b'><User ID='1' LoginName='T\ann' Name='Ann' SiteAdmin='TRUE'/><Web Title='B' Name=''/></Site>
+</WebApplication></Farm>";
+
+        static void With(Action<SPSiteExplorer> body)
+        {
+            Ui.Sta(() =>
+            {
+                Ui.LoadFarm(Farm);
+                using (Form form = new Form())
+                {
+                    SPSiteExplorer x = new SPSiteExplorer { Dock = DockStyle.Fill, AllowContextMenu = true, ShowCheckBoxes = true };
+                    form.Controls.Add(x);
+                    form.Show();
+                    x.RefreshTree(A);
+                    body(x);
+                }
+            });
+        }
+
+        static TreeNode At(SPSiteExplorer x, string site, string path) => Node(x, new[] { site }.Concat(path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)).ToArray());
+        static TreeNode Sel(SPSiteExplorer x, string site, string path) => Ui.Field<TreeView>(x, "treeView").SelectedNode = At(x, site, path);
+        static string Temp(string ext) => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ext);
+        static string Text(Form f) => (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) ?? f.Text;
+        static XmlDocument Xml(string text) { XmlDocument doc = new XmlDocument(); doc.LoadXml(text); return doc; }
+        static string[] Children(string xml) => Xml(xml).DocumentElement.ChildNodes.Cast<XmlNode>().Select(n => n.Name + " " + n.Attributes["Name"]?.Value).ToArray();
+
+        /// <summary>Runs a handler, typing the paths into its file dialogs in turn; other forms are answered by other (default OK). Returns their texts.</summary>
+        static List<string> Run(SPSiteExplorer x, string handler, Func<Form, DialogResult> other, params string[] paths)
+        {
+            Queue<string> files = new Queue<string>(paths);
+            List<string> texts = new List<string>();
+            Ui.Answering(f =>
+            {
+                if (f.Controls.Cast<Control>().Any(c => c is Label && c.Text == "File name:"))
+                    return files.Count == 0 ? DialogResult.Cancel : Ui.FileName(files.Dequeue())(f);
+                texts.Add(Text(f));
+                return other == null ? DialogResult.OK : other(f);
+            }, () => Ui.Call(x, handler, x, EventArgs.Empty), x.FindForm());
+            return texts;
+        }
+
+        static List<string> Run(SPSiteExplorer x, string handler, params string[] paths) => Run(x, handler, null, paths);
+
+        /// <summary>Runs an export handler into a new file and returns the file's text.</summary>
+        static string Export(SPSiteExplorer x, string handler, string ext = ".xml")
+        {
+            string path = Temp(ext);
+            Run(x, handler, path);
+            return File.ReadAllText(path);
+        }
+
+        [Fact]
+        public void ColumnExportsWriteAFieldOrGroupBuiltOrAsSchemaXml()
+        {
+            With(x =>
+            {
+                Sel(x, A, "Columns/Demo/Status");
+                Assert.Contains("InternalName=\"Status\" Name=\"Status\" Group=\"Demo\" Type=\"Choice\"", Export(x, "mnuExportColumnsOnly_Click"));
+                Sel(x, A, "Columns/Demo");
+                Assert.Equal(new[] { "Field Status" }, Children(Export(x, "mnuExportColumnsOnly_Click")));
+                x.ExportColumnsUseSchemaXML = true;
+                Assert.Contains("StaticName=\"Status\" SourceID=", Export(x, "mnuExportColumnsOnly_Click"));
+                XmlDocument exported = null;
+                x.OnExport += (s, e) => exported = e.Data;
+                At(x, A, "Columns/Demo/Status").Checked = At(x, A, "Columns/_Hidden/Title").Checked = true;
+                Ui.Call(x, "miContentTypesFromSiteToClipboard_Click", x, EventArgs.Empty);
+                Assert.Equal(new[] { "Field Title", "Field Status" }, Children(exported.OuterXml));
+            });
+        }
+
+        [Fact]
+        public void ContentTypeExportsFollowTheSchemaAndSimpleSettings()
+        {
+            With(x =>
+            {
+                Sel(x, A, "Content Types/Demo Types/Job");
+                Assert.DoesNotContain("Parent=", Export(x, "mnuExportContentTypesOnly_Click"));
+                XmlNode schema = Xml(Export(x, "mnuExportContentTypesUsingSchemaXML_Click")).DocumentElement.FirstChild;
+                Assert.Equal("0 ContentType 0x0100AA", schema.Attributes.Count + " " + schema.FirstChild.Name + " " + schema.FirstChild.Attributes["ID"].Value);
+                x.ExportContentTypesUseSimpleXML = false;
+                Assert.Contains("Parent=\"0x01\"", Export(x, "mnuExportContentTypesOnly_Click"));
+                Assert.DoesNotContain("Parent=", Export(x, "mnuExportContentTypesUsingSimpleXML_Click"));
+                Assert.False(x.ExportContentTypesUseSimpleXML || x.ExportContentTypesUseSchemaXML);
+                XmlDocument preview = null;
+                x.OnExportPreview += (s, e) => preview = e.Data;
+                Sel(x, A, "Content Types/Demo Types");
+                Assert.Equal(new[] { "ContentType Job", "ContentType Late Job" }, Children(Export(x, "mnuExportContentTypesOnly_Click")));
+                Ui.Call(x, "miContentTypesFromSiteToFile_Click", x, EventArgs.Empty);
+                Assert.Equal(new[] { "ContentType Job", "ContentType Late Job" }, Children(preview.OuterXml));
+            });
+        }
+
+        [Fact]
+        public void ListExportsWriteTheListSchemaItemsColumnsOrAllLists()
+        {
+            With(x =>
+            {
+                Sel(x, A, "Webs/A/SPList/Jobs");
+                Assert.Contains("Title=\"Jobs\" Description=\"\" FeatureID=", Export(x, "mnuExportList_Click"));
+                Assert.Contains("ServerTemplate=\"100\"", Export(x, "mnuExportListSchemaXML_Click"));
+                Assert.Equal(new[] { "List ", "Item ", "Item " }, Children(Export(x, "mnuExportListAll_Click")));
+                Assert.Contains("Field Note", Children(Export(x, "mnuExportListByColumns_Click")));
+                string xslt = Temp(".xslt"), output = Temp(".xml");
+                File.WriteAllText(xslt, "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'><xsl:template match='/'><N><xsl:value-of select='//List/@Title'/></N></xsl:template></xsl:stylesheet>");
+                Run(x, "mnuExportListUsingXSLT_Click", xslt, output);
+                Assert.Contains("<N>Jobs</N>", File.ReadAllText(output));
+                Sel(x, A, "Webs/A");
+                Assert.Equal(4, Children(Export(x, "mnuExportAllWebLists_Click")).Length);
+                Assert.Equal(new[] { "List " }, Children(Export(x, "mnuExportAllSubwebLists_Click")));
+            });
+        }
+
+        [Fact]
+        public void ItemExportsWriteAnItemVersionFileFolderOrCsv()
+        {
+            With(x =>
+            {
+                XmlDocument exported = null;
+                x.OnExportPreview += (s, e) => exported = e.Data;
+                TreeNode jobs = Sel(x, A, "Webs/A/SPList/Jobs");
+                Ui.Answering(f => { ((HelperContainerBase)((DialogInputForm)f).SelectedObject).Id = 2; return DialogResult.OK; },
+                    () => Ui.Call(x, "miListItemToClipboard_Click", x, EventArgs.Empty), x.FindForm());
+                Assert.Contains("<Value>Two, \"2\"</Value>", exported.OuterXml);
+                Assert.Contains("\"2\",\"Two, \"\"2\"\"\",\"Job\"", Export(x, "mnuExportListItemsCSV_Click", ".csv"));
+                Assert.Contains("\"1\",\"1.0\",\"\",\"Uno\"", Export(x, "mnuExportListGenericVersions_Click", ".csv"));
+                TreeNode file = Click(x, At(x, A, "Webs/A/Libraries/Docs/DocumentLibrary.Items")).Nodes[0];
+                Assert.Contains("<Value>One</Value>", x.Export(Click(x, Node(jobs.Nodes, "List.Items")).Nodes[0]).OuterXml);
+                Assert.Contains("<Value>a.txt</Value>", x.Export(file).OuterXml);
+                Assert.Contains("<Value>Old</Value>", x.Export(Click(x, Node(file.Nodes, "Versions")).LastNode).OuterXml);
+                Assert.Contains("<Value>F</Value>", x.Export(Click(x, Node(jobs.Nodes, "Folders")).LastNode).OuterXml);
+            });
+        }
+
+        [Fact]
+        public void SiteExportsWriteSitemapViewsNavigationRolesFeaturesAndSaveExportFileReportsErrors()
+        {
+            With(x =>
+            {
+                Sel(x, A, "Webs/A");
+                Assert.Contains("<Web Title=\"Sub\"", Export(x, "mnuExportSitemap_Click"));
+                Assert.DoesNotContain("<File", Export(x, "mnuExportSitemap_Click"));
+                Assert.Contains("<File Url=\"Docs/a.txt\" />", Export(x, "mnuExportSitemapAll_Click"));
+                Assert.Contains("<NavigationNode Title=\"Jobs\"", Export(x, "mnuExportNavigationSchema_Click"));
+                Assert.Contains("<RoleDefinition Name=\"Full Control\"", Export(x, "mnuExportBasePermissionXml_Click"));
+                Assert.Contains("Title=\"Branding\" Scope=\"Web\"", Export(x, "mnuExportFeaturesXML_Click"));
+                Sel(x, A, "Webs/A/SPList/Jobs");
+                Assert.Contains("DisplayName=\"All Items\"", Export(x, "mnuExportListViewSchema_Click"));
+                // SaveExportFile writes the document; a write error is shown; a cancelled dialog writes nothing.
+                string path = Temp(".xml");
+                x.SaveExportFile(path, Xml("<Elements><Field Name='X'/></Elements>"));
+                Assert.Equal(new[] { "Field X" }, Children(File.ReadAllText(path)));
+                Assert.Equal(new[] { "MessageBoxForm" }, Ui.Answering(f => DialogResult.OK, () => x.SaveExportFile(Path.Combine(path, "x"), Xml("<E/>")), x.FindForm()));
+                Assert.Equal(new[] { "DialogForm" }, Ui.Answering(f => DialogResult.Cancel, () => Ui.Call(x, "mnuExportListViewSchema_Click", x, EventArgs.Empty), x.FindForm()));
+            });
+        }
+
+        [Fact]
+        public void TheMenuShowsTheExportEntriesWhereTheyAct()
+        {
+            With(x =>
+            {
+                TreeView tree = Ui.Field<TreeView>(x, "treeView");
+                foreach (string entry in new[] { "Columns/Demo/Status|toolStripMenuItem5", "Columns/Demo|toolStripMenuItem5", "Content Types/Demo Types/Job|toolStripMenuItem6",
+                    "Content Types/Demo Types|miExportContentTypesFromSite", "Webs/A|toolStripMenuItem7", "Webs/A|toolStripMenuItem8", "Webs/A/SPList/Jobs|miExportListItem" })
+                {
+                    string[] parts = entry.Split('|');
+                    tree.ContextMenuStrip = null;
+                    Ui.Call(x, "tvSiteExplorer_NodeMouseClick", tree, new TreeNodeMouseClickEventArgs(At(x, A, parts[0]), MouseButtons.Right, 1, 0, 0));
+                    ToolStripItem item = Ui.Field<ToolStripItem>(x, parts[1]);
+                    Assert.True(item.Available && item.Enabled && tree.ContextMenuStrip != null, entry);
+                }
+            });
+        }
+    }
+}
