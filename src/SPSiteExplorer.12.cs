@@ -814,7 +814,8 @@ namespace MOSSControls {
 		#region private void mnuImportListItemsCSV_Click( object sender, EventArgs e )
 
 		/// <summary>
-		/// Adds one item per row of a CSV file whose first row names the fields.
+		/// Adds one item per row of a CSV file whose first row names the fields; a file whose
+		/// first row names none of the list's fields adds nothing.
 		/// </summary>
 		private void mnuImportListItemsCSV_Click( object sender, EventArgs e )
 		{
@@ -827,6 +828,11 @@ namespace MOSSControls {
 				if (dialog.ShowDialog(this) != DialogResult.OK)
 					return;
 				List<List<string>> rows = ReadCsvFile(dialog.FileName);
+				if (rows.Count == 0 || !rows[0].Exists(list.Fields.ContainsField))
+				{
+					MessageBox.Show(string.Format("The file names no column of {0}.", list.Title));
+					return;
+				}
 				for (int i = 1; i < rows.Count; i++)
 				{
 					Dictionary<string, string> values = new Dictionary<string, string>();

@@ -123,20 +123,24 @@ namespace MOSSControls
         }
 
         /// <summary>
-        /// Shows the export entries on the nodes their jobs act on, and gives the group nodes
-        /// that those jobs select the menu: the set-up in SPSiteExplorer.10.cs shows them only for
-        /// "type_" tags that no node of this tree carries, or on other nodes.
+        /// Shows the export and import entries on the nodes their jobs act on, and gives the
+        /// category nodes that those jobs select the menu: the set-up in SPSiteExplorer.10.cs shows
+        /// them only for "type_" tags that no node of this tree carries, or on other nodes.
         /// </summary>
         private void ShowExportImportEntries(TreeNode node)
         {
             string tag = node.Tag as string;
-            bool columnGroup = tag == SPSEResources.ContentTypeColumnGroup, typeGroup = tag == ObjectType.Group;
+            bool columnGroup = tag == SPSEResources.ContentTypeColumnGroup, typeGroup = tag == ObjectType.Group, lists = tag == SPSEResources.Lists;
+            bool columns = tag == ObjectType.SiteColumnGroup || tag == ObjectType.ListColumnGroup, types = tag == "SPAvailableContentTypes";
             toolStripMenuItem5.Visible = node.Tag is SPField || columnGroup;
             toolStripMenuItem6.Visible = miExportContentTypesFromSite.Visible = node.Tag is SPContentType || typeGroup;
             toolStripMenuItem7.Visible = toolStripMenuItem8.Visible = node.Tag is SPWeb;
             miExportListItem.Visible = node.Tag is SPList;
             miCopyItemToClipboard.Enabled = columnGroup || typeGroup;
-            if (columnGroup || typeGroup)
+            miImportColumns.Visible = columns;
+            miExportContentTypesFromWeb.Visible = miImportContentTypes.Enabled = types;
+            toolStripMenuItem24.Enabled = lists;
+            if (columnGroup || typeGroup || lists || columns || types)
                 treeView.ContextMenuStrip = contextMenuStrip;
         }
 
@@ -669,7 +673,8 @@ namespace MOSSControls
 
         /// <summary>
         /// Adds one item per Item element of a list item export (Field elements with a Name
-        /// attribute and a Value).
+        /// attribute and a Value); other elements, such as the List of a Cross XML export, are
+        /// skipped.
         /// </summary>
         private void mnuImportListItemsSimpleXML_Click(object sender, EventArgs e)
         {
@@ -680,11 +685,19 @@ namespace MOSSControls
             if (fileName.Length == 0)
                 return;
             XmlDocument doc = new XmlDocument();
-            doc.Load(fileName);
+            try
+            {
+                doc.Load(fileName);
+            }
+            catch (XmlException ex)
+            {
+                MessageBox.Show(ex.Message);
+                return;
+            }
             int count = 0;
             foreach (XmlNode itemNode in doc.DocumentElement.ChildNodes)
             {
-                if (itemNode.NodeType != XmlNodeType.Element)
+                if (itemNode.Name != "Item")
                     continue;
                 Dictionary<string, string> values = new Dictionary<string, string>();
                 foreach (XmlNode fieldNode in itemNode.ChildNodes)
@@ -697,7 +710,7 @@ namespace MOSSControls
         }
 
         /// <summary>
-        /// Sets the writable fields that the list has and adds the item.
+        /// Sets the writable, visible fields that the list has and adds the item.
         /// </summary>
         private static void AddListItem(SPList list, Dictionary<string, string> values)
         {
@@ -707,7 +720,7 @@ namespace MOSSControls
                 if (!list.Fields.ContainsField(value.Key))
                     continue;
                 SPField field = list.Fields.GetFieldByInternalName(value.Key);
-                if (!field.ReadOnlyField)
+                if (!field.ReadOnlyField && !field.Hidden)
                     item[field.InternalName] = value.Value;
             }
             item.Update();

@@ -332,6 +332,7 @@ namespace MOSSControls
         elList.SetAttribute("Title", list.Title);
         elList.SetAttribute("Description", list.Description);
         elList.SetAttribute("FeatureID", list.TemplateFeatureId.ToString());
+        elList.SetAttribute("BaseTemplate", ((int)list.BaseTemplate).ToString());
         // The list schema must carry a DocTemplateUrl attribute on its root element. Otherwise
         // reading Value throws.
         elList.SetAttribute("DocTemplateUrl", docSchema.DocumentElement.Attributes["DocTemplateUrl"].Value);
@@ -689,11 +690,10 @@ namespace MOSSControls
                       proceedWithImport = (result == DialogResult.OK);
                       if (proceedWithImport && !string.IsNullOrEmpty(dlg.SelectedList) && dlg.SelectedListId != Guid.Empty)
                       {
-                        // These lines overwrite the existing List and LookupWebId attributes. If
-                        // either attribute is missing, this throws, and the per-column catch below
-                        // reports the column and skips it.
-                        node.Attributes["List"].Value = Json.EncodeJsString(dlg.SelectedListId.ToString());
-                        node.Attributes["LookupWebId"].Value = spWeb.ID.ToString();
+                        // These lines set the List and LookupWebId attributes, which the export
+                        // writes only in part (List) or on its nested Lookup element.
+                        node.SetAttribute("List", Json.EncodeJsString(dlg.SelectedListId.ToString()));
+                        node.SetAttribute("LookupWebId", spWeb.ID.ToString());
                       }
                       // The dialog is closed whether the user confirmed or cancelled.
                       dlg.Close();

@@ -34,24 +34,24 @@ namespace MOSSControls
 
                         foreach (XmlElement element in doc.DocumentElement.ChildNodes)
                         {
-                            // The content type is looked up by the ID in the XML first. The
+                            // The parent type is looked up by the Parent ID in the XML first. The
                             // SPContentTypeId constructor throws on a malformed ID, and the outer
                             // catch reports that and stops the whole import.
-                            SPContentType contentTypeRef = web.AvailableContentTypes[new SPContentTypeId(element.Attributes["ID"].Value)];
+                            SPContentType contentTypeRef = web.AvailableContentTypes[new SPContentTypeId(element.Attributes["Parent"].Value)];
 
                             try
                             {
-                                // The AvailableContentTypeUrl attribute is only a fallback, used
+                                // The ParentName attribute is only a fallback, used
                                 // when the ID lookup found nothing.
-                                if (element.Attributes["AvailableContentTypeUrl"] != null && contentTypeRef == null)
-                                    contentTypeRef = web.AvailableContentTypes[element.Attributes["AvailableContentTypeUrl"].Value];
+                                if (element.Attributes["ParentName"] != null && contentTypeRef == null)
+                                    contentTypeRef = web.AvailableContentTypes[element.Attributes["ParentName"].Value];
                             }
                             catch (Exception)
                             {
                                 // This replaces the indexer's exception with a version-mismatch
                                 // hint. Because it is thrown rather than shown, it ends the loop
                                 // and skips every later element.
-                                throw new Exception(string.Format("Could not find the content type reference: {0}. Ensure that the platform that you are importing the definition from is at least the same version as the platform that you are importing into.", element.Attributes["AvailableContentTypeUrl"].Value));
+                                throw new Exception(string.Format("Could not find the content type reference: {0}. Ensure that the platform that you are importing the definition from is at least the same version as the platform that you are importing into.", element.Attributes["ParentName"].Value));
                             }
 
                             // The new type inherits from the referenced type. It exists only in
@@ -198,16 +198,16 @@ namespace MOSSControls
                                     if (template != null)
                                     {
                                         // With no Url attribute, the list goes under "Lists/" plus
-                                        // its Name. For example, Name "Tasks" gives "Lists/Tasks".
-                                        string url = "Lists/" + element.Attributes["Name"].Value;
+                                        // its Title. For example, Title "Tasks" gives "Lists/Tasks".
+                                        string url = "Lists/" + element.Attributes["Title"].Value;
                                         
                                         if (element.Attributes["Url"] != null)
                                             url = element.Attributes["Url"].Value;
 
-                                        // Name, Description, Template and BaseTemplate are
+                                        // Title, Description, FeatureID and BaseTemplate are
                                         // required here. A missing one is reported by the catch
                                         // below, and this element is skipped.
-                                        guid = web.Lists.Add(element.Attributes["Name"].Value, element.Attributes["Description"].Value, url, element.Attributes["Template"].Value, int.Parse(element.Attributes["BaseTemplate"].Value), element.Attributes["BaseTemplate"].Value);
+                                        guid = web.Lists.Add(element.Attributes["Title"].Value, element.Attributes["Description"].Value, url, element.Attributes["FeatureID"].Value, int.Parse(element.Attributes["BaseTemplate"].Value), element.Attributes["BaseTemplate"].Value);
                                     }
                                 }
                                 catch (Exception ex)
@@ -220,18 +220,18 @@ namespace MOSSControls
                                 {
                                     SPList list = web.Lists[guid];
 
-                                    // ContentTypesEnabled is always read. Every other setting
+                                    // UseContentTypes is always read. Every other setting
                                     // below is applied only when its attribute is present.
-                                    list.ContentTypesEnabled = bool.Parse(element.Attributes["ContentTypesEnabled"].Value);
+                                    list.ContentTypesEnabled = bool.Parse(element.Attributes["UseContentTypes"].Value);
 
-                                    if (element.Attributes["OnQuickLaunch"] != null)
-                                        list.OnQuickLaunch = bool.Parse(element.Attributes["OnQuickLaunch"].Value);
+                                    if (element.Attributes["QuickLaunchUrl"] != null)
+                                        list.OnQuickLaunch = bool.Parse(element.Attributes["QuickLaunchUrl"].Value);
 
-                                    if (element.Attributes["EnableFolderCreation"] != null)
-                                        list.EnableFolderCreation = bool.Parse(element.Attributes["EnableFolderCreation"].Value);
+                                    if (element.Attributes["CreateNewFolders"] != null)
+                                        list.EnableFolderCreation = bool.Parse(element.Attributes["CreateNewFolders"].Value);
 
-                                    if (element.Attributes["EnableSyndication"] != null)
-                                        list.EnableSyndication = bool.Parse(element.Attributes["EnableSyndication"].Value);
+                                    if (element.Attributes["Syndication"] != null)
+                                        list.EnableSyndication = bool.Parse(element.Attributes["Syndication"].Value);
 
                                     if (element.Attributes["AllowEveryoneViewItems"] != null)
                                         list.AllowEveryoneViewItems = bool.Parse(element.Attributes["AllowEveryoneViewItems"].Value);
@@ -239,25 +239,24 @@ namespace MOSSControls
                                     if (element.Attributes["NoCrawl"] != null)
                                         list.NoCrawl = bool.Parse(element.Attributes["NoCrawl"].Value);
 
-                                    if (element.Attributes["EnableAttachments"] != null)
-                                        list.EnableAttachments = bool.Parse(element.Attributes["EnableAttachments"].Value);
+                                    if (element.Attributes["Attachments"] != null)
+                                        list.EnableAttachments = bool.Parse(element.Attributes["Attachments"].Value);
 
-                                    if (element.Attributes["EnableVersioning"] != null)
-                                        list.EnableVersioning = bool.Parse(element.Attributes["EnableVersioning"].Value);
+                                    if (element.Attributes["Versioning"] != null)
+                                        list.EnableVersioning = bool.Parse(element.Attributes["Versioning"].Value);
 
-                                    if (element.Attributes["EnableMinorVersions"] != null)
-                                        list.EnableMinorVersions = bool.Parse(element.Attributes["EnableMinorVersions"].Value);
+                                    if (element.Attributes["MinorVersioning"] != null)
+                                        list.EnableMinorVersions = bool.Parse(element.Attributes["MinorVersioning"].Value);
 
-                                    if (element.Attributes["EnableModeration"] != null)
-                                        list.EnableModeration = bool.Parse(element.Attributes["EnableModeration"].Value);
+                                    if (element.Attributes["Moderation"] != null)
+                                        list.EnableModeration = bool.Parse(element.Attributes["Moderation"].Value);
 
-                                    if (element.Attributes["ForceCheckout"] != null)
-                                        list.ForceCheckout = bool.Parse(element.Attributes["ForceCheckout"].Value);
+                                    if (element.Attributes["Checkout"] != null)
+                                        list.ForceCheckout = bool.Parse(element.Attributes["Checkout"].Value);
 
-                                    // The integer is cast directly to DraftVisibilityType, so the
-                                    // XML must hold that enum's numeric value.
+                                    // The value is parsed as a DraftVisibilityType name or number.
                                     if (element.Attributes["DraftVersionVisibility"] != null)
-                                        list.DraftVersionVisibility = (DraftVisibilityType)int.Parse(element.Attributes["DraftVersionVisibility"].Value);
+                                        list.DraftVersionVisibility = (DraftVisibilityType)Enum.Parse(typeof(DraftVisibilityType), element.Attributes["DraftVersionVisibility"].Value);
 
                                     // Settings, including ContentTypesEnabled, are saved before
                                     // the content types are replaced.
@@ -267,7 +266,7 @@ namespace MOSSControls
                                     {
                                         // Any child element at all clears every content type the
                                         // template gave the list. This happens even if no
-                                        // spcontenttypes element follows.
+                                        // ContentTypes element follows.
                                         foreach (SPContentType type in list.ContentTypes)
                                         {
                                             list.ContentTypes.Delete(type.Id);
@@ -275,9 +274,9 @@ namespace MOSSControls
 
                                         foreach (XmlElement typesElement in element.ChildNodes)
                                         {
-                                            // Only spcontenttypes child elements are read. Other
+                                            // Only ContentTypes child elements are read. Other
                                             // children still trigger the clearing above.
-                                            if (typesElement.Name == ("spcontenttypes"))
+                                            if (typesElement.Name == ("ContentTypes"))
                                             {
                                                 foreach (XmlElement typeElement in typesElement.ChildNodes)
                                                 {

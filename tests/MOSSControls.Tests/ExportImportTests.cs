@@ -11,7 +11,7 @@ using static MOSSControls.Tests.SiteExplorerTests;
 
 namespace MOSSControls.Tests
 {
-    /// <summary>Export jobs through the control's handlers, on a farm of two site collections.</summary>
+    /// <summary>Export and import jobs through the control's handlers, on a farm of two site collections.</summary>
     public class ExportImportTests
     {
         const string A = "http://test/sites/a", B = "http://test/sites/b";
@@ -68,6 +68,7 @@ namespace MOSSControls.Tests
         }
 
         static List<string> Run(SPSiteExplorer x, string handler, params string[] paths) => Run(x, handler, null, paths);
+        static List<string> On(SPSiteExplorer x, string site, string path, string handler, params string[] paths) { Sel(x, site, path); return Run(x, handler, paths); }
 
         /// <summary>Runs an export handler into a new file and returns the file's text.</summary>
         static string Export(SPSiteExplorer x, string handler, string ext = ".xml")
@@ -75,6 +76,18 @@ namespace MOSSControls.Tests
             string path = Temp(ext);
             Run(x, handler, path);
             return File.ReadAllText(path);
+        }
+
+        /// <summary>Exports site a's column group, content types (not simple), list Jobs and its items as CSV to files.</summary>
+        static string[] ExportFromA(SPSiteExplorer x)
+        {
+            string[] files = { Temp(".xml"), Temp(".xml"), Temp(".xml"), Temp(".csv") };
+            x.ExportContentTypesUseSimpleXML = false;
+            On(x, A, "Columns/Demo", "mnuExportColumnsOnly_Click", files[0]);
+            On(x, A, "Content Types/Demo Types", "mnuExportContentTypesOnly_Click", files[1]);
+            On(x, A, "Webs/A/SPList/Jobs", "mnuExportList_Click", files[2]);
+            Run(x, "mnuExportListItemsCSV_Click", files[3]);
+            return files;
         }
 
         [Fact]
@@ -183,13 +196,14 @@ namespace MOSSControls.Tests
         }
 
         [Fact]
-        public void TheMenuShowsTheExportEntriesWhereTheyAct()
+        public void TheMenuShowsExportAndImportEntriesWhereTheyAct()
         {
             With(x =>
             {
                 TreeView tree = Ui.Field<TreeView>(x, "treeView");
                 foreach (string entry in new[] { "Columns/Demo/Status|toolStripMenuItem5", "Columns/Demo|toolStripMenuItem5", "Content Types/Demo Types/Job|toolStripMenuItem6",
-                    "Content Types/Demo Types|miExportContentTypesFromSite", "Webs/A|toolStripMenuItem7", "Webs/A|toolStripMenuItem8", "Webs/A/SPList/Jobs|miExportListItem" })
+                    "Content Types/Demo Types|miExportContentTypesFromSite", "Webs/A|toolStripMenuItem7", "Webs/A|toolStripMenuItem8", "Webs/A/SPList/Jobs|miExportListItem",
+                    "Columns|miImportColumns", "Content Types|miExportContentTypesFromWeb", "Content Types|miImportContentTypes", "Webs/A/SPList|toolStripMenuItem24" })
                 {
                     string[] parts = entry.Split('|');
                     tree.ContextMenuStrip = null;
@@ -197,6 +211,101 @@ namespace MOSSControls.Tests
                     ToolStripItem item = Ui.Field<ToolStripItem>(x, parts[1]);
                     Assert.True(item.Available && item.Enabled && tree.ContextMenuStrip != null, entry);
                 }
+            });
+        }
+
+        [Fact]
+        public void RoundTripIntoAnotherSiteAfterAPreviewThatChangesNothing()
+        {
+            With(x =>
+            {
+                string[] files = ExportFromA(x);
+                List<string> events = new List<string>();
+                x.OnImportPreview += (s, e) => events.Add("preview " + e.Data.DocumentElement.FirstChild.Name);
+                x.OnImport += (s, e) => events.Add("import " + e.Data.DocumentElement.FirstChild.Name);
+                x.RefreshTree(B);
+                foreach (string[] target in new[] { new[] { "Columns", files[0] }, new[] { "Webs/B/SPList", files[2] } })
+                {
+                    Sel(x, B, target[0]);
+                    Ui.Answering(Ui.FileName(target[1]), () => x.Import(true), x.FindForm());
+                }
+                On(x, B, "Content Types", "miImportContentType_Click", files[1]);
+                SPWeb web = new SPSite(B).RootWeb;
+                Assert.Equal(new[] { false, false, false }, new[] { web.Fields.ContainsField("Status"), web.ContentTypes["Job"] != null, web.Lists.Cast<SPList>().Any(l => l.Title == "Jobs") });
+                On(x, B, "Columns", "miImportColumns_Click", files[0]);
+                On(x, B, "Content Types", "miContentTypesFromWebToClipboard_Click", files[1]);
+                On(x, B, "Webs/B/SPList", "mnuImportListSchemaXML_Click", files[2]);
+                Assert.Equal(new[] { "2 items added to Jobs." }, On(x, B, "Webs/B/SPList/Jobs", "mnuImportListItemsCSV_Click", files[3]));
+                Assert.Equal(new[] { "preview ContentType", "import ContentType" }, events);
+                Assert.Equal("Item Job", web.ContentTypes["Job"].Parent.Name + " " + web.ContentTypes["Late Job"].Parent.Name);
+                Assert.NotNull(web.ContentTypes["Job"].FieldLinks[web.Fields["Status"].Id]);
+                SPList jobs = web.Lists["Jobs"];
+                Assert.True(jobs.EnableVersioning && jobs.ContentTypesEnabled);
+                Assert.Equal(new[] { "Item", "Folder", "Job" }, jobs.ContentTypes.Cast<SPContentType>().Select(c => c.Name));
+                Assert.Equal(new[] { "One Open", "Two, \"2\" " }, jobs.Items.Cast<SPListItem>().Select(i => i.Title + " " + i["Status"]));
+            });
+        }
+
+        [Fact]
+        public void LookupColumnIsImportedOntoTheListPickedInTheDialog()
+        {
+            With(x =>
+            {
+                string nested = Temp(".xml"), plain = Temp(".xml");
+                Click(x, At(x, A, "Webs/A/SPList/Jobs/Columns"));
+                Sel(x, A, "Webs/A/SPList/Jobs/Columns/Note");
+                Run(x, "mnuExportColumnsOnly_Click", f => DialogResult.Yes, nested);
+                Run(x, "mnuExportColumnsOnly_Click", f => DialogResult.No, plain);
+                Assert.Contains("<Lookup ", File.ReadAllText(nested));
+                foreach (string[] target in new[] { new[] { "Webs/A/Sub Sites/Sub/Columns", nested, "SubList" }, new[] { "Webs/A/Columns", plain, "Notes" } })
+                {
+                    Sel(x, A, target[0]);
+                    Assert.Equal(new[] { "Select lookup list" }, Run(x, "miImportColumns_Click", f =>
+                    {
+                        ListBox lists = f.Controls.OfType<ListBox>().FirstOrDefault();
+                        if (lists == null) return DialogResult.OK;
+                        lists.SelectedItem = lists.Items.Cast<SPList>().First(l => l.Title == target[2]);
+                        f.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                        return DialogResult.OK;
+                    }, target[1]));
+                }
+                SPWeb web = new SPSite(A).RootWeb, sub = web.Webs["sub"];
+                Assert.Equal(sub.Lists["SubList"].ID, new Guid(((SPFieldLookup)sub.Fields["Note"]).LookupList));
+                Assert.Equal(web.Lists["Notes"].ID, new Guid(((SPFieldLookup)web.Fields["Note"]).LookupList));
+            });
+        }
+
+        [Fact]
+        public void ItemsAreImportedFromCsvOrXmlAndAnotherFileAddsNone()
+        {
+            With(x =>
+            {
+                string cross = Temp(".xml"), csv = Temp(".csv");
+                On(x, A, "Webs/A/SPList/Jobs", "mnuExportListAll_Click", cross);
+                Run(x, "mnuExportListItemsCSV_Click", csv);
+                Assert.Equal(new[] { "2 items added to Notes." }, On(x, A, "Webs/A/SPList/Notes", "mnuImportListItemsSimpleXML_Click", cross));
+                Assert.Equal(new[] { "2 items added to Notes." }, Run(x, "mnuImportListItemsCSV_Click", csv));
+                Assert.Equal(new[] { "The file names no column of Notes." }, Run(x, "mnuImportListItemsCSV_Click", cross));
+                Assert.StartsWith("Data at the root level is invalid", Run(x, "mnuImportListItemsSimpleXML_Click", csv).Single());
+                Assert.Equal(new[] { "One", "Two, \"2\"", "One", "Two, \"2\"" }, new SPSite(A).RootWeb.Lists["Notes"].Items.Cast<SPListItem>().Select(i => i.Title));
+            });
+        }
+
+        [Fact]
+        public void WrongFileOrDuplicateGivesTheImportsMessageAndChangesNothing()
+        {
+            With(x =>
+            {
+                string[] files = ExportFromA(x);
+                string wrong = Temp(".xml");
+                Run(x, "mnuExportListViewSchema_Click", wrong);
+                SPWeb web = new SPSite(A).RootWeb;
+                int fields = web.Fields.Count;
+                Assert.Equal(new[] { "xml file does not contain the supported root-node." }, On(x, A, "Columns", "miImportColumns_Click", wrong));
+                Assert.EndsWith("' cannot be imported, duplicate column already exists.", Run(x, "miImportColumns_Click", files[0]).Single());
+                Assert.Contains("A content type with the name \"Job\" already exists.", On(x, A, "Content Types", "mnuImportContentTypesUsingSimpleXML_Click", files[1])[0]);
+                Assert.Contains("Unable to create a list defintion", On(x, A, "Webs/A/SPList", "mnuImportListByColumns_Click", files[2]).Single());
+                Assert.Equal(new[] { fields, 1, 1 }, new[] { web.Fields.Count, web.ContentTypes.Count(c => c.Name == "Job"), web.Lists.Count(l => l.Title == "Jobs") });
             });
         }
     }
