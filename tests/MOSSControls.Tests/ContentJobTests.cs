@@ -37,7 +37,7 @@ namespace MOSSControls.Tests
 <Site Url='http://test/sites/other'><Web Title='Other'/></Site>
 </WebApplication></Farm>";
 
-        static void With(Action<SPSiteExplorer> body) => WithExplorer(body, x => LoadFarm(Content));
+        static void With(Action<SPSiteExplorer> body) => WithExplorer(body, null, Content);
 
         static SPWeb Web => new SPSite(Url).RootWeb;
         static SPList List(string title) => Web.Lists[title];

@@ -29,21 +29,7 @@ namespace MOSSControls.Tests
   <Site Url='http://test/sites/b'><User ID='1' LoginName='T\ann' Name='Ann' SiteAdmin='TRUE'/><Web Title='B' Name=''/></Site>
 </WebApplication></Farm>";
 
-        static void With(Action<SPSiteExplorer> body)
-        {
-            Ui.Sta(() =>
-            {
-                Ui.LoadFarm(Farm);
-                using (Form form = new Form())
-                {
-                    SPSiteExplorer x = new SPSiteExplorer { Dock = DockStyle.Fill, AllowContextMenu = true, ShowCheckBoxes = true };
-                    form.Controls.Add(x);
-                    form.Show();
-                    x.RefreshTree(A);
-                    body(x);
-                }
-            });
-        }
+        static void With(Action<SPSiteExplorer> body) => WithExplorer(body, null, Farm, A);
 
         static TreeNode At(SPSiteExplorer x, string site, string path) => Node(x, new[] { site }.Concat(path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)).ToArray());
         static TreeNode Sel(SPSiteExplorer x, string site, string path) => Ui.Field<TreeView>(x, "treeView").SelectedNode = At(x, site, path);

@@ -55,21 +55,7 @@ namespace MOSSControls.Tests
   <WebApplication Name='Admin' Url='http://admin:2010'><Site Url='http://admin:2010'><Web Title='CA' Name=''/></Site></WebApplication>
 </Farm>";
 
-        static void WithFarm(Action<SPSiteExplorer> body)
-        {
-            Ui.Sta(() =>
-            {
-                Ui.LoadFarm(FarmXml);
-                using (Form form = new Form())
-                {
-                    SPSiteExplorer explorer = new SPSiteExplorer { Dock = DockStyle.Fill, AllowContextMenu = true };
-                    form.Controls.Add(explorer);
-                    form.Show();
-                    explorer.RefreshTree(Url);
-                    body(explorer);
-                }
-            });
-        }
+        static void WithFarm(Action<SPSiteExplorer> body) => SiteExplorerTests.WithExplorer(body, null, FarmXml, Url);
 
         static SPSite Site() { return new SPSite(Url); }
         static SPJobDefinition Job(string name) { return Site().WebApplication.JobDefinitions.FirstOrDefault(j => j.Name == name); }

@@ -31,20 +31,12 @@ namespace MOSSControls.Tests
         /// <summary>Shows an explorer on the farm above and runs body with it, its tree and the root web's node.</summary>
         static void With(Action<SPSiteExplorer, TreeView, TreeNode> body)
         {
-            Ui.Sta(() =>
+            SiteExplorerTests.WithExplorer(x =>
             {
-                Ui.LoadFarm(Farm);
-                using (Form form = new Form())
-                {
-                    SPSiteExplorer x = new SPSiteExplorer { Dock = DockStyle.Fill, AllowContextMenu = true };
-                    form.Controls.Add(x);
-                    form.Show();
-                    x.RefreshTree(Site);
-                    TreeView tree = Ui.Field<TreeView>(x, "treeView");
-                    try { body(x, tree, Node(tree.Nodes, Site, "Webs", "Root")); }
-                    finally { foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f != form).ToArray()) open.Dispose(); }
-                }
-            });
+                TreeView tree = Ui.Field<TreeView>(x, "treeView");
+                try { body(x, tree, Node(tree.Nodes, Site, "Webs", "Root")); }
+                finally { foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f != x.FindForm()).ToArray()) open.Dispose(); }
+            }, null, Farm, Site);
         }
 
         static T C<T>(Control form, string name) where T : Control => (T)form.Controls.Find(name, true)[0];

@@ -43,20 +43,21 @@ namespace MOSSControls.Tests
 </Farm>";
 
         /// <summary>
-        /// Shows an explorer on the test farm's site collection and runs body on it.
+        /// Shows an explorer on a site collection of a farm (the test farm's, by default) and runs
+        /// body on it.
         /// </summary>
-        internal static void WithExplorer(Action<SPSiteExplorer> body, Action<SPSiteExplorer> setUp = null)
+        internal static void WithExplorer(Action<SPSiteExplorer> body, Action<SPSiteExplorer> setUp = null, string farm = Farm, string url = Url)
         {
             Ui.Sta(() =>
             {
-                Ui.LoadFarm(Farm);
+                Ui.LoadFarm(farm);
                 using (Form form = new Form())
                 {
                     SPSiteExplorer explorer = new SPSiteExplorer { Dock = DockStyle.Fill, AllowContextMenu = true, ShowCheckBoxes = true };
                     if (setUp != null) setUp(explorer);
                     form.Controls.Add(explorer);
                     form.Show();
-                    explorer.RefreshTree(Url);
+                    explorer.RefreshTree(url);
                     body(explorer);
                 }
             });
