@@ -53,17 +53,7 @@ namespace MOSSControls
         /// </summary>
         public void LoadAssembly(string path)
         {
-            Assembly assembly = Assembly.LoadFrom(path);
-            Type[] types;
-            try
-            {
-                types = assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                // Keep the types that did load.
-                types = e.Types;
-            }
+            Type[] types = LoadTypes(path);
 
             this.assemblyTextBox.Text = path;
             this.classComboBox.Items.Clear();
@@ -79,6 +69,22 @@ namespace MOSSControls
                 this.classComboBox.SelectedIndex = 0;
             }
             this.okButton.Enabled = this.SelectedClassType != null;
+        }
+
+        /// <summary>
+        /// The types of the assembly at path; where some fail to load, the ones that did.
+        /// </summary>
+        internal static Type[] LoadTypes(string path)
+        {
+            Assembly assembly = Assembly.LoadFrom(path);
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types;
+            }
         }
 
         private static bool IsEventReceiver(Type type)

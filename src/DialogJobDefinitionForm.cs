@@ -82,17 +82,7 @@ namespace MOSSControls
         /// </summary>
         public void LoadAssembly(string path)
         {
-            Assembly assembly = Assembly.LoadFrom(path);
-            Type[] types;
-            try
-            {
-                types = assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                // Keep the types that did load.
-                types = e.Types;
-            }
+            Type[] types = DialogEventHandlerForm.LoadTypes(path);
 
             this.assemblyTextBox.Text = path;
             this.classComboBox.Items.Clear();

@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -33,49 +30,29 @@ namespace MOSSControls.Tests
             return new[] { a, b };
         }
 
-        static T Get<T>(Form viewer, string field)
-        {
-            return (T)typeof(DialogULSViewerForm).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(viewer);
-        }
+        static T Get<T>(Form viewer, string field) => Ui.Field<T>(viewer, field);
 
         // Runs body on its own STA thread with a viewer shown on the given files.
         static void WithViewer(string[] files, Action<DialogULSViewerForm> body)
         {
-            Exception error = null;
-            Thread thread = new Thread(() =>
+            Ui.Sta(() =>
             {
-                try
+                using (DialogULSViewerForm viewer = new DialogULSViewerForm())
                 {
-                    using (DialogULSViewerForm viewer = new DialogULSViewerForm())
-                    {
-                        viewer.FileNames = files;
-                        viewer.Show();
-                        Application.DoEvents();
-                        body(viewer);
-                        viewer.Close();
-                    }
+                    viewer.FileNames = files;
+                    viewer.Show();
+                    Application.DoEvents();
+                    body(viewer);
+                    viewer.Close();
                 }
-                catch (Exception e) { error = e; }
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
-            if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
         }
 
         // Presses a button; a message box it opens is answered with answer. Returns the box's caption, or null.
         static string Press(Form viewer, string button, DialogResult answer = DialogResult.Yes)
         {
             string caption = null;
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += delegate
-            {
-                foreach (Form open in Application.OpenForms)
-                    if (open != viewer) { caption = open.Text; open.DialogResult = answer; break; }
-            };
-            timer.Start();
-            try { Get<Button>(viewer, button).PerformClick(); Application.DoEvents(); }
-            finally { timer.Dispose(); }
+            Ui.Answering(open => { caption = open.Text; return answer; }, () => Get<Button>(viewer, button).PerformClick(), viewer);
             return caption;
         }
 
