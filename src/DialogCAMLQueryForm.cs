@@ -295,11 +295,11 @@ namespace MOSSControls
 
                 _isRecursiveQuery = chkRecursive.Checked;
 
-                // A selected list gives a Lists element that holds the list's GUID. In web mode
+                // A selected list gives a Lists element that names the list by its ID. In web mode
                 // the combo text, such as "<Tasks>", is used as typed.
                 if (null != cmbLists.SelectedItem && cmbLists.SelectedItem is SPList)
                 {
-                    _lists = "<Lists>" + ((SPList)cmbLists.SelectedItem).ID + "</Lists>";
+                    _lists = string.Format("<Lists><List ID=\"{0}\" /></Lists>", ((SPList)cmbLists.SelectedItem).ID);
                 }
                 else if (null != cmbWebs.SelectedItem && cmbWebs.SelectedItem is SPWeb)
                 {

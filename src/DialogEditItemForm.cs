@@ -295,7 +295,7 @@ namespace MOSSControls
                     }
                     else if (dbItem != null)
                     {
-                        if (UpdateFields(dbItem))
+                        if (!UpdateFields(dbItem))
                             MessageBox.Show("No modifications were set..");
                     }
                 }

@@ -639,6 +639,7 @@ namespace MOSSControls
 				try {
 					xmlContent.Load(ofd.FileName);
 					Import(xmlContent.DocumentElement, null, null);
+					BindSiteNavigation(nodeKeyToImport);
 				} catch (Exception anyError) {
 					MessageBox.Show(anyError.Message);
 				}

@@ -537,7 +537,7 @@ namespace MOSSControls
                 {
                     filter.AppendFormat("{0}(Session = '{1}')",
                         (filterStatementSpecified) ? " AND " : String.Empty,
-                            this.correlationTextBox.Text.Replace("{", String.Empty));
+                            this.correlationTextBox.Text.Replace("{", String.Empty).Replace("}", String.Empty));
 
                     filterStatementSpecified = true;
                 }
@@ -583,15 +583,20 @@ namespace MOSSControls
         }
 
         /// <summary>
-        /// Clears the text-based filters and reapplies the filter. List box selections are not
-        /// cleared, so they still take part in the new filter.
+        /// Clears the filters, the process and level selections among them, and reapplies the
+        /// filter.
         /// </summary>
         private void findClearButton_Click(object sender, EventArgs e)
         {
-            this.processesComboBox.Text = string.Empty;
+            // Under Mono a bound list box selects its first item again when a selection away from
+            // it is cleared (the list's position moves there), so each is cleared twice.
+            for (int i = 0; i < 2; i++)
+            {
+                this.processesListBox.ClearSelected();
+                this.levelsListBox.ClearSelected();
+            }
             this.areaComboBox.Text = string.Empty;
             this.categoryComboBox.Text = string.Empty;    
-            this.levelComboBox.Text = string.Empty;
             this.eventIdComboBox.Text = string.Empty;
             this.correlationTextBox.Text = string.Empty;
             this.threadIdTextBox.Text = string.Empty;
@@ -701,7 +706,7 @@ namespace MOSSControls
                     // multi-select list has no blank choice.
                     this.uLSData.Processes.Remove(String.Empty);
                     this.processesListBox.DataSource = this.uLSData.Processes;
-                    this.processesListBox.SelectedItems.Clear();
+                    this.processesListBox.ClearSelected();
 
                     this.areaComboBox.DataSource = this.uLSData.Areas;
                     this.categoryComboBox.DataSource = this.uLSData.Categories;
@@ -711,7 +716,7 @@ namespace MOSSControls
                     // box.
                     this.uLSData.Levels.Remove(String.Empty);
                     this.levelsListBox.DataSource = this.uLSData.Levels;
-                    this.levelsListBox.SelectedItems.Clear();
+                    this.levelsListBox.ClearSelected();
 
                     this.eventIdComboBox.DataSource = this.uLSData.EventIds;
 

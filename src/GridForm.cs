@@ -28,7 +28,7 @@ namespace MOSSControls
                     this.dataGridView.DataSource = value;
 
                     
-                    this.Text = string.Format("{0} Items", this.dataGridView.Rows.Count);
+                    this.Text = string.Format("{0} Items", this.dataGridView.Rows.Count - (this.dataGridView.NewRowIndex >= 0 ? 1 : 0));
                 }
                 catch (Exception e)
                 {

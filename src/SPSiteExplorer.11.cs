@@ -846,14 +846,14 @@ namespace MOSSControls
 					// Based on the tag, decision are made
 					switch (treeView.SelectedNode.Tag.ToString())
 					{
-						case "Site features":
+						case SPSEResources.FeaturesLabel:
 							// Web is a parent of the site features
 							GetFeatureById(((SPWeb)treeView.SelectedNode.Parent.Tag).Features, ((HelperContainerBase)dialog.SelectedObject).UniqueId);
 							break;
-						case "SPSite features":
+						case "Farm.Scoped":
 							GetFeatureById(fSiteCollection.Features, ((HelperContainerBase)dialog.SelectedObject).UniqueId);
 							break;
-						case "Web application features":
+						case "Farm.Features":
 							GetFeatureById(fSiteCollection.WebApplication.Features, ((HelperContainerBase)dialog.SelectedObject).UniqueId);
 							break;
 						// Any other tag text is ignored, and the dialog is just closed.

@@ -137,6 +137,7 @@ namespace MOSSControls
             toolStripMenuItem7.Visible = toolStripMenuItem8.Visible = node.Tag is SPWeb;
             miExportListItem.Visible = node.Tag is SPList;
             miCopyItemToClipboard.Enabled = columnGroup || typeGroup;
+            miCopyItem.Enabled = node.Tag is SPField || node.Tag is SPContentType || node.Tag is SPList || columnGroup || typeGroup;
             miImportColumns.Visible = columns;
             miExportContentTypesFromWeb.Visible = miImportContentTypes.Enabled = types;
             toolStripMenuItem24.Enabled = lists;
@@ -186,7 +187,8 @@ namespace MOSSControls
             // the node is shown here.
             if (e.Button == MouseButtons.Right && treeView.ContextMenuStrip != null && !treeView.ContextMenuStrip.Visible)
                 treeView.ContextMenuStrip.Show(treeView, e.Location);
-            if (e.Button == MouseButtons.Left && treeView.HitTest(e.Location).Location != TreeViewHitTestLocations.PlusMinus)
+            TreeViewHitTestLocations at = treeView.HitTest(e.Location).Location;
+            if (e.Button == MouseButtons.Left && at != TreeViewHitTestLocations.PlusMinus && at != TreeViewHitTestLocations.StateImage)
                 treeView1_NodeMouseClick(sender, e);
         }
 
@@ -788,6 +790,8 @@ namespace MOSSControls
         {
             if (treeView.SelectedNode != null && treeView.SelectedNode.Tag is SPSite)
                 return (SPSite)treeView.SelectedNode.Tag;
+            if (treeView.SelectedNode != null && treeView.SelectedNode.Tag is SPWeb)
+                return ((SPWeb)treeView.SelectedNode.Tag).Site;
             return fSiteCollection;
         }
 

@@ -42,10 +42,8 @@ namespace MOSSControls
 
 
 					int sequence = 10000;
-					// TryParse writes 0 into sequence when the text is not a number, so the 10000
-					// set above never survives a failed parse; an empty or invalid entry gives
-					// sequence number 0.
-					int.TryParse(dlg.Sequence, out sequence);
+					// An empty or invalid entry keeps the sequence number 10000.
+					if (!int.TryParse(dlg.Sequence, out sequence)) sequence = 10000;
 
 					event_receiver.SequenceNumber = sequence;
 					event_receiver.Update();
@@ -66,7 +64,7 @@ namespace MOSSControls
 					event_receiver.Class = dlg.SelectedClassName;
 
 					int sequence = 10000;
-					int.TryParse(dlg.Sequence, out sequence);
+					if (!int.TryParse(dlg.Sequence, out sequence)) sequence = 10000;
 					event_receiver.SequenceNumber = sequence;
 					event_receiver.Update();
 					// Answering Yes calls Update(true, false), which pushes the change down to
@@ -87,7 +85,7 @@ namespace MOSSControls
 					event_receiver.Class = dlg.SelectedClassName;
 
 					int sequence = 10000;
-					int.TryParse(dlg.Sequence, out sequence);
+					if (!int.TryParse(dlg.Sequence, out sequence)) sequence = 10000;
 					event_receiver.SequenceNumber = sequence;
 					event_receiver.Update();
 					tmp.Update();

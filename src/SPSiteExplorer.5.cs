@@ -245,13 +245,18 @@ Activated on:
                     list = item as SPList;
                     web = list.ParentWeb;
                 }
+                else if (item is SPFolder)
+                {
+                    list = (item as SPFolder).ParentWeb.Lists[(item as SPFolder).ParentListId];
+                    web = list.ParentWeb;
+                }
 
                 // Only a site collection queries all of its webs. Without a Webs element, only the
                 // starting web is queried.
                 if (item is SPSite)
                     odQuery.Webs = "<Webs Scope=\"SiteCollection\" />";
 
-                if (item is SPList)
+                if (list != null)
                 {
                     odQuery.Lists = string.Format("<Lists><List ID=\"{0}\" /></Lists>", list.ID);
                 }
@@ -274,6 +279,9 @@ Activated on:
                 // filter keeps only rows that carry a file size value.
                 odQuery.Query += @"<Where><And><Neq><FieldRef Name=""FSObjType"" /><Value Type=""Lookup"">1</Value></Neq>";
                 odQuery.Query += @"<Geq><FieldRef Name=""" + fieldsFileSize + @"""/><Value Type=""Number"">0</Value></Geq></And></Where>";
+                // A folder counts only the files under its own URL.
+                if (item is SPFolder)
+                    odQuery.Query = odQuery.Query.Replace("<Where>", "<Where><And>").Replace("</Where>", string.Format(@"<BeginsWith><FieldRef Name=""FileRef"" /><Value Type=""Text"">{0}/</Value></BeginsWith></And></Where>", (item as SPFolder).ServerRelativeUrl));
 
                 odQuery.ViewFields = @"<FieldRef Name=""" + fieldsFileSizeDisplay + @""" />";
                 // Overriding the throttle lets a whole site collection be read in one call instead

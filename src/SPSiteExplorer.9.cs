@@ -209,6 +209,7 @@ namespace MOSSControls
                                 break;
                             }
                         case "List.Forms":
+                        case "DocumentLibrary.Forms":
                             {
                                 if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
                                 // This lists both forms and views, the same as
@@ -572,6 +573,7 @@ namespace MOSSControls
                         // Properties cases do not clear or add children. They only show the parent
                         // object's properties.
                         case "List.P":
+                        case "DocumentLibrary.P":
                         case "ListItem.P":
                             {
                                 BindProperties(e.Node.Parent.Tag);

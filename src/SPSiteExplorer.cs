@@ -346,7 +346,7 @@ namespace MOSSControls
         /// <returns></returns>
         public string GetListTemplate(int templateNumber, uint LCID)
         {
-            if (LCID == 1032)
+            if (LCID == 1049)
             {
                 switch (templateNumber)
                 {

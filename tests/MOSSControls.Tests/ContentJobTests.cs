@@ -233,7 +233,7 @@ namespace MOSSControls.Tests
                 Assert.Equal(new[] { 0, 1, 1, 0 }, added);
                 Assert.Equal("rbUpdateOverwriteVersion", List("Docs").Items[1].Title);
                 Right(x, "SPList", "Reviews");
-                Run(x, "miUpdateItem", new Ask { Id = 1, Dialog = Edit("Title", "Approved") });
+                Assert.DoesNotContain("No modifications were set..", Run(x, "miUpdateItem", new Ask { Id = 1, Dialog = Edit("Title", "Approved") }));
                 Assert.Equal(SPModerationStatusType.Approved, List("Reviews").Items[0].ModerationInformation.Status);
             });
         }

@@ -127,6 +127,9 @@ namespace MOSSControls.Tests
                 Assert.Contains("ServerTemplate=\"100\"", Export(x, "mnuExportListSchemaXML_Click"));
                 Assert.Equal(new[] { "List ", "Item ", "Item " }, Children(Export(x, "mnuExportListAll_Click")));
                 Assert.Contains("Field Note", Children(Export(x, "mnuExportListByColumns_Click")));
+                Ui.Call(x, "tvSiteExplorer_NodeMouseClick", x, new TreeNodeMouseClickEventArgs(At(x, A, "Webs/A/SPList/Jobs"), MouseButtons.Right, 1, 0, 0));
+                Ui.Field<ToolStripMenuItem>(x, "miCopyItem").PerformClick();
+                Assert.Contains("Title=\"Jobs\"", Clipboard.GetText());
                 string xslt = Temp(".xslt"), output = Temp(".xml");
                 File.WriteAllText(xslt, "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'><xsl:template match='/'><N><xsl:value-of select='//List/@Title'/></N></xsl:template></xsl:stylesheet>");
                 Run(x, "mnuExportListUsingXSLT_Click", xslt, output);

@@ -208,10 +208,10 @@ namespace MOSSControls.Tests
                 Assert.Equal("ItemUpdated 200 True", Audit(Site().RootWeb.Lists["Tasks"].EventReceivers));
                 Assert.Contains("class = MOSSControls.Tests.AuditReceiver, type = ItemUpdated, sequenceNumber = 200",
                     Texts(Click(x, At(x, "Webs", "Root", "SPList", "Tasks", "Event Receivers"))));
-                // A sequence that is no number gives 0.
+                // A sequence that is no number keeps 10000.
                 Select(x, At(x, "Webs", "Root", "Event Receivers"));
                 Run(x, "AddEventHandler_Click", NewReceiver("WebDeleting", "first"));
-                Assert.Equal("WebDeleting 0 True", Audit(Site().RootWeb.EventReceivers));
+                Assert.Equal("WebDeleting 10000 True", Audit(Site().RootWeb.EventReceivers));
             });
         }
 
@@ -249,18 +249,22 @@ namespace MOSSControls.Tests
             });
         }
 
-        // No node meets ActivateFeature_Click's tag cases, so the dependency list is shown through
-        // GetFeatureById, the method those cases call.
+        // Feature Dependencies... on the feature node of each scope, with the ID typed in the input dialog.
         [Fact]
         public void FeatureDependenciesNameTheDefinitionsThatNeedTheFeature()
         {
             WithFarm(x =>
             {
-                SPFeatureCollection features = Site().RootWeb.Features;
-                string shown = Run(x, () => Ui.Call(x, "GetFeatureById", features, new Guid(A)), OK).Single();
+                Func<TreeNode, Guid, string> dependencies = (node, id) =>
+                {
+                    Select(x, node);
+                    return Run(x, "ActivateFeature_Click", Fill<DialogInputForm>(d => ((HelperContainerBase)d.SelectedObject).UniqueId = id, DialogResult.OK)).Last();
+                };
+                string shown = dependencies(At(x, "Webs", "Root", "Web.Scoped"), new Guid(A));
                 Assert.Contains("Base", shown);
                 Assert.Contains("- Brand", shown);
-                Assert.Equal(new[] { "No dependencies found." }, Run(x, () => Ui.Call(x, "GetFeatureById", features, Guid.NewGuid()), OK));
+                Assert.Contains("SiteF", dependencies(At(x, "Site Collection Features"), new Guid(S)));
+                Assert.Equal("No dependencies found.", dependencies(At(x, "Web Application Features"), Guid.NewGuid()));
             });
         }
 
@@ -310,6 +314,10 @@ namespace MOSSControls.Tests
                 Select(x, At(x, "Site Collections", "Web Application", "SiteCollection http://test/sites/u"));
                 Run(x, "mnuBackupUsingCmdLet_Click", Ui.FileName(file + "u", OK));
                 Assert.Contains("Title=\"U\"", File.ReadAllText(file + "u"));
+                // A site node of the Refresh All tree carries its root web.
+                Ui.Call(x, "Refresh_Click", x, EventArgs.Empty);
+                Select(x, Ui.Field<TreeView>(x, "treeView").Nodes[0].Nodes.Cast<TreeNode>().Single(n => ((SPWeb)n.Tag).Url.EndsWith("/u")));
+                Assert.Equal("http://test/sites/u was backed up to " + file + "r.", Run(x, "mnuBackupUsingCmdLet_Click", Ui.FileName(file + "r", OK)).Last());
             });
         }
 

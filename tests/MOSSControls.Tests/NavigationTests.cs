@@ -146,6 +146,7 @@ namespace MOSSControls.Tests
                 Assert.Equal(new[] { "Lists", "Links" }, Titles(Web().Navigation.QuickLaunch));
                 Assert.Equal(new[] { "Tasks", "Issues" }, Titles(Web().Navigation.QuickLaunch[0].Children));
                 Assert.True(Web().Navigation.QuickLaunch[0].Children[1].IsExternal);
+                Assert.Equal(Web().Navigation.QuickLaunch[0].Children[1].Id.ToString(), SiteExplorerTests.Node(Tree(dialog).Nodes, "QuickLaunch", "Lists", "Issues").Name);
             });
         }
     }

@@ -24,6 +24,7 @@ namespace MOSSControls.Tests
 <ContentType ID='0x0100AA01' Name='Sub Project'/>
 <List Title='Tasks' Template='100'><FieldRef Name='Budget'/><Role Principal='Q\bob' Roles='Contribute'/>
 <Item ID='1' Title='First'/><Item ID='2' Title='Second'/><Folder Name='Archive'><Item ID='3' Title='Old'/></Folder></List>
+<List Title='Notes' Template='100'><Role Principal='Q\bob' Roles='Read'/><Item ID='1' Title='Other'/></List>
 <List Title='Docs' Template='101'><File Name='a.txt' Content='hello'/><Folder Name='F'><File Name='b.txt' Content='0123456789'/></Folder></List>
 <Web Name='sub' Title='Sub'><List Title='More' Template='101'><File Name='c.txt' Content='abc'/></List></Web>
 </Web></Site></WebApplication></Farm>";
@@ -97,6 +98,11 @@ namespace MOSSControls.Tests
                 Assert.Equal(new[] { "Old" }, Rows(caml, "Title"));
                 Assert.StartsWith("Query successfully retrieved 1 items", C<Label>(caml, "lblQueryInfo").Text);
                 Assert.Matches("local list query(.|\n)*<Where><BeginsWith>(.|\n)*Scope=\"Recursive\"", C<TextBox>(caml, "txtQueryResults").Text);
+                // As a cross-site query it reads this list alone, not the web's other lists.
+                C<CheckBox>(caml, "radCrossSiteQry").Checked = true;
+                Set(caml, "txtViewFields", "<FieldRef Name='Title'/>");
+                Run(caml, "cmdExecute_Click");
+                Assert.Equal(new[] { "Old" }, Rows(caml, "Title"));
             });
         }
 
@@ -199,6 +205,8 @@ namespace MOSSControls.Tests
                 Assert.Equal("Archive", ((SPFolder)((DialogShowItemPropertiesForm)Run(x, "mnuShowProperties_Click").Single()).SelectedObject).Name);
                 tree.SelectedNode = SiteCollection(tree);
                 Assert.Empty(Run(x, "mnuShowProperties_Click"));
+                TreeNode docs = Node(root.Nodes, "Libraries", "Docs", "Properties");
+                Assert.Equal("Docs", ((SPList)((DialogShowItemPropertiesForm)Seen(() => Click(x, docs)).Single()).SelectedObject).Title);
             });
         }
 
@@ -258,6 +266,8 @@ namespace MOSSControls.Tests
                 grid = Grid(Run(x, "mnuCalcSize_Click").Single());
                 Assert.Equal(new[] { "/sites/q/Docs", "/sites/q", "" }, Cells(grid, "SiteUrl"));
                 Assert.Equal(new[] { "15", "15", "15" }, Cells(grid, "Size"));
+                tree.SelectedNode = Node(Click(x, Node(root.Nodes, "Libraries", "Docs", "Folders")).Nodes, "F");
+                Assert.Equal(new[] { "10", "10", "10" }, Cells(Grid(Run(x, "mnuCalcSize_Click").Single()), "Size"));
             });
         }
 
@@ -313,7 +323,8 @@ namespace MOSSControls.Tests
         {
             SPSiteExplorer x = new SPSiteExplorer();
             Assert.Equal("Tasks", x.GetListTemplate(107, 1033));
-            Assert.Equal(ListTemplateNamesRU.Tasks, x.GetListTemplate(107, 1032));
+            Assert.Equal(ListTemplateNamesRU.Tasks, x.GetListTemplate(107, 1049));
+            Assert.Equal("Tasks", x.GetListTemplate(107, 1032));
             Assert.Equal("", x.GetListTemplate(999, 1033));
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -133,6 +134,7 @@ namespace MOSSControls.Tests
         [InlineData("SPList/Tasks/Content Types", "Item")]
         [InlineData("SPList/Tasks/Folders", "Archive Url: Lists/Tasks/Archive")]
         [InlineData("Libraries/Docs/DocumentLibrary.Items", "Docs/a.txt -> None")]
+        [InlineData("Libraries/Docs/Forms and Views", "All Items -> Docs/Forms/AllItems.aspx")]
         [InlineData("Users/Bob/Alerts", "Task alert (List, All, Daily, On)")]
         public void EachCategoryTagMeetsItsBrowseCase(string path, string child)
         {
@@ -180,6 +182,22 @@ namespace MOSSControls.Tests
                 Assert.False(Node(root.Nodes, "SPList", "Tasks").Checked);
                 root.Checked = false;
                 Assert.Equal(new[] { "Sub" }, checkedNodes.Select(n => n.Text));
+            });
+        }
+
+        [Fact]
+        public void AClickOnTheCheckBoxOfAWebOnlyChecksIt()
+        {
+            WithExplorer(explorer =>
+            {
+                TreeNode sub = Node(explorer, Url, "Webs", "Root", "Sub Sites", "Sub");
+                sub.EnsureVisible();
+                sub.Checked = true;
+                Point box = new Point(sub.Bounds.Left - 28, sub.Bounds.Top + sub.Bounds.Height / 2);
+                Assert.Equal(TreeViewHitTestLocations.StateImage, sub.TreeView.HitTest(box).Location);
+                Ui.Call(explorer, "_oneTreeNodeSelected", explorer, new TreeNodeMouseClickEventArgs(sub, MouseButtons.Left, 1, box.X, box.Y));
+                Assert.Same(sub, Node(explorer, Url, "Webs", "Root", "Sub Sites", "Sub"));
+                Assert.Equal(new[] { "Sub" }, Ui.Field<List<TreeNode>>(explorer, "checkedNodes").Select(n => n.Text));
             });
         }
 

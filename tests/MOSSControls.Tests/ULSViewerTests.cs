@@ -90,7 +90,7 @@ namespace MOSSControls.Tests
         [InlineData(Timer + " (ID: 16", "Medium", "", "", "", "", "", 1)]
         [InlineData(W3wp + "|" + Timer + " (ID: 16", "High", "Search", "", "", "", "", 2)]
         [InlineData("", "", "Search", "Crawler", "xyz9", "", "", 2)]
-        [InlineData("", "", "", "", "", "c2", "0x0003", 1)]
+        [InlineData("", "", "", "", "", "{c2}", "0x0003", 1)]
         public void FindShowsOnlyRowsMatchingEveryFilter(string processes, string levels, string area, string category,
             string eventId, string correlation, string threadId, int rows)
         {
@@ -126,6 +126,8 @@ namespace MOSSControls.Tests
         {
             WithViewer(WriteLogs(), viewer =>
             {
+                Choose(viewer, "processesListBox", Timer + " (ID: 16");
+                Choose(viewer, "levelsListBox", "Medium");
                 Get<ComboBox>(viewer, "areaComboBox").Text = "Search";
                 Get<ComboBox>(viewer, "categoryComboBox").Text = "Crawler";
                 Get<ComboBox>(viewer, "eventIdComboBox").Text = "xyz9";
