@@ -610,19 +610,24 @@ namespace MOSSControls
       SPWeb spWeb = null;
       try
       {
-        // Import runs only when a site-column or list-column group node is selected. Other
-        // selections are silently ignored.
+        // Import runs only when a site-column or list-column group node, or a list, is selected.
+        // Other selections are silently ignored.
+        SPList list = treeView.SelectedNode == null ? null : treeView.SelectedNode.Tag as SPList;
         if ((treeView.SelectedNode != null) && 
           ((treeView.SelectedNode.Tag.ToString() == ObjectType.SiteColumnGroup) ||
-          (treeView.SelectedNode.Tag.ToString() == ObjectType.ListColumnGroup)))
+          (treeView.SelectedNode.Tag.ToString() == ObjectType.ListColumnGroup) || list != null))
         {
           Cursor.Current = Cursors.WaitCursor;
-          // The target web comes from the parent of the group node. If that parent's tag is not an
-          // SPWeb, nothing is imported.
-          if (treeView.SelectedNode.Parent.Tag is SPWeb)
+          // The target web comes from the parent of the group node, or is the list's web. If that
+          // parent's tag is not an SPWeb, nothing is imported.
+          if (list != null)
+            spWeb = list.ParentWeb;
+          else if (treeView.SelectedNode.Parent.Tag is SPWeb)
             spWeb = (SPWeb)treeView.SelectedNode.Parent.Tag;
           if (spWeb != null)
           {
+            // A list's own columns are checked and take the columns; else the web's.
+            SPFieldCollection existingFields = list != null ? list.Fields : spWeb.AvailableFields;
 
             foreach (XmlElement node in doc.DocumentElement.ChildNodes)
             {
@@ -633,12 +638,12 @@ namespace MOSSControls
                 {
                   // If the InternalName attribute is missing, the indexer returns null and reading
                   // Value throws. The catch then checks the Name attribute instead.
-                  checkField = spWeb.AvailableFields.ContainsField(node.Attributes["InternalName"].Value);
+                  checkField = existingFields.ContainsField(node.Attributes["InternalName"].Value);
                 }
                 catch
                 {
                   // fallback for older exports that do not contain the internalName
-                  checkField = spWeb.AvailableFields.ContainsField(node.Attributes["Name"].Value);
+                  checkField = existingFields.ContainsField(node.Attributes["Name"].Value);
                 }
                 //Now check to see if the column type is available
                 bool checkType = false;
@@ -704,7 +709,7 @@ namespace MOSSControls
                     System.Diagnostics.Debug.WriteLine("Going to import "+ singleNode);
                     // if a proceed (true) should be performed, or no Lookup/List node is found
                     if (proceedWithImport)
-                      spWeb.Fields.AddFieldAsXml(singleNode);
+                      (list != null ? list.Fields : spWeb.Fields).AddFieldAsXml(singleNode);
                   }
                 }
               }

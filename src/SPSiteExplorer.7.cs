@@ -32,26 +32,36 @@ namespace MOSSControls
                     if (web != null)
                     {
 
-                        foreach (XmlElement element in doc.DocumentElement.ChildNodes)
+                        foreach (XmlElement node in doc.DocumentElement.ChildNodes)
                         {
-                            // The parent type is looked up by the Parent ID in the XML first. The
-                            // SPContentTypeId constructor throws on a malformed ID, and the outer
-                            // catch reports that and stops the whole import.
-                            SPContentType contentTypeRef = web.AvailableContentTypes[new SPContentTypeId(element.Attributes["Parent"].Value)];
+                            // A SchemaXML export wraps each type's schema in a ContentType element.
+                            XmlElement element = node.FirstChild != null && node.FirstChild.Name == node.Name ? (XmlElement)node.FirstChild : node;
+                            // The parent type is looked up by the Parent ID in the XML first; a file
+                            // without Parent names it by the type's own ID, its parent's ID plus a
+                            // suffix. The SPContentTypeId constructor throws on a malformed ID, and
+                            // the outer catch reports that and stops the whole import.
+                            SPContentTypeId parentId = element.Attributes["Parent"] != null ? new SPContentTypeId(element.Attributes["Parent"].Value) : new SPContentTypeId(element.Attributes["ID"].Value).Parent;
+                            SPContentType contentTypeRef = web.AvailableContentTypes[parentId];
+                            // Without ParentName, the parent's name is that of the file's type with
+                            // the parent's ID, which this import has added before.
+                            XmlAttribute parentName = element.Attributes["ParentName"];
+                            foreach (XmlElement other in doc.GetElementsByTagName("ContentType"))
+                                if (parentName == null && other.GetAttribute("ID") == parentId.ToString())
+                                    parentName = other.Attributes["Name"];
 
                             try
                             {
-                                // The ParentName attribute is only a fallback, used
+                                // The parent's name is only a fallback, used
                                 // when the ID lookup found nothing.
-                                if (element.Attributes["ParentName"] != null && contentTypeRef == null)
-                                    contentTypeRef = web.AvailableContentTypes[element.Attributes["ParentName"].Value];
+                                if (parentName != null && contentTypeRef == null)
+                                    contentTypeRef = web.AvailableContentTypes[parentName.Value];
                             }
                             catch (Exception)
                             {
                                 // This replaces the indexer's exception with a version-mismatch
                                 // hint. Because it is thrown rather than shown, it ends the loop
                                 // and skips every later element.
-                                throw new Exception(string.Format("Could not find the content type reference: {0}. Ensure that the platform that you are importing the definition from is at least the same version as the platform that you are importing into.", element.Attributes["ParentName"].Value));
+                                throw new Exception(string.Format("Could not find the content type reference: {0}. Ensure that the platform that you are importing the definition from is at least the same version as the platform that you are importing into.", parentName.Value));
                             }
 
                             // The new type inherits from the referenced type. It exists only in
@@ -59,16 +69,20 @@ namespace MOSSControls
                             SPContentType type = new SPContentType(contentTypeRef, web.ContentTypes, element.Attributes["Name"].Value);
                             bool updated = false;
 
-                            // An empty Name attribute skips this element. Description, Group,
-                            // Sealed, Hidden and ReadOnly are then required, and a missing one
-                            // fails the whole import through the outer catch.
+                            // An empty Name attribute skips this element. Description and Group
+                            // are then required, and a missing one fails the whole import through
+                            // the outer catch. Sealed, Hidden and ReadOnly keep the new type's
+                            // defaults where the file does not carry them.
                             if (element.Attributes["Name"].Value.Length > 0)
                             {
                                 type.Description = element.Attributes["Description"].Value;
                                 type.Group = element.Attributes["Group"].Value;
-                                type.Sealed = bool.Parse(element.Attributes["Sealed"].Value);
-                                type.Hidden = bool.Parse(element.Attributes["Hidden"].Value);
-                                type.ReadOnly = bool.Parse(element.Attributes["ReadOnly"].Value);
+                                if (element.Attributes["Sealed"] != null)
+                                    type.Sealed = bool.Parse(element.Attributes["Sealed"].Value);
+                                if (element.Attributes["Hidden"] != null)
+                                    type.Hidden = bool.Parse(element.Attributes["Hidden"].Value);
+                                if (element.Attributes["ReadOnly"] != null)
+                                    type.ReadOnly = bool.Parse(element.Attributes["ReadOnly"].Value);
 
 
 
@@ -92,9 +106,9 @@ namespace MOSSControls
 
                                 if (element.ChildNodes.Count > 0)
                                 {
-                                    // Only the first child element is read as the field link
-                                    // container. Any later children are ignored.
-                                    foreach (XmlElement fieldLink in element.ChildNodes[0].ChildNodes)
+                                    // A schema's Fields element, else the first child element, is
+                                    // read as the field link container. Other children are ignored.
+                                    foreach (XmlElement fieldLink in (element["Fields"] ?? element.ChildNodes[0]).ChildNodes)
                                     {
                                         // A field link is created only when the site already has
                                         // the named column. Unknown columns are skipped silently.
@@ -175,6 +189,18 @@ namespace MOSSControls
                             // Preview does nothing for lists. Nothing is created or even checked.
                             if (!preview)
                             {
+                                // A SchemaXML export wraps the list's schema in a List element: the
+                                // list is created from its title, description and template, and gets
+                                // the fields its schema lists.
+                                if (element.FirstChild != null && element.FirstChild.Name == element.Name)
+                                {
+                                    XmlElement schema = (XmlElement)element.FirstChild;
+                                    SPList created = web.Lists[web.Lists.Add(schema.GetAttribute("Title"), schema.GetAttribute("Description"), (SPListTemplateType)int.Parse(schema.GetAttribute("ServerTemplate")))];
+                                    foreach (XmlElement field in schema["Fields"].ChildNodes)
+                                        if (!created.Fields.ContainsField(field.GetAttribute("Name")))
+                                            created.Fields.AddFieldAsXml(field.OuterXml);
+                                    continue;
+                                }
                                 // This stays Guid.Empty unless Lists.Add succeeds. The settings
                                 // block below uses that as its signal that a list exists.
                                 Guid guid = new Guid();

@@ -97,6 +97,7 @@ public class SPListCollection : SPBaseCollection<SPList>
     public SPList this[string strListName] => items.FirstOrDefault(l => l.Title == strListName) ?? items.FirstOrDefault(l => Eq(l.Title, strListName)) ?? throw new ArgumentException("List '" + strListName + "' does not exist at site with URL '" + web.Url + "'.");
     public SPList this[Guid uniqueID] => items.FirstOrDefault(l => l.ID == uniqueID) ?? throw new SPException("List does not exist. The page you selected contains a list that does not exist.");
     public Guid Add(string title, string description, string url, string strFeatureId, int templateType, string docTemplateType) => Create(title, description, url, (SPListTemplateType)templateType).ID;
+    public Guid Add(string title, string description, SPListTemplateType templateType) => Create(title, description, null, templateType).ID;
     /// <summary>Creates a list from its template type: URL Lists/Title (libraries: Title) unless
     /// given, the template's columns, content types, default view and forms.</summary>
     internal SPList Create(string title, string description, string url, SPListTemplateType type)

@@ -14,19 +14,19 @@ namespace MOSSControls.Tests
     /// <summary>Export and import jobs through the control's handlers, on a farm of two site collections.</summary>
     public class ExportImportTests
     {
-        const string A = "http://test/sites/a", B = "http://test/sites/b";
+        const string A = "http://test/sites/a", B = "http://test/sites/b", JobId = "0x0100A1B2C3D4E5F60718293A4B5C6D7E8F90";
         const string Farm = @"<Farm><FeatureDefinition Id='6e53d4c1-1e43-4c7c-9a2a-1b7c3f0a7e11' DisplayName='Branding' Scope='Web'/><WebApplication Name='W' Url='http://test'>
   <Site Url='http://test/sites/a'><User ID='1' LoginName='T\ann' Name='Ann' SiteAdmin='TRUE'/>
     <Web Title='A' Name=''><Feature Id='6e53d4c1-1e43-4c7c-9a2a-1b7c3f0a7e11'/><QuickLaunch><Node Title='Jobs' Url='/sites/a/Lists/Jobs'/></QuickLaunch>
       <Field ID='{5a3d1c2b-1111-4a4a-9b9b-000000000001}' Name='Status' DisplayName='Status' Type='Choice' Group='Demo'/>
-      <ContentType ID='0x0100AA' Name='Job' Group='Demo Types'><FieldRef Name='Status'/></ContentType><ContentType ID='0x0100AA01' Name='Late Job' Group='Demo Types'/>
+      <ContentType ID='" + JobId + @"' Name='Job' Group='Demo Types'><FieldRef Name='Status'/></ContentType><ContentType ID='" + JobId + @"01' Name='Late Job' Group='Demo Types'/>
       <List Title='Notes' Url='Lists/Notes' Template='100'/>
       <List Title='Jobs' Url='Lists/Jobs' Template='100' ContentTypesEnabled='TRUE' EnableVersioning='TRUE'><ContentType Ref='Job'/>
         <Field ID='{5a3d1c2b-1111-4a4a-9b9b-000000000002}' Name='Note' DisplayName='Note' Type='Lookup' List='Notes'/>
         <Item ID='1' ContentType='Job' Title='One' Status='Open'><Version Title='Uno'/></Item><Item ID='2' ContentType='Job' Title='Two, ""2""'/><Folder Name='F'/></List>
       <List Title='Docs' Url='Docs' Template='101'><File Name='a.txt' Content='new'><Version Label='1.0' Content='old' Title='Old'/></File></List>
       <Web Name='sub' Title='Sub'><List Title='SubList' Url='Lists/SubList' Template='100'/></Web></Web></Site>
-  <Site Url='http://test/sites/b'><User ID='1' LoginName='T\ann' Name='Ann' SiteAdmin='TRUE'/><Web Title='B' Name=''/></Site>
+  <Site Url='http://test/sites/b'><User ID='1' LoginName='T\ann' Name='Ann' SiteAdmin='TRUE'/><Web Title='B' Name=''><List Title='Inbox' Url='Lists/Inbox' Template='100'/></Web></Site>
 </WebApplication></Farm>";
 
         static void With(Action<SPSiteExplorer> body) => WithExplorer(body, null, Farm, A);
@@ -103,7 +103,7 @@ namespace MOSSControls.Tests
                 Sel(x, A, "Content Types/Demo Types/Job");
                 Assert.DoesNotContain("Parent=", Export(x, "mnuExportContentTypesOnly_Click"));
                 XmlNode schema = Xml(Export(x, "mnuExportContentTypesUsingSchemaXML_Click")).DocumentElement.FirstChild;
-                Assert.Equal("0 ContentType 0x0100AA", schema.Attributes.Count + " " + schema.FirstChild.Name + " " + schema.FirstChild.Attributes["ID"].Value);
+                Assert.Equal("0 ContentType " + JobId, schema.Attributes.Count + " " + schema.FirstChild.Name + " " + schema.FirstChild.Attributes["ID"].Value);
                 x.ExportContentTypesUseSimpleXML = false;
                 Assert.Contains("Parent=\"0x01\"", Export(x, "mnuExportContentTypesOnly_Click"));
                 Assert.DoesNotContain("Parent=", Export(x, "mnuExportContentTypesUsingSimpleXML_Click"));
@@ -232,6 +232,56 @@ namespace MOSSControls.Tests
                 Assert.True(jobs.EnableVersioning && jobs.ContentTypesEnabled);
                 Assert.Equal(new[] { "Item", "Folder", "Job" }, jobs.ContentTypes.Cast<SPContentType>().Select(c => c.Name));
                 Assert.Equal(new[] { "One Open", "Two, \"2\" " }, jobs.Items.Cast<SPListItem>().Select(i => i.Title + " " + i["Status"]));
+            });
+        }
+
+        [Theory]
+        [InlineData("mnuExportContentTypesUsingSchemaXML_Click", "mnuImportContentTypesUsingSchemaXML_Click")]
+        [InlineData("mnuExportContentTypesUsingSimpleXML_Click", "mnuImportContentTypesUsingSimpleXML_Click")]
+        public void ContentTypesImportFromTheFormatTheirEntrysExportWrites(string export, string import)
+        {
+            With(x =>
+            {
+                Sel(x, A, "Content Types/Demo Types");
+                string file = Temp(".xml");
+                Run(x, export, file);
+                x.RefreshTree(B);
+                Assert.Empty(On(x, B, "Content Types", import, file));
+                SPWeb web = new SPSite(B).RootWeb;
+                Assert.Equal("Item Job", web.ContentTypes["Job"].Parent.Name + " " + web.ContentTypes["Late Job"].Parent.Name);
+            });
+        }
+
+        [Fact]
+        public void ListSchemaXmlImportCreatesTheListWithTheFieldsOfItsSchema()
+        {
+            With(x =>
+            {
+                Sel(x, A, "Webs/A/SPList/Jobs");
+                string file = Temp(".xml");
+                Run(x, "mnuExportListSchemaXML_Click", file);
+                x.RefreshTree(B);
+                Assert.Empty(On(x, B, "Webs/B/SPList", "mnuImportListSchemaXML_Click", file));
+                SPList jobs = new SPSite(B).RootWeb.Lists["Jobs"];
+                Assert.Equal(SPListTemplateType.GenericList, jobs.BaseTemplate);
+                Assert.True(jobs.Fields.ContainsField("Status") && jobs.Fields.ContainsField("Note"));
+            });
+        }
+
+        [Fact]
+        public void ListByColumnsImportAddsTheColumnsTheListLacksAndReportsTheOthers()
+        {
+            With(x =>
+            {
+                Sel(x, A, "Webs/A/SPList/Jobs");
+                string file = Temp(".xml");
+                Run(x, "mnuExportListByColumns_Click", file);
+                x.RefreshTree(B);
+                List<string> shown = On(x, B, "Webs/B/SPList/Inbox", "mnuImportListByColumns_Click", file);
+                Assert.Contains(shown, t => t.StartsWith("Column '<Field") && t.Contains("Name=\"Title\"") && t.EndsWith("duplicate column already exists."));
+                SPList inbox = new SPSite(B).RootWeb.Lists["Inbox"];
+                Assert.True(inbox.Fields.ContainsField("Status") && inbox.Fields.ContainsField("Note"));
+                Assert.Equal(1, inbox.Fields.Cast<SPField>().Count(f => f.InternalName == "Title"));
             });
         }
 
