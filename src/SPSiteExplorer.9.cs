@@ -40,6 +40,10 @@ namespace MOSSControls
                     {
                         case "ContentType.Receivers":
                             {
+                                // The web services give nothing for this node, nor for the web's
+                                // event receivers or the column and content type fields nodes:
+                                // in that mode a click leaves them as they are.
+                                if (fUseWebServices) break;
                                 // Clearing first makes a repeated click rebuild the list instead
                                 // of appending duplicates. This applies to every category below
                                 // except "Web.Webs".
@@ -65,6 +69,7 @@ namespace MOSSControls
                             }
                         case "Web.Receivers":
                             {
+                                if (fUseWebServices) break;
                                 if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
                                 SPWeb w = e.Node.Parent.Tag as SPWeb;
                                 foreach (SPEventReceiverDefinition f in w.EventReceivers)
@@ -333,6 +338,8 @@ namespace MOSSControls
                         case "Web.GeneralContentTypes":
                             {
                                 if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
+                                // In web services mode the parent's tag is the web's URL.
+                                if (fUseWebServices) { BindContentTypesWS((string)e.Node.Parent.Tag, e.Node, false); break; }
                                 SPWeb w = e.Node.Parent.Tag as SPWeb;
                                 // The false argument is passed through to BindContentTypes
                                 // unchanged.
@@ -342,12 +349,14 @@ namespace MOSSControls
                         case "Web.Columns":
                             {
                                 if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
+                                if (fUseWebServices) { BindColumnsWS((string)e.Node.Parent.Tag, e.Node); break; }
                                 SPWeb w = e.Node.Parent.Tag as SPWeb;
                                 BindColumns(w, e.Node);
                                 break;
                             }
                         case "ContentType.Fields":
                             {
+                                if (fUseWebServices) break;
                                 if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
                                 SPContentType w1 = e.Node.Parent.Tag as SPContentType;
                                 foreach (SPField sp in w1.Fields)

@@ -48,6 +48,25 @@ namespace MOSSControls.Tests
         }
 
         [Fact]
+        public void AClickFillsAWebsColumnsThroughTheServicesAndLeavesAColumnGroupAsItIs()
+        {
+            string prefix = FreePrefix();
+            using (HttpListener server = SharePointServices.SoapServer.Start(prefix))
+            {
+                SiteExplorerTests.WithExplorer(explorer =>
+                {
+                    string url = prefix + "sites/t";
+                    explorer.UseWebServices = true;
+                    explorer.RefreshTree(url);
+                    TreeNode columns = SiteExplorerTests.Node(explorer, url, "Webs", "Root", "Columns"), group = SiteExplorerTests.Node(explorer, url, "Columns", "Custom Columns");
+                    Assert.Empty(Ui.Answering(f => DialogResult.OK, () => { SiteExplorerTests.Click(explorer, columns); SiteExplorerTests.Click(explorer, group); }, explorer.FindForm()));
+                    Assert.Equal(new[] { "Budget" }, Texts(SiteExplorerTests.Node(columns.Nodes, "Custom Columns")));
+                    Assert.Equal(new[] { "Budget" }, Texts(group));
+                });
+            }
+        }
+
+        [Fact]
         public void AServerThatDoesNotAnswerGivesTheErrorMessage()
         {
             SiteExplorerTests.WithExplorer(explorer =>
