@@ -64,6 +64,15 @@ namespace MOSSControls.Tests
             return File.ReadAllText(path);
         }
 
+        /// <summary>Runs an export handler on the node at path in site a into a new file, then loads site b; returns the file.</summary>
+        static string ExportToB(SPSiteExplorer x, string path, string handler)
+        {
+            string file = Temp(".xml");
+            On(x, A, path, handler, file);
+            x.RefreshTree(B);
+            return file;
+        }
+
         /// <summary>Exports site a's column group, content types (not simple), list Jobs and its items as CSV to files.</summary>
         static string[] ExportFromA(SPSiteExplorer x)
         {
@@ -242,11 +251,7 @@ namespace MOSSControls.Tests
         {
             With(x =>
             {
-                Sel(x, A, "Content Types/Demo Types");
-                string file = Temp(".xml");
-                Run(x, export, file);
-                x.RefreshTree(B);
-                Assert.Empty(On(x, B, "Content Types", import, file));
+                Assert.Empty(On(x, B, "Content Types", import, ExportToB(x, "Content Types/Demo Types", export)));
                 SPWeb web = new SPSite(B).RootWeb;
                 Assert.Equal("Item Job", web.ContentTypes["Job"].Parent.Name + " " + web.ContentTypes["Late Job"].Parent.Name);
             });
@@ -257,11 +262,7 @@ namespace MOSSControls.Tests
         {
             With(x =>
             {
-                Sel(x, A, "Webs/A/SPList/Jobs");
-                string file = Temp(".xml");
-                Run(x, "mnuExportListSchemaXML_Click", file);
-                x.RefreshTree(B);
-                Assert.Empty(On(x, B, "Webs/B/SPList", "mnuImportListSchemaXML_Click", file));
+                Assert.Empty(On(x, B, "Webs/B/SPList", "mnuImportListSchemaXML_Click", ExportToB(x, "Webs/A/SPList/Jobs", "mnuExportListSchemaXML_Click")));
                 SPList jobs = new SPSite(B).RootWeb.Lists["Jobs"];
                 Assert.Equal(SPListTemplateType.GenericList, jobs.BaseTemplate);
                 Assert.True(jobs.Fields.ContainsField("Status") && jobs.Fields.ContainsField("Note"));
@@ -273,11 +274,7 @@ namespace MOSSControls.Tests
         {
             With(x =>
             {
-                Sel(x, A, "Webs/A/SPList/Jobs");
-                string file = Temp(".xml");
-                Run(x, "mnuExportListByColumns_Click", file);
-                x.RefreshTree(B);
-                List<string> shown = On(x, B, "Webs/B/SPList/Inbox", "mnuImportListByColumns_Click", file);
+                List<string> shown = On(x, B, "Webs/B/SPList/Inbox", "mnuImportListByColumns_Click", ExportToB(x, "Webs/A/SPList/Jobs", "mnuExportListByColumns_Click"));
                 Assert.Contains(shown, t => t.StartsWith("Column '<Field") && t.Contains("Name=\"Title\"") && t.EndsWith("duplicate column already exists."));
                 SPList inbox = new SPSite(B).RootWeb.Lists["Inbox"];
                 Assert.True(inbox.Fields.ContainsField("Status") && inbox.Fields.ContainsField("Note"));

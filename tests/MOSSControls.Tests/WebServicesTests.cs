@@ -24,46 +24,47 @@ namespace MOSSControls.Tests
             return node.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
         }
 
-        [Fact]
-        public void UseWebServicesReadsTheSiteThroughTheSoapServices()
+        // Starts the stand-in SOAP server on a free port and runs body on an explorer that loaded its site in this mode.
+        static void WithServices(System.Action<SPSiteExplorer, string> body)
         {
             string prefix = FreePrefix();
             using (HttpListener server = SharePointServices.SoapServer.Start(prefix))
             {
                 SiteExplorerTests.WithExplorer(explorer =>
                 {
-                    string url = prefix + "sites/t";
                     explorer.UseWebServices = true;
-                    explorer.RefreshTree(url);
-                    TreeNode web = SiteExplorerTests.Node(explorer, url, "Webs", "Root");
-                    Assert.Equal(new[] { "Tasks (4)" }, Texts(SiteExplorerTests.Node(web.Nodes, "SPList")));
-                    TreeNode gallery = SiteExplorerTests.Node(web.Nodes, "Libraries", "Master Page Gallery");
-                    Assert.Equal("Master Page Gallery (0) (hidden)", gallery.Text);
-                    Assert.Equal(Color.Gray, gallery.ForeColor);
-                    Assert.Contains("Docs (1)", Texts(SiteExplorerTests.Node(web.Nodes, "Libraries")));
-                    Assert.Equal(new[] { "Budget" }, Texts(SiteExplorerTests.Node(explorer, url, "Columns", "Custom Columns")));
-                    Assert.Equal(new[] { "Project" }, Texts(SiteExplorerTests.Node(explorer, url, "Content Types", "Custom Types")));
+                    explorer.RefreshTree(prefix + "sites/t");
+                    body(explorer, prefix + "sites/t");
                 });
             }
         }
 
         [Fact]
+        public void UseWebServicesReadsTheSiteThroughTheSoapServices()
+        {
+            WithServices((explorer, url) =>
+            {
+                TreeNode web = SiteExplorerTests.Node(explorer, url, "Webs", "Root");
+                Assert.Equal(new[] { "Tasks (4)" }, Texts(SiteExplorerTests.Node(web.Nodes, "SPList")));
+                TreeNode gallery = SiteExplorerTests.Node(web.Nodes, "Libraries", "Master Page Gallery");
+                Assert.Equal("Master Page Gallery (0) (hidden)", gallery.Text);
+                Assert.Equal(Color.Gray, gallery.ForeColor);
+                Assert.Contains("Docs (1)", Texts(SiteExplorerTests.Node(web.Nodes, "Libraries")));
+                Assert.Equal(new[] { "Budget" }, Texts(SiteExplorerTests.Node(explorer, url, "Columns", "Custom Columns")));
+                Assert.Equal(new[] { "Project" }, Texts(SiteExplorerTests.Node(explorer, url, "Content Types", "Custom Types")));
+            });
+        }
+
+        [Fact]
         public void AClickFillsAWebsColumnsThroughTheServicesAndLeavesAColumnGroupAsItIs()
         {
-            string prefix = FreePrefix();
-            using (HttpListener server = SharePointServices.SoapServer.Start(prefix))
+            WithServices((explorer, url) =>
             {
-                SiteExplorerTests.WithExplorer(explorer =>
-                {
-                    string url = prefix + "sites/t";
-                    explorer.UseWebServices = true;
-                    explorer.RefreshTree(url);
-                    TreeNode columns = SiteExplorerTests.Node(explorer, url, "Webs", "Root", "Columns"), group = SiteExplorerTests.Node(explorer, url, "Columns", "Custom Columns");
-                    Assert.Empty(Ui.Answering(f => DialogResult.OK, () => { SiteExplorerTests.Click(explorer, columns); SiteExplorerTests.Click(explorer, group); }, explorer.FindForm()));
-                    Assert.Equal(new[] { "Budget" }, Texts(SiteExplorerTests.Node(columns.Nodes, "Custom Columns")));
-                    Assert.Equal(new[] { "Budget" }, Texts(group));
-                });
-            }
+                TreeNode columns = SiteExplorerTests.Node(explorer, url, "Webs", "Root", "Columns"), group = SiteExplorerTests.Node(explorer, url, "Columns", "Custom Columns");
+                Assert.Empty(Ui.Answering(f => DialogResult.OK, () => { SiteExplorerTests.Click(explorer, columns); SiteExplorerTests.Click(explorer, group); }, explorer.FindForm()));
+                Assert.Equal(new[] { "Budget" }, Texts(SiteExplorerTests.Node(columns.Nodes, "Custom Columns")));
+                Assert.Equal(new[] { "Budget" }, Texts(group));
+            });
         }
 
         [Fact]
