@@ -706,7 +706,7 @@ namespace MOSSControls
                     // multi-select list has no blank choice.
                     this.uLSData.Processes.Remove(String.Empty);
                     this.processesListBox.DataSource = this.uLSData.Processes;
-                    this.processesListBox.ClearSelected();
+                    this.processesListBox.SelectedItems.Clear();
 
                     this.areaComboBox.DataSource = this.uLSData.Areas;
                     this.categoryComboBox.DataSource = this.uLSData.Categories;
@@ -716,7 +716,7 @@ namespace MOSSControls
                     // box.
                     this.uLSData.Levels.Remove(String.Empty);
                     this.levelsListBox.DataSource = this.uLSData.Levels;
-                    this.levelsListBox.ClearSelected();
+                    this.levelsListBox.SelectedItems.Clear();
 
                     this.eventIdComboBox.DataSource = this.uLSData.EventIds;
 
