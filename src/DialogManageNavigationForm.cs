@@ -405,7 +405,7 @@ namespace MOSSControls
 		/// <param name="title"></param>
 		/// <param name="url"></param>
 		/// <param name="isExternal"></param>
-		protected void AddNavigationNode(SPNavigationNodeCollection parentNodesCol, string title, string url, bool isExternal, bool isHeading, string nodeType, string audience, string target)
+		protected SPNavigationNode AddNavigationNode(SPNavigationNodeCollection parentNodesCol, string title, string url, bool isExternal, bool isHeading, string nodeType, string audience, string target)
 		{
 			SPNavigationNode itemnav = new SPNavigationNode(title, url, isExternal);
 			// The node is added to the collection before its properties are set and Update is
@@ -435,6 +435,7 @@ namespace MOSSControls
 			}
 
 			itemnav.Update();
+			return itemnav;
 		}
 		
 		/// <summary>
@@ -687,7 +688,7 @@ namespace MOSSControls
 								string audience = element.HasAttribute(ProfileConstants.PROPERTY_TARGET_AUDIENCE) ? element.Attributes[ProfileConstants.PROPERTY_TARGET_AUDIENCE].Value : string.Empty;
 								string nodeType = element.HasAttribute(ProfileConstants.PROPERTY_TYPE) ? element.Attributes[ProfileConstants.PROPERTY_TYPE].Value : string.Empty;
 
-								AddNavigationNode(nodes, nodeTitle, url, isExternal, isHeading, nodeType, audience, target);
+								nodeToAdd = AddNavigationNode(nodes, nodeTitle, url, isExternal, isHeading, nodeType, audience, target);
 							}
 						}
 					}

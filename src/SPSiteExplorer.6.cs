@@ -67,10 +67,10 @@ namespace MOSSControls
         elField.SetAttribute("Sealed", field.Sealed.ToString().ToUpper());
       if (field.Hidden)
         elField.SetAttribute("Hidden", field.Hidden.ToString().ToUpper());
-      // A DefaultValue element is added only when the value is non-empty.
+      // A Default element is added only when the value is non-empty.
       if (!string.IsNullOrEmpty(field.DefaultValue))
       {
-        elDefaultValue = doc.CreateElement("DefaultValue");
+        elDefaultValue = doc.CreateElement("Default");
         elDefaultValue.InnerText = field.DefaultValue;
         elField.AppendChild(elDefaultValue);
       }
@@ -83,10 +83,10 @@ namespace MOSSControls
           elField.SetAttribute("FillInChoice", choiceField.FillInChoice.ToString().ToUpper());
           if (choiceField.Choices.Count > 0)
           {
-            XmlElement elChoices = doc.CreateElement("Options");
+            XmlElement elChoices = doc.CreateElement("CHOICES");
             foreach (string choice in choiceField.Choices)
             {
-              XmlElement elOption = doc.CreateElement("Option");
+              XmlElement elOption = doc.CreateElement("CHOICE");
               elOption.InnerText = choice;
               elChoices.AppendChild(elOption);
             }
@@ -98,10 +98,10 @@ namespace MOSSControls
           elField.SetAttribute("FillInChoice", multiChoiceField.FillInChoice.ToString().ToUpper());
           if (multiChoiceField.Choices.Count > 0)
           {
-            XmlElement elChoices = doc.CreateElement("Options");
+            XmlElement elChoices = doc.CreateElement("CHOICES");
             foreach (string choice in multiChoiceField.Choices)
             {
-              XmlElement elOption = doc.CreateElement("Option");
+              XmlElement elOption = doc.CreateElement("CHOICE");
               elOption.InnerText = choice;
               elChoices.AppendChild(elOption);
             }
@@ -219,10 +219,16 @@ namespace MOSSControls
     protected XmlDocument ExportContentType(string groupName)
     {
       XmlDocument doc = CreateXMLDoc();
+      List<SPContentType> types = new List<SPContentType>();
       foreach (TreeNode node in treeView.SelectedNode.Nodes)
       {
-        ExportContentType((SPContentType)node.Tag, doc);
+        types.Add((SPContentType)node.Tag);
       }
+      // A parent's ID is the start of its child's ID, so in ID order each parent comes before its
+      // children and the import finds it.
+      types.Sort((a, b) => string.Compare(a.Id.ToString(), b.Id.ToString(), StringComparison.OrdinalIgnoreCase));
+      foreach (SPContentType ct in types)
+        ExportContentType(ct, doc);
       return doc;
     }
     /// <summary>

@@ -198,7 +198,7 @@ namespace MOSSControls
                                     SPList created = web.Lists[web.Lists.Add(schema.GetAttribute("Title"), schema.GetAttribute("Description"), (SPListTemplateType)int.Parse(schema.GetAttribute("ServerTemplate")))];
                                     foreach (XmlElement field in schema["Fields"].ChildNodes)
                                         if (!created.Fields.ContainsField(field.GetAttribute("Name")))
-                                            created.Fields.AddFieldAsXml(field.OuterXml);
+                                            created.Fields.AddFieldAsXml(field.OuterXml.Replace(String.Format("xmlns=\"{0}\"", field.NamespaceURI), ""));
                                     continue;
                                 }
                                 // This stays Guid.Empty unless Lists.Add succeeds. The settings

@@ -18,8 +18,8 @@ namespace MOSSControls.Tests
         const string Farm = @"<Farm><FeatureDefinition Id='6e53d4c1-1e43-4c7c-9a2a-1b7c3f0a7e11' DisplayName='Branding' Scope='Web'/><WebApplication Name='W' Url='http://test'>
   <Site Url='http://test/sites/a'><User ID='1' LoginName='T\ann' Name='Ann' SiteAdmin='TRUE'/>
     <Web Title='A' Name=''><Feature Id='6e53d4c1-1e43-4c7c-9a2a-1b7c3f0a7e11'/><QuickLaunch><Node Title='Jobs' Url='/sites/a/Lists/Jobs'/></QuickLaunch>
-      <Field ID='{5a3d1c2b-1111-4a4a-9b9b-000000000001}' Name='Status' DisplayName='Status' Type='Choice' Group='Demo'/>
-      <ContentType ID='" + JobId + @"' Name='Job' Group='Demo Types'><FieldRef Name='Status'/></ContentType><ContentType ID='" + JobId + @"01' Name='Late Job' Group='Demo Types'/>
+      <Field ID='{5a3d1c2b-1111-4a4a-9b9b-000000000001}' Name='Status' DisplayName='Status' Type='Choice' Group='Demo'><Default>Open</Default><CHOICES><CHOICE>Open</CHOICE><CHOICE>Done</CHOICE></CHOICES></Field>
+      <ContentType ID='" + JobId + @"' Name='Job' Group='Demo Types'><FieldRef Name='Status'/></ContentType><ContentType ID='" + JobId + @"01' Name='Early Job' Group='Demo Types'/>
       <List Title='Notes' Url='Lists/Notes' Template='100'/>
       <List Title='Jobs' Url='Lists/Jobs' Template='100' ContentTypesEnabled='TRUE' EnableVersioning='TRUE'><ContentType Ref='Job'/>
         <Field ID='{5a3d1c2b-1111-4a4a-9b9b-000000000002}' Name='Note' DisplayName='Note' Type='Lookup' List='Notes'/>
@@ -36,6 +36,7 @@ namespace MOSSControls.Tests
         static string Temp(string ext) => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ext);
         static string Text(Form f) => (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) ?? f.Text;
         static XmlDocument Xml(string text) { XmlDocument doc = new XmlDocument(); doc.LoadXml(text); return doc; }
+        static string Choices(SPField field) => field.DefaultValue + ": " + string.Join(" ", ((SPFieldChoice)field).Choices.Cast<string>());
         static string[] Children(string xml) => Xml(xml).DocumentElement.ChildNodes.Cast<XmlNode>().Select(n => n.Name + " " + n.Attributes["Name"]?.Value).ToArray();
 
         /// <summary>Runs a handler, typing the paths into its file dialogs in turn; other forms are answered by other (default OK). Returns their texts.</summary>
@@ -120,9 +121,9 @@ namespace MOSSControls.Tests
                 XmlDocument preview = null;
                 x.OnExportPreview += (s, e) => preview = e.Data;
                 Sel(x, A, "Content Types/Demo Types");
-                Assert.Equal(new[] { "ContentType Job", "ContentType Late Job" }, Children(Export(x, "mnuExportContentTypesOnly_Click")));
+                Assert.Equal(new[] { "ContentType Job", "ContentType Early Job" }, Children(Export(x, "mnuExportContentTypesOnly_Click")));
                 Ui.Call(x, "miContentTypesFromSiteToFile_Click", x, EventArgs.Empty);
-                Assert.Equal(new[] { "ContentType Job", "ContentType Late Job" }, Children(preview.OuterXml));
+                Assert.Equal(new[] { "ContentType Job", "ContentType Early Job" }, Children(preview.OuterXml));
             });
         }
 
@@ -235,8 +236,9 @@ namespace MOSSControls.Tests
                 On(x, B, "Webs/B/SPList", "mnuImportListSchemaXML_Click", files[2]);
                 Assert.Equal(new[] { "2 items added to Jobs." }, On(x, B, "Webs/B/SPList/Jobs", "mnuImportListItemsCSV_Click", files[3]));
                 Assert.Equal(new[] { "preview ContentType", "import ContentType" }, events);
-                Assert.Equal("Item Job", web.ContentTypes["Job"].Parent.Name + " " + web.ContentTypes["Late Job"].Parent.Name);
+                Assert.Equal("Item Job", web.ContentTypes["Job"].Parent.Name + " " + web.ContentTypes["Early Job"].Parent.Name);
                 Assert.NotNull(web.ContentTypes["Job"].FieldLinks[web.Fields["Status"].Id]);
+                Assert.Equal("Open: Open Done", Choices(web.Fields["Status"]));
                 SPList jobs = web.Lists["Jobs"];
                 Assert.True(jobs.EnableVersioning && jobs.ContentTypesEnabled);
                 Assert.Equal(new[] { "Item", "Folder", "Job" }, jobs.ContentTypes.Cast<SPContentType>().Select(c => c.Name));
@@ -253,7 +255,7 @@ namespace MOSSControls.Tests
             {
                 Assert.Empty(On(x, B, "Content Types", import, ExportToB(x, "Content Types/Demo Types", export)));
                 SPWeb web = new SPSite(B).RootWeb;
-                Assert.Equal("Item Job", web.ContentTypes["Job"].Parent.Name + " " + web.ContentTypes["Late Job"].Parent.Name);
+                Assert.Equal("Item Job", web.ContentTypes["Job"].Parent.Name + " " + web.ContentTypes["Early Job"].Parent.Name);
             });
         }
 
@@ -266,6 +268,7 @@ namespace MOSSControls.Tests
                 SPList jobs = new SPSite(B).RootWeb.Lists["Jobs"];
                 Assert.Equal(SPListTemplateType.GenericList, jobs.BaseTemplate);
                 Assert.True(jobs.Fields.ContainsField("Status") && jobs.Fields.ContainsField("Note"));
+                Assert.Equal("Open: Open Done", Choices(jobs.Fields["Status"]));
             });
         }
 

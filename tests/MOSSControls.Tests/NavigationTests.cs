@@ -133,20 +133,23 @@ namespace MOSSControls.Tests
         }
 
         [Fact]
-        public void ExportedNavigationImportsBackUnderItsParentsMatchedByTitle()
+        public void ExportedNavigationImportsBackUnderItsParentsMatchedByTitleOrCreated()
         {
             WithDialog(dialog =>
             {
                 string file = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "exportNavigation.xml");
                 Press(dialog, "buttonCancel");
                 Assert.Contains("title=\"Issues\"", File.ReadAllText(file));
-                Web().Navigation.QuickLaunch[0].Children[1].Delete();
-                Select(dialog, "QuickLaunch");
-                Ui.Answering(Ui.FileName(file), () => Ui.Call(dialog, "ImportToolStripMenuItemClick", dialog, EventArgs.Empty), dialog, dialog.Owner);
-                Assert.Equal(new[] { "Lists", "Links" }, Titles(Web().Navigation.QuickLaunch));
-                Assert.Equal(new[] { "Tasks", "Issues" }, Titles(Web().Navigation.QuickLaunch[0].Children));
-                Assert.True(Web().Navigation.QuickLaunch[0].Children[1].IsExternal);
-                Assert.Equal(Web().Navigation.QuickLaunch[0].Children[1].Id.ToString(), SiteExplorerTests.Node(Tree(dialog).Nodes, "QuickLaunch", "Lists", "Issues").Name);
+                Web().Navigation.QuickLaunch[0].Delete();
+                for (int i = 0; i < 2; i++)
+                {
+                    Select(dialog, "QuickLaunch");
+                    Ui.Answering(Ui.FileName(file), () => Ui.Call(dialog, "ImportToolStripMenuItemClick", dialog, EventArgs.Empty), dialog, dialog.Owner);
+                }
+                Assert.Equal(new[] { "Links", "Lists" }, Titles(Web().Navigation.QuickLaunch));
+                Assert.Equal(new[] { "Tasks", "Issues" }, Titles(Web().Navigation.QuickLaunch[1].Children));
+                Assert.True(Web().Navigation.QuickLaunch[1].Children[1].IsExternal);
+                Assert.Equal(Web().Navigation.QuickLaunch[1].Children[1].Id.ToString(), SiteExplorerTests.Node(Tree(dialog).Nodes, "QuickLaunch", "Lists", "Issues").Name);
             });
         }
     }
