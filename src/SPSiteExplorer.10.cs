@@ -757,9 +757,9 @@ namespace MOSSControls
                 itemForm.List = (SPList)treeView.SelectedNode.Tag;
                 itemForm.IsBatchUpdate = true;
 
-                // Answering Yes asks for specific IDs. Answering No opens the batch form with no
+                // Answering No asks for specific IDs. Answering Yes opens the batch form with no
                 // Ids set.
-                if (MessageBox.Show("Choose all items? No select specific items!", string.Empty, MessageBoxButtons.YesNo) == DialogResult.Yes)
+                if (MessageBox.Show("Choose all items? No select specific items!", string.Empty, MessageBoxButtons.YesNo) == DialogResult.No)
                 {
                     DialogInputForm frm = new DialogInputForm();
                     frm.SelectedObject = new HelperContainerItemsSearch(null);

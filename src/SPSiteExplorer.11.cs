@@ -764,9 +764,8 @@ namespace MOSSControls
 				else if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null && treeView.SelectedNode.Tag is SPList)
 				{
 					SPList list = (SPList)treeView.SelectedNode.Tag;
-					// The using block disposes the list's ParentWeb once the form returns.
-					using (SPWeb web = list.ParentWeb)
-						ScanSitePermissions(web, (ISecurableObject)list);	
+					// The list's ParentWeb is the list's own, so it is not disposed here.
+					ScanSitePermissions(list.ParentWeb, (ISecurableObject)list);	
 				}
 			}
 			catch (Exception ex)

@@ -244,13 +244,13 @@ namespace MOSSControls.Tests
             With(x =>
             {
                 Right(x, "SPList", "Tasks");
-                Run(x, "miUpdateList", new Ask { Ids = "1;2", Dialog = Edit("Title", "Semi") });
+                Run(x, "miUpdateList", new Ask { Ids = "1;2", Boxes = new[] { N, OK }, Dialog = Edit("Title", "Semi") });
                 Assert.Equal("1:Semi,2:Semi,3:Three,5:Five", Items("Tasks"));
                 // "Pagination Mode" sends the changes through ProcessBatchData
                 Action<Form> batches = f => Field<CheckBox>(f, "cbAutomaticBatches").Checked = true;
-                Run(x, "miUpdateList", new Ask { Ids = "2,3", Dialog = Edit("Title", "Auto", batches) });
+                Run(x, "miUpdateList", new Ask { Ids = "2,3", Boxes = new[] { N, OK }, Dialog = Edit("Title", "Auto", batches) });
                 Assert.Equal("1:Semi,2:Auto,3:Auto,5:Five", Items("Tasks"));
-                Ask caml = new Ask { Boxes = new[] { N, OK }, Query = Where("Title", "Text", "Auto"), Dialog = Edit("Title", "Caml", f => { batches(f); Field<TextBox>(f, "tbRecordsPerBatch").Text = "1"; }) };
+                Ask caml = new Ask { Boxes = new[] { Y, OK }, Query = Where("Title", "Text", "Auto"), Dialog = Edit("Title", "Caml", f => { batches(f); Field<TextBox>(f, "tbRecordsPerBatch").Text = "1"; }) };
                 Assert.Equal("2 Item(s) Completed Successfully", Run(x, "miUpdateList", caml).Last());
                 Assert.Equal("1:Semi,2:Caml,3:Caml,5:Five", Items("Tasks"));
                 Right(x, "SPList", "Archive");
