@@ -423,11 +423,11 @@ namespace MOSSControls
                     treeView.SelectedNode.Tag as SPField != null||
                     treeView.SelectedNode.Tag as Term != null) //enable update on Term object
                 {
-                    frm.OnSelectedObjectUpdate += new EventHandler<DialogShowItemPropertiesForm.PropertyGridObjectUpdateEventArgs>(frm_OnSelectedObjectUpdate);
+                    TreeNode node = treeView.SelectedNode;
+                    frm.OnSelectedObjectUpdate += delegate(object s, DialogShowItemPropertiesForm.PropertyGridObjectUpdateEventArgs a) { frm_OnSelectedObjectUpdate(node, a); };
                 }
-                // Show is non-modal. The callback reads tvSiteExplorer.SelectedNode when it fires,
-                // so it acts on whatever node is selected at that moment, which may not be the
-                // node this form was opened for.
+                // Show is non-modal. The callback gets the node this form was opened for as its
+                // sender, so it acts on that node whatever node is selected when it fires.
                 frm.Show(this);
             }
         }
@@ -439,36 +439,38 @@ namespace MOSSControls
         /// <param name="e"></param>
         private void frm_OnSelectedObjectUpdate(object sender, DialogShowItemPropertiesForm.PropertyGridObjectUpdateEventArgs e)
         {
+            // The sender is the node the property form was opened for.
+            TreeNode node = (TreeNode)sender;
             //update Workflow Association
             
             try
             {
                 // Expects the tree shape association → folder node → owner. Parent.Parent must be
                 // the content type or list that owns the association.
-                if (treeView.SelectedNode.Tag is SPWorkflowAssociation)
+                if (node.Tag is SPWorkflowAssociation)
                 {
-                    if (treeView.SelectedNode.Parent.Parent.Tag is SPContentType)
+                    if (node.Parent.Parent.Tag is SPContentType)
                     {
                         //get parent container
-                        SPContentType myContentType = treeView.SelectedNode.Parent.Parent.Tag as SPContentType;
+                        SPContentType myContentType = node.Parent.Parent.Tag as SPContentType;
                         myContentType.WorkflowAssociations.Update((SPWorkflowAssociation)e.SelectedItem);
 
                         // Children are pushed only after the parent's own collection is updated.
                         if (MessageBox.Show("Update SPWorkflowAssociations childs?", "SPWorkflowAssociation", MessageBoxButtons.YesNo) == DialogResult.Yes)
                             myContentType.UpdateWorkflowAssociationsOnChildren();
                     }
-                    else if (treeView.SelectedNode.Parent.Parent.Tag is SPList)
+                    else if (node.Parent.Parent.Tag is SPList)
                     {
                         //get parent container
-                        SPList myList = treeView.SelectedNode.Parent.Parent.Tag as SPList;
+                        SPList myList = node.Parent.Parent.Tag as SPList;
                         myList.WorkflowAssociations.Update((SPWorkflowAssociation)e.SelectedItem);
                     }
                 }
 
                 //update content type
-                else if (treeView.SelectedNode.Tag is SPContentType)
+                else if (node.Tag is SPContentType)
                 {
-                    SPContentType myContentType = treeView.SelectedNode.Tag as SPContentType;
+                    SPContentType myContentType = node.Tag as SPContentType;
 
                     // Changes to columns, field links or the XML definition make the cached SOAP
                     // schema document stale, so it is deleted before saving.
@@ -516,9 +518,9 @@ namespace MOSSControls
                 }
 
                 //update Field
-                else if (treeView.SelectedNode.Tag is SPField)
+                else if (node.Tag is SPField)
                 {
-                    SPField myContentColumn = treeView.SelectedNode.Tag as SPField;
+                    SPField myContentColumn = node.Tag as SPField;
 
                     // Update(true) also pushes the field change to the places that use the field.
                     // Update() changes only the field itself.
@@ -529,9 +531,9 @@ namespace MOSSControls
                 }
 
                 //update Term for Managed Metadata feature
-                else if (treeView.SelectedNode.Tag  is Term)
+                else if (node.Tag  is Term)
                 {
-                    Term myTerm = treeView.SelectedNode.Tag as Term;
+                    Term myTerm = node.Tag as Term;
                     // Term edits are held in the term store until CommitAll is called. Without it
                     // the changes in the grid would be lost.
                     myTerm.TermStore.CommitAll();

@@ -293,9 +293,9 @@ namespace MOSSControls
                                         // Any child element at all clears every content type the
                                         // template gave the list. This happens even if no
                                         // ContentTypes element follows.
-                                        foreach (SPContentType type in list.ContentTypes)
+                                        for (int i = list.ContentTypes.Count - 1; i >= 0; i--)
                                         {
-                                            list.ContentTypes.Delete(type.Id);
+                                            list.ContentTypes.Delete(list.ContentTypes[i].Id);
                                         }
 
                                         foreach (XmlElement typesElement in element.ChildNodes)
@@ -378,7 +378,10 @@ namespace MOSSControls
                             if (scopeId.Length > 0)
                             {
                                 cmd.CommandText =
-                                    "update dbo.ContentTypeUsage set Definition = @definition where ManagedContentTypeId = @scopeId";
+                                    "update dbo.ContentTypeUsage set Definition = @definition where ManagedContentTypeId = @scopeId and ContentTypeId = CONVERT(varbinary(512), @contentTypeId, 1)";
+
+                                // The content type's ID ("0x...") is converted to the bytes its column holds.
+                                cmd.Parameters.AddWithValue("@contentTypeId", contentTypeId);
 
                                 // A null definition is written as SQL NULL, because AddWithValue
                                 // does not accept a plain null.
@@ -742,6 +745,7 @@ namespace MOSSControls
                     // Each recursive call replaces executionData, so the timing returned belongs
                     // to the last child, with EndTime set after the parent's delete.
                     RemoveWeb(child, cascadeDelete, out executionData);
+                    child.Dispose();
                 }
             }
 

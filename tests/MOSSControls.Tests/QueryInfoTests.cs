@@ -232,6 +232,12 @@ namespace MOSSControls.Tests
                 Assert.Equal("Price", web.Lists["Tasks"].Fields.GetFieldByInternalName("Budget").Title);
                 Assert.Equal("Review", web.ContentTypes["Sub Project"].WorkflowAssociations.Single().Name);
                 Assert.True(((Term)term.Tag).TermStore.LastModifiedDate > termSaved);
+                // the form saves the object it shows, though another node is selected meanwhile
+                tree.SelectedNode = Node(tree.Nodes, Site, "Content Types", "Custom", "Sub Project");
+                Form sub = (Form)Run(x, "miShowProperties_Click").Single();
+                tree.SelectedNode = project;
+                Seen(C<Button>(sub, "OkayButton").PerformClick, f => DialogResult.Yes);
+                Assert.Equal(new[] { 1, 1 }, new[] { web.ContentTypes["Project"].Version, web.ContentTypes["Sub Project"].Version });
             });
         }
 
