@@ -172,6 +172,7 @@ namespace MOSSControls
                     miExportContentTypesFromSite.Visible = false;
                     miSepExportColumnsAndContentTypes.Visible = false;
                     miImportColumns.Visible = false;
+                    miSepColumnsAndLists.Visible = false;
                     miExportListItem.Visible = false;
                     miExportContentTypesFromWeb.Visible = false;
                     miAddListPermission.Visible = false;
@@ -259,8 +260,7 @@ namespace MOSSControls
                         miCopyItemToClipboard.Enabled = true;
                         miCopyText.Enabled = true;
                         miImportColumns.Visible = true;
-                        // miSepColumnsAndLists is shown here but is not part of the reset above,
-                        // so it stays visible for later nodes once it has been shown.
+                        // miSepColumnsAndLists is shown here; the reset above hides it for other nodes.
                         miSepColumnsAndLists.Visible = true;
                         treeView.ContextMenuStrip = contextMenuStrip;
                     }
@@ -394,10 +394,10 @@ namespace MOSSControls
                     }
                 }
             }
-            else
+            else if (ex == null || ex.ContextMenu == null)
             {
                 // Any click that is not a right-click, or a right-click while useLogContextMenu is
-                // off, removes the strip. This also drops a menu a subscriber assigned above.
+                // off, removes the strip, unless a subscriber assigned its own menu above.
                 treeView.ContextMenuStrip = null;
             }
         }

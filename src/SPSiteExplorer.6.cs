@@ -127,7 +127,8 @@ namespace MOSSControls
               elLookup.SetAttribute("LookupList", lookupField.LookupList);
               // The list title is looked up through the lookup's own web id and the LookupList
               // GUID string. That web and that list have to be reachable from rk when exporting.
-              elLookup.SetAttribute("LookupListTitle", fSiteCollection.AllWebs[lookupField.LookupWebId].Lists[new Guid(lookupField.LookupList)].Title);
+              using (SPWeb lookupWeb = fSiteCollection.AllWebs[lookupField.LookupWebId])
+                elLookup.SetAttribute("LookupListTitle", lookupWeb.Lists[new Guid(lookupField.LookupList)].Title);
             }
             elLookup.SetAttribute("LookupWeb", Json.EncodeJsString(lookupField.LookupWebId.ToString()));
             elField.AppendChild(elLookup);
@@ -487,9 +488,9 @@ namespace MOSSControls
         if (dialog.FileName.Length > 0)
         {
           value = dialog.FileName;
-          // The full path of the chosen file is remembered and used as the starting point for the
+          // The folder of the chosen file is remembered and used as the starting point for the
           // next dialog.
-          OpenSaveFilePath = System.IO.Path.GetFullPath(dialog.FileName);
+          OpenSaveFilePath = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(dialog.FileName));
         }
       }
       finally
@@ -598,7 +599,7 @@ namespace MOSSControls
         if (dialog.FileName.Length > 0)
         {
           value = dialog.FileName;
-          OpenSaveFilePath = System.IO.Path.GetFullPath(dialog.FileName);
+          OpenSaveFilePath = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(dialog.FileName));
         }
       }
       finally
@@ -706,8 +707,9 @@ namespace MOSSControls
                         node.SetAttribute("List", Json.EncodeJsString(dlg.SelectedListId.ToString()));
                         node.SetAttribute("LookupWebId", spWeb.ID.ToString());
                       }
-                      // The dialog is closed whether the user confirmed or cancelled.
+                      // The dialog is closed and disposed whether the user confirmed or cancelled.
                       dlg.Close();
+                      dlg.Dispose();
                     }
                     // The default namespace declaration is removed from the single element's XML,
                     // so only the bare Field markup is added to the web.
