@@ -116,6 +116,7 @@ namespace MOSSControls
             {
                 public const string NODE_FIELDS = "Fields";
                 public const string NODE_EVENTRECEIVERS = "Event Receivers";
+                public const string NODE_PROPERTYBAG = "Properties";
                 public const string NODE_TEMPLATES = "Templates";
                 public const string NODE_LIST_ITEM = "{0}. {1} ({2})";
                 public const string NODE_COLUMNS = "Columns";

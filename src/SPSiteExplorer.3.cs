@@ -233,7 +233,7 @@ namespace MOSSControls
                     tSubFieldNode.Tag = Constants.TreeViewConstants.NodeTagConstants.TAG_ITEM_FIELD;
 
                     //Property Bag of List Item
-                    TreeNode tSubPropertyBagNode = tSubNode.Nodes.Add(Constants.TreeViewConstants.NodeTextConstants.NODE_EVENTRECEIVERS);
+                    TreeNode tSubPropertyBagNode = tSubNode.Nodes.Add(Constants.TreeViewConstants.NodeTextConstants.NODE_PROPERTYBAG);
                     tSubPropertyBagNode.Tag = Constants.TreeViewConstants.NodeTagConstants.TAG_ITEM_PROPERTYBAG;
 
                     //Security of List Item
@@ -259,9 +259,9 @@ namespace MOSSControls
         protected SPListItem GetRefreshedListItem(SPList spSelectedList, int id, Guid uniqueId, out ExecutionData executionData)
         {
             SPListItem item = null;
-            using (SPSite site = new SPSite(spSelectedList.ParentWeb.Site.ID))
+            SPSite site = new SPSite(spSelectedList.ParentWeb.Site.ID);
             {
-                using (SPWeb web = site.OpenWeb(spSelectedList.ParentWeb.ID))
+                SPWeb web = site.OpenWeb(spSelectedList.ParentWeb.ID);
                 {
                     SPList lookUpList = web.Lists[spSelectedList.ID];
                     executionData = new ExecutionData();
@@ -273,7 +273,7 @@ namespace MOSSControls
                     executionData.EndTime = DateTime.Now;
                 }
             }
-            // The returned item belongs to an SPWeb that is already disposed at this point.
+            // The new site and web are not disposed: the returned item is read and updated through them.
             return item;
         }
         #endregion
@@ -303,18 +303,18 @@ namespace MOSSControls
                     // most 1000 delete methods and the loop refetches until the list is empty.
                     query.RowLimit = 1000;
 
-                    // Disposes the list's ParentWeb, which belongs to spList and not to this
-                    // method.
-                    using (SPWeb web = spList.ParentWeb)
+                    // The list's ParentWeb belongs to spList and not to this method, so it is not
+                    // disposed here.
+                    SPWeb web = spList.ParentWeb;
                     {
                         StringBuilder innerBuilder = new StringBuilder();
 
                         string methodCommand = null;
-                        // Document libraries need the owsfilereg variable with the file URL; other
+                        // Document libraries need the owsfileref variable with the file URL; other
                         // lists are deleted by ID alone. The list ID is fixed into the template
                         // once, so {0} and {1} are filled per row.
                         if (spList.BaseTemplate == SPListTemplateType.DocumentLibrary)
-                            methodCommand = @"<Method><SetList Force='TRUE'>" + spList.ID + @"</SetList><SetVar Name='Cmd'>Delete</SetVar><SetVar Name='ID'>{0}</SetVar><SetVar Name='owsfilereg'>{1}</SetVar></Method>";
+                            methodCommand = @"<Method><SetList Force='TRUE'>" + spList.ID + @"</SetList><SetVar Name='Cmd'>Delete</SetVar><SetVar Name='ID'>{0}</SetVar><SetVar Name='owsfileref'>{1}</SetVar></Method>";
                         else
                             methodCommand = @"<Method><SetList Force='TRUE'>" + spList.ID + @"</SetList><SetVar Name='Cmd'>Delete</SetVar><SetVar Name='ID'>{0}</SetVar></Method>";
 
@@ -348,7 +348,7 @@ namespace MOSSControls
                                     if (spList.BaseTemplate == SPListTemplateType.DocumentLibrary)
                                     {
                                         // FileRef values may come as "id;#path"; only the part
-                                        // after the first ";#" goes into owsfilereg, and it is
+                                        // after the first ";#" goes into owsfileref, and it is
                                         // XML-escaped because it is placed inside the batch
                                         // markup.
                                         string strEncodedAbsWebAbsUrl = result.Rows[iRow]["FileRef"].ToString();
@@ -394,9 +394,9 @@ namespace MOSSControls
             }
             finally
             {
-                // These run even after an error or a "No" answer, so the success status and a
-                // possibly empty result document are still raised in those cases.
-                if (this.OnStatusChanged != null)
+                // These run even after an error or a "No" answer: the result document, possibly
+                // empty, is still raised, the success status only once the result is loaded.
+                if (this.OnStatusChanged != null && returnDocument.DocumentElement != null)
                 {
                     this.OnStatusChanged(this, new StatusChangedEventArgs(this.txtHost.Text, Constants.MessageConstants.SuccessMessages.RemovingListItemSuccess));
                 }
@@ -421,8 +421,8 @@ namespace MOSSControls
             // A null or empty ids array does nothing and raises no events.
             if (ids != null && ids.Length > 0)
             {
-                // Disposes the list's ParentWeb, which belongs to spList and not to this method.
-                using (SPWeb web = spList.ParentWeb)
+                // The list's ParentWeb belongs to spList, not to this method: it is not disposed.
+                SPWeb web = spList.ParentWeb;
                 {
                     int batchCount = 1000;
 
@@ -430,7 +430,7 @@ namespace MOSSControls
                     string methodCommand = null;
 
                     if (spList.BaseTemplate == SPListTemplateType.DocumentLibrary)
-                        methodCommand = @"<Method><SetList Force='TRUE'>" + spList.ID + @"</SetList><SetVar Name='Cmd'>Delete</SetVar><SetVar Name='ID'>{0}</SetVar><SetVar Name='owsfilereg'>{1}</SetVar></Method>";
+                        methodCommand = @"<Method><SetList Force='TRUE'>" + spList.ID + @"</SetList><SetVar Name='Cmd'>Delete</SetVar><SetVar Name='ID'>{0}</SetVar><SetVar Name='owsfileref'>{1}</SetVar></Method>";
                     else
                         methodCommand = @"<Method><SetList Force='TRUE'>" + spList.ID + @"</SetList><SetVar Name='Cmd'>Delete</SetVar><SetVar Name='ID'>{0}</SetVar></Method>";
 
@@ -446,15 +446,14 @@ namespace MOSSControls
                         {
                             if (spList.BaseTemplate == SPListTemplateType.DocumentLibrary)
                             {
-                                // The file URL here always starts empty, so the ";#" check never
-                                // matches and owsfilereg is always sent empty for document
-                                // libraries.
-                                string strEncodedAbsWebAbsUrl = string.Empty;
+                                // The file URL is read from the item's FileRef; as in the delete of
+                                // all items, only the part after a ";#" is sent, XML-escaped.
+                                string strEncodedAbsWebAbsUrl = spList.GetItemById(ids[iRow])["FileRef"].ToString();
                                 if (strEncodedAbsWebAbsUrl.IndexOf(";#") > -1)
                                 {
                                     strEncodedAbsWebAbsUrl = strEncodedAbsWebAbsUrl.Substring(strEncodedAbsWebAbsUrl.IndexOf(";#") + 2);
                                 }
-                                innerBuilder.Append(string.Format(methodCommand, ids[iRow].ToString(), strEncodedAbsWebAbsUrl));
+                                innerBuilder.Append(string.Format(methodCommand, ids[iRow].ToString(), System.Security.SecurityElement.Escape(strEncodedAbsWebAbsUrl)));
                             }
                             else
                                 innerBuilder.Append(string.Format(methodCommand, ids[iRow].ToString()));
@@ -591,6 +590,7 @@ namespace MOSSControls
                 dlg.Close();
                 if (bRefreshTree) this.RefreshTree();
             }
+            dlg.Dispose();
         }
         #endregion
 

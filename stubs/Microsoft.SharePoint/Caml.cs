@@ -220,7 +220,7 @@ internal static class Caml
     }
 
     /// <summary>SPWeb.ProcessBatchData: runs each Method (SetList, SetVar Cmd=Save|New|Delete,
-    /// ID and urn:schemas-microsoft-com:office:office#Field values) and reports one Result per Method.</summary>
+    /// ID, owsfileref and urn:schemas-microsoft-com:office:office#Field values) and reports one Result per Method.</summary>
     internal static string ProcessBatch(SPWeb web, string batch)
     {
         var b = XElement.Parse(batch);
@@ -243,6 +243,9 @@ internal static class Caml
                 if (SPBase.Eq(cmd, "Delete"))
                 {
                     item = list.FindItem(int.TryParse(id, out int d) ? d : -1) ?? throw new SPException("Item does not exist. It may have been deleted by another user.", unchecked((int)0x81020016));
+                    // A library's item is deleted through its file: owsfileref names the file's URL.
+                    if (list.BaseType == SPBaseType.DocumentLibrary && !SPBase.Eq((vars.TryGetValue("owsfileref", out string fr) ? fr : "").TrimStart('/'), ((string)item["FileRef"]).TrimStart('/')))
+                        throw new SPException("The file name you specified could not be used. It may be the name of an existing file or directory, or you may not have permission to access the file.");
                     item.Delete();
                 }
                 else if (SPBase.Eq(cmd, "Save") || SPBase.Eq(cmd, "New"))

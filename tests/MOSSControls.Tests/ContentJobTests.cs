@@ -203,6 +203,9 @@ namespace MOSSControls.Tests
                 Right(x, "Libraries", "Docs");
                 Run(x, "DeleteItemsBatch_Click", new Ask { Ids = "1\n9" });
                 Assert.Equal("2:", Items("Docs"));
+                // in a batch, each document is named by its file's URL
+                Call(x, "DeleteItemsBatch", List("Docs"), new[] { 2 });
+                Assert.Equal("", Items("Docs"));
                 Assert.Equal(new[] { "Remove all items of the list?" }, Run(x, "DeleteAllListItems_Click", new Ask()));
                 Assert.Equal(0, List("Docs").ItemCount);
             });
