@@ -297,8 +297,8 @@ namespace MOSSControls
 		}
 
 		/// <summary>
-		/// Scans from the principal's parent web, which is disposed in finally once the grid has
-		/// been filled.
+		/// Scans from the principal's parent web, which belongs to the principal and is not
+		/// disposed here.
 		/// </summary>
 		private void ScanSitePermissions(SPPrincipal principal)
 		{
@@ -306,7 +306,7 @@ namespace MOSSControls
 			DialogInputForm dlg = new DialogInputForm();
 			dlg.SelectedObject = new HelperContainerPrincipalScan(false, false, false, false);
 
-			dlg.ShowDialog(this);
+			if (dlg.ShowDialog(this) != DialogResult.OK) return;
 
 			HelperContainerPrincipalScan helper = (HelperContainerPrincipalScan)dlg.SelectedObject;
 
@@ -316,7 +316,6 @@ namespace MOSSControls
 				OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, CommonResource.CopyCacheReady));
 
 			SPWeb parentWeb = principal.ParentWeb;
-			try
 			{
 				DataTable tbl = CreatePermissionTable();
 				ScanSitePermissions(parentWeb, principal, tbl, helper);
@@ -333,11 +332,6 @@ namespace MOSSControls
 				else
 					MessageBox.Show(string.Format("No principal entries found for {0}", principal.Name));
 			}
-			finally
-			{
-				if (parentWeb != null)
-					parentWeb.Dispose();
-			}
 		}
 
 		private void ScanSitePermissions(SPWeb principal, ISecurableObject scope)
@@ -345,7 +339,7 @@ namespace MOSSControls
 			DialogInputForm dlg = new DialogInputForm();
 			dlg.SelectedObject = new HelperContainerPrincipalScan(false, false, false, false);
 
-			dlg.ShowDialog(this);
+			if (dlg.ShowDialog(this) != DialogResult.OK) return;
 
 			HelperContainerPrincipalScan helper = (HelperContainerPrincipalScan)dlg.SelectedObject;
 
@@ -353,8 +347,8 @@ namespace MOSSControls
 			if (OnStatusChanged != null)
 				OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, CommonResource.CopyCacheReady));
 
-			// Resolves the name typed in the dialog against all users of the web; nothing is shown
-			// when it cannot be resolved.
+			// Resolves the name typed in the dialog against all users and the groups of the web;
+			// nothing is shown when it cannot be resolved.
 			SPPrincipalInfo info = SPUtility.ResolvePrincipal(principal,
 				helper.Principal,
 				SPPrincipalType.All,
@@ -364,7 +358,7 @@ namespace MOSSControls
 			if (info != null)
 			{
 
-				SPPrincipal sppPrincipal = principal.AllUsers.GetByID(info.PrincipalId);
+				SPPrincipal sppPrincipal = info.PrincipalType == SPPrincipalType.SharePointGroup ? (SPPrincipal)principal.SiteGroups.GetByID(info.PrincipalId) : principal.AllUsers.GetByID(info.PrincipalId);
 				DataTable tbl = CreatePermissionTable();
 
 				// Only a list scope is scanned here; any other scope leaves the table empty and
@@ -410,9 +404,9 @@ namespace MOSSControls
 		}
 
 		/// <summary>
-		/// The column values are written shifted against their names: Scope gets Path, Path gets
-		/// the scope id, Principal gets the scope type, and PrincipalId gets a number for the scope
-		/// type. The grid sorts Scope then Path and hides the PrincipalId column.
+		/// Scope gets the scope type, Path the path, Principal the principal's name, and
+		/// PrincipalId a number for the scope type. The grid sorts Scope then Path and hides the
+		/// PrincipalId column.
 		/// </summary>
 		private void AddPrincipalToTable(ISecurableObject scope, SPPrincipal principal, DataTable tbl, bool add, string Web, string Path, string ScopeId, string ScopeType, string Group)
 		{
@@ -432,9 +426,9 @@ namespace MOSSControls
 					{
 						DataRow row = tbl.NewRow();
 						row["Web"] = Web;
-						row["Scope"] = Path;
-						row["Path"] = ScopeId;
-						row["Principal"] = ScopeType;
+						row["Scope"] = ScopeType;
+						row["Path"] = Path;
+						row["Principal"] = principal.Name;
 						// Web=1, Document Library=2, Folder=3, Item=4, anything else 100.
 						switch (ScopeType)
 						{
@@ -607,10 +601,11 @@ namespace MOSSControls
 						{
 							string key = fd.Id.ToString();
 							if (!string.IsNullOrEmpty(fd.DisplayName))
-								key = string.Copy(fd.DisplayName) + " Not activated";
+								key = string.Copy(fd.DisplayName);
 
-							if (lstf.Contains(key))
+							if (lstf.Contains(key + " Not activated"))
 								key = string.Format("{0} [{1}]", key, fd.Id.ToString());
+							key += " Not activated";
 
 							lstf.Add(key);
 							dkey.Add(key, fd.Id);

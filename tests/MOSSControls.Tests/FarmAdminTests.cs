@@ -287,6 +287,18 @@ namespace MOSSControls.Tests
             });
         }
 
+        // Inactive definitions without a display name, or whose name another inactive one has, are listed green.
+        [Fact]
+        public void InactiveFeatureDefinitionsWithoutOrWithARepeatedNameAreListed()
+        {
+            string defs = "<FeatureDefinition Id='aaaaaaaa-0000-0000-0000-000000000005' Scope='Site'/><FeatureDefinition Id='aaaaaaaa-0000-0000-0000-000000000006' DisplayName='Twin' Scope='Site'/><FeatureDefinition Id='aaaaaaaa-0000-0000-0000-000000000007' DisplayName='Twin' Scope='Site'/>";
+            SiteExplorerTests.WithExplorer(x =>
+            {
+                Assert.Empty(Run(x, () => Click(x, At(x, "Site Collection Features")), OK));
+                Assert.Equal(3, At(x, "Site Collection Features").Nodes.Cast<TreeNode>().Count(n => n.Tag is SPFeatureDefinition && n.ForeColor == System.Drawing.Color.Green));
+            }, null, FarmXml.Replace("<Server Name='SP01'/>", "<Server Name='SP01'/>" + defs), Url);
+        }
+
         [Fact]
         public void RefreshAllListsEveryWebApplicationWithItsSiteCollections()
         {

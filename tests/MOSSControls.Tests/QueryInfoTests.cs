@@ -285,6 +285,7 @@ namespace MOSSControls.Tests
                 grid = Grid(Run(x, "ManagePermissions_Click", Input<HelperContainerPrincipalScan>(h => { h.Principal = "bob"; h.AllowItemScan = true; }))[1]);
                 Assert.Equal(new[] { "Tasks", "First", "Second", "Old" }, Cells(grid, "Web"));
                 Assert.Equal("Contribute", Cells(grid, "Role").Distinct().Single());
+                Assert.Equal("No principal entries found for Owners", Run(x, "ManagePermissions_Click", Input<HelperContainerPrincipalScan>(h => h.Principal = "Owners"))[1]);
                 tree.SelectedNode = Node(Click(x, Node(root.Nodes, "Groups")).Nodes, "Owners");
                 Assert.Equal(new[] { "Master Page Gallery", "Docs", "" }, Cells(Grid(Run(x, "ManageGroupPermissions_Click")[1]), "Web"));
                 tree.SelectedNode = Node(Click(x, Node(root.Nodes, "Site Users")).Nodes, "Cy");
