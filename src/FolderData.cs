@@ -18,12 +18,11 @@ namespace MOSSControls
                 {
                     if (a != null && b != null)
                         return String.Compare(a.Name, b.Name);
-                    // Two null folders compare as -1 rather than 0, so the order is not symmetric
-                    // for nulls.
+                    // Two null folders compare as equal.
                     if ((a != null))
                         return 1;
                     else
-                        return -1;
+                        return (b != null) ? -1 : 0;
                 }
             }
 

@@ -126,8 +126,9 @@ Activated on:
             node.ImageIndex = 0;
             node.SelectedImageIndex = 0;
 
-            // ParentWeb is wrapped in using, so it is disposed at the end of this block.
-            using (SPWeb web = folder.ParentWeb)
+            // ParentWeb belongs to the folder and is still used by the caller and the tree: it
+            // is not disposed here.
+            SPWeb web = folder.ParentWeb;
             {
                 if (web.Lists[folder.ParentListId].BaseType == SPBaseType.DocumentLibrary)
                 {
