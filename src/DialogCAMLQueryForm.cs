@@ -531,7 +531,7 @@ namespace MOSSControls
                 switch (((FieldWrapper)cmbFields.SelectedItem).Field.TypeAsString)
                 {
                     case "DateTime":
-                        fieldValueType = "IncludeTimeValue=\"false\"";
+                        fieldValueType = " IncludeTimeValue=\"false\"";
                         DateTime dtTmp;
                         if (true == DateTime.TryParse(fieldValueString, out dtTmp))
                         {
@@ -565,15 +565,18 @@ namespace MOSSControls
                         break;
                 }
 
-                // Append the operation to the query
+                // Insert the operation as the first condition of the query's And element, or
+                // append it to a query that has none
                 if (-1 != txtQuery.Text.IndexOf("<And>"))
                 {
-                    txtQuery.Text = string.Format("{0}<And>{1}{2}{3}",
+                    txtQuery.Text = string.Format("{0}<And>{2}{3}{1}",
                         txtQuery.Text.Substring(0, txtQuery.Text.IndexOf("<And>")),
-                        txtQuery.Text.Substring(txtQuery.Text.IndexOf("<And>")),
+                        txtQuery.Text.Substring(txtQuery.Text.IndexOf("<And>") + "<And>".Length),
                         Environment.NewLine,
                         operationString);
                 }
+                else
+                    txtQuery.Text = string.Format("{0}{1}{2}", txtQuery.Text, Environment.NewLine, operationString);
             }
         }
 
@@ -631,20 +634,12 @@ namespace MOSSControls
 
                 if (null != spList)
                 {
-                    // The list's ParentWeb is disposed here after use. A web passed in by the
-                    // caller is left for the caller to dispose.
+                    // The list's ParentWeb belongs to the list, and a web passed in by the caller
+                    // to the caller: neither is disposed here.
                     SPWeb listParentWeb = spList.ParentWeb;
-                    try
-                    {
-                        executionData.StartTime = DateTime.Now;
-                        dataTable = listParentWeb.GetSiteData(query);
-                        executionData.EndTime = DateTime.Now;
-                    }
-                    finally
-                    {
-                        if (null != listParentWeb)
-                            listParentWeb.Dispose();
-                    }
+                    executionData.StartTime = DateTime.Now;
+                    dataTable = listParentWeb.GetSiteData(query);
+                    executionData.EndTime = DateTime.Now;
                 }
                 else if (null != spWeb)
                 {
@@ -706,7 +701,9 @@ namespace MOSSControls
                 }
             }
 
-            queryStarted = false;
+            // A linked query (bindGrid false) is still running and clears the flag itself.
+            if (true == bindGrid)
+                queryStarted = false;
 
             // Return the results
             return dataTable;
@@ -767,8 +764,10 @@ namespace MOSSControls
 
                     #endregion
 
-                    // Each valid mapping adds a relation named "LinkedRelations". Passing false
-                    // creates no constraints, so the key columns need not be unique.
+                    // The valid mappings make one relation named "LinkedRelations" on all their
+                    // columns, rebuilt as each is added. Passing false creates no constraints, so
+                    // the key columns need not be unique.
+                    List<DataColumn> parentColumns = new List<DataColumn>(), childColumns = new List<DataColumn>();
                     foreach (MappedFieldWrapper mappedFieldWrapperItem in lstBoxMaps.Items)
                     {
                         // Add the relation
@@ -777,16 +776,20 @@ namespace MOSSControls
                         {
                             // With the parent-table option set, the linked source is the parent
                             // side of the relation. GetChildRows below then returns the matching
-                            // rows of this query's table.
+                            // rows of this query's table; without it, GetParentRows does.
+                            parentColumns.Add(dtParentTable.Columns[mappedFieldWrapperItem.DataSourceField]);
+                            childColumns.Add(dsRelation.Tables["[Child]"].Columns[mappedFieldWrapperItem.LinkedDataSourceField]);
+                            if (dsRelation.Relations.Contains("LinkedRelations"))
+                                dsRelation.Relations.Remove("LinkedRelations");
                             if (true == _linkedQueryIsParentTable)
                                 dsRelation.Relations.Add("LinkedRelations",
-                                    dsRelation.Tables["[Child]"].Columns[mappedFieldWrapperItem.LinkedDataSourceField],
-                                    dtParentTable.Columns[mappedFieldWrapperItem.DataSourceField],
+                                    childColumns.ToArray(),
+                                    parentColumns.ToArray(),
                                     false);
                             else
                                 dsRelation.Relations.Add("LinkedRelations",
-                                    dtParentTable.Columns[mappedFieldWrapperItem.DataSourceField],
-                                    dsRelation.Tables["[Child]"].Columns[mappedFieldWrapperItem.LinkedDataSourceField],
+                                    parentColumns.ToArray(),
+                                    childColumns.ToArray(),
                                     false);
                         }
                         else
@@ -808,9 +811,14 @@ namespace MOSSControls
                     foreach (DataRow drChildTableRow in dsRelation.Tables["[Child]"].Rows)
                     {
                         Application.DoEvents();
+                        // A Cancel click, read here, ends the query without a result.
+                        if (true == cancelQuery)
+                            return;
                         // For each linked-source row, the matching rows of this query's table are
-                        // found through the relation.
-                        DataRow[] drRows = drChildTableRow.GetChildRows("LinkedRelations");
+                        // found through the relation; with no valid mapping there is none.
+                        DataRow[] drRows = !dsRelation.Relations.Contains("LinkedRelations") ? null
+                            : true == _linkedQueryIsParentTable ? drChildTableRow.GetChildRows("LinkedRelations")
+                            : drChildTableRow.GetParentRows("LinkedRelations");
 
                         if (null != drRows
                             && drRows.Length > 0)

@@ -103,6 +103,12 @@ namespace MOSSControls.Tests
                 Set(caml, "txtViewFields", "<FieldRef Name='Title'/>");
                 Run(caml, "cmdExecute_Click");
                 Assert.Equal(new[] { "Old" }, Rows(caml, "Title"));
+                // A condition on a date goes first into the query's And element, as well-formed XML.
+                Set(caml, "txtQuery", "<Where><And><IsNotNull><FieldRef Name='Title'/></IsNotNull></And></Where>");
+                Pick(C<ComboBox>(caml, "cmbFields"), "Modified -");
+                C<ComboBox>(caml, "cmbFieldRelation").SelectedItem = "<BeginsWith>";
+                Ui.Call(caml, "cmdAddLogic_Click", caml, EventArgs.Empty);
+                Assert.Equal(new[] { "BeginsWith", "IsNotNull" }, System.Xml.Linq.XElement.Parse(C<TextBox>(caml, "txtQuery").Text).Element("And").Elements().Select(e => e.Name.LocalName));
             });
         }
 
@@ -150,6 +156,18 @@ namespace MOSSControls.Tests
                 Assert.Empty(Run(linked, "cmdExecute_Click"));
                 Assert.Equal(new[] { "1", "2" }, Rows(linked, "Linked_ID"));
                 Assert.Equal(Rows(linked, "Title"), Rows(linked, "Linked_Title"));
+                // Two mappings with the linked table as the child side make one relation on both.
+                linked.LinkedQueryIsParentTable = false;
+                Pick(C<ListBox>(linked, "lstBoxField"), "Title -");
+                C<ListBox>(linked, "lstBoxLinkedField").SelectedItem = "Title";
+                Ui.Call(linked, "cmdMapField_Click", linked, EventArgs.Empty);
+                Assert.Empty(Run(linked, "cmdExecute_Click"));
+                Assert.Equal(new[] { "1", "2" }, Rows(linked, "Linked_ID"));
+                // With no mapping nothing joins; a Cancel click during the run ends it with no other run.
+                C<ListBox>(linked, "lstBoxMaps").Items.Clear();
+                Assert.Equal(new object[] { "No query results to display!" }, Run(linked, "cmdExecute_Click"));
+                linked.BeginInvoke(new Action(() => Ui.Call(linked, "cmdExecute_Click", linked, EventArgs.Empty)));
+                Assert.Empty(Run(linked, "cmdExecute_Click"));
             });
         }
 
