@@ -192,6 +192,7 @@ namespace MOSSControls
                             // user pressed cancel or pressed the close button
                             this.Close();
                         }
+                        d.Dispose();
                     }
                 }
 
@@ -358,7 +359,7 @@ namespace MOSSControls
         private void cbReadHiddenFields_CheckedChanged(object sender, EventArgs e)
         {
             cbFields.Items.Clear();
-            if (isBatchUpdate && dbList != null)
+            if ((isBatchUpdate || isBatchAdd) && dbList != null)
             {
                 foreach (SPField f in dbList.Fields)
                 {
@@ -553,7 +554,7 @@ namespace MOSSControls
                                 if (dr["value"].ToString().IndexOf("$id") > -1)
                                     item[dr["key"] as string] = (dr["value"] as string).Replace("$id", id.ToString());
                                 if (dr["value"].ToString().IndexOf("$same") > -1)
-                                    item[dr["key"] as string] = (dr["value"] as string).Replace("$same", RandomNumberStr(10));
+                                    item[dr["key"] as string] = (dr["value"] as string).Replace("$id", id.ToString()).Replace("$same", RandomNumberStr(10));
                             }
                             else
                                 item[dr["key"] as string] = (dr["value"] as string);
@@ -788,7 +789,7 @@ namespace MOSSControls
                             // All Method elements collected for this page go to the server in a
                             // single ProcessBatchData call.
                             string str = batchWeb.ProcessBatchData(xmlInput);
-                            sbBatch.AppendFormat(str);
+                            sbBatch.Append(str);
                         }
                     }
                     else
@@ -814,11 +815,13 @@ namespace MOSSControls
                         {
                             xmlInput = string.Format(xCaml, sbUpdates.ToString());
                             string str = batchWeb.ProcessBatchData(xmlInput);
-                            sbBatch.AppendFormat(str);
+                            sbBatch.Append(str);
+                            // the next page sends its own Method elements only
+                            sbUpdates.Length = 0;
                         }
                         // Approval after a batch goes through File.Approve for every draft or
-                        // pending item on the page.
-                        if (cbModeration.Checked)
+                        // pending file on the page, where the list uses content approval.
+                        if (cbModeration.Checked && dbList.EnableModeration)
                         {
                             // handle cleanup tasks
                             for (int i = 0; i < lic.Count; i++)
@@ -826,7 +829,7 @@ namespace MOSSControls
                                 if (lic[i].ModerationInformation.Status == SPModerationStatusType.Draft ||
                                     lic[i].ModerationInformation.Status == SPModerationStatusType.Pending)
                                 {
-                                    lic[i].File.Approve(tbModerationComment.Text);
+                                    if (lic[i].File != null) lic[i].File.Approve(tbModerationComment.Text);
                                 }
                             }
                         }
@@ -838,7 +841,7 @@ namespace MOSSControls
             }
             finally
             {
-                if (batchWeb != null) batchWeb.Dispose();
+                // batchWeb belongs to dbList, which the caller owns: it is not disposed here
             }
             MessageBox.Show(string.Format("{0} Item(s) Completed Successfully", successes));
             return sbBatch.ToString();
@@ -940,7 +943,7 @@ namespace MOSSControls
                         }
                     }
                     finally {
-                        if (web != null) web.Dispose();
+                        // web belongs to dbList, which the caller owns: it is not disposed here
                         ; }
                 }
             }

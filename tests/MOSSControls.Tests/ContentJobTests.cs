@@ -250,14 +250,27 @@ namespace MOSSControls.Tests
                 Action<Form> batches = f => Field<CheckBox>(f, "cbAutomaticBatches").Checked = true;
                 Run(x, "miUpdateList", new Ask { Ids = "2,3", Dialog = Edit("Title", "Auto", batches) });
                 Assert.Equal("1:Semi,2:Auto,3:Auto,5:Five", Items("Tasks"));
-                Ask caml = new Ask { Boxes = new[] { N, OK }, Query = Where("Title", "Text", "Auto"), Dialog = Edit("Title", "Caml", f => { batches(f); Field<TextBox>(f, "tbRecordsPerBatch").Text = "1"; }) };
+                // approval checked on a list without it; each page sends its own items once (one version each)
+                List("Tasks").EnableVersioning = true;
+                int versions = List("Tasks").GetItemById(2).Versions.Count;
+                Ask caml = new Ask { Boxes = new[] { N, OK }, Query = Where("Title", "Text", "Auto"), Dialog = Edit("Title", "Caml", f => { batches(f); Field<TextBox>(f, "tbRecordsPerBatch").Text = "1"; Field<CheckBox>(f, "cbModeration").Checked = true; }) };
                 Assert.Equal("2 Item(s) Completed Successfully", Run(x, "miUpdateList", caml).Last());
                 Assert.Equal("1:Semi,2:Caml,3:Caml,5:Five", Items("Tasks"));
+                Assert.Equal(versions + 1, List("Tasks").GetItemById(2).Versions.Count);
                 Right(x, "SPList", "Archive");
                 Run(x, "miCreateNewItem", new Ask { Dialog = Edit("Title", "New $id", f => Field<TextBox>(f, "tbRecordsPerBatch").Text = "3") });
                 Assert.Equal("1:New 0,2:New 1,3:New 2", Items("Archive"));
                 Run(x, "miCreateNewItem", new Ask { Dialog = Edit("Title", "S $same", f => Field<TextBox>(f, "tbRecordsPerBatch").Text = "1") });
                 Assert.Matches("^S [a-zA-Z0-9]{10}$", List("Archive").Items[3].Title);
+                // Toggling "Display Read Only Fields" in batch add lists the fields again.
+                using (DialogEditItemForm add = new DialogEditItemForm { List = List("Archive"), IsBatchCreate = true })
+                {
+                    add.Show();
+                    ComboBox fields = Field<ComboBox>(add, "cbFields");
+                    int shown = fields.Items.Count;
+                    Field<CheckBox>(add, "cbReadHiddenFields").Checked = false;
+                    Assert.True(shown > 0 && fields.Items.Count == shown);
+                }
             });
         }
 
