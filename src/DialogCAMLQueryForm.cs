@@ -552,8 +552,12 @@ namespace MOSSControls
                     case "NotEqual":
                     case "BeginsWith":
                     case "Contains":
+                        // The element is the relation's CAML name: GreaterThan is Gt, and so on.
+                        Dictionary<string, string> camlNames = new Dictionary<string, string> {
+                            { "GreaterThan", "Gt" }, { "GreaterThanOrEqual", "Geq" }, { "LessThan", "Lt" }, { "LessThanOrEqual", "Leq" },
+                            { "Equal", "Eq" }, { "NotEqual", "Neq" }, { "BeginsWith", "BeginsWith" }, { "Contains", "Contains" } };
                         operationString = string.Format("<{0}><FieldRef Name=\'{1}\' /><Value Type=\'{2}\'{4}>{3}</Value></{0}>",
-                            fieldInternalName,
+                            camlNames[fieldInternalName],
                             ((FieldWrapper)cmbFields.SelectedItem).Field.InternalName,
                             ((FieldWrapper)cmbFields.SelectedItem).Field.TypeAsString,
                             fieldValueString, fieldValueType);

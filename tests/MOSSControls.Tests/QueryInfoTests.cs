@@ -103,12 +103,12 @@ namespace MOSSControls.Tests
                 Set(caml, "txtViewFields", "<FieldRef Name='Title'/>");
                 Run(caml, "cmdExecute_Click");
                 Assert.Equal(new[] { "Old" }, Rows(caml, "Title"));
-                // A condition on a date goes first into the query's And element, as well-formed XML.
+                // A condition on a date goes first into the query's And element, as well-formed CAML.
                 Set(caml, "txtQuery", "<Where><And><IsNotNull><FieldRef Name='Title'/></IsNotNull></And></Where>");
                 Pick(C<ComboBox>(caml, "cmbFields"), "Modified -");
-                C<ComboBox>(caml, "cmbFieldRelation").SelectedItem = "<BeginsWith>";
+                C<ComboBox>(caml, "cmbFieldRelation").SelectedItem = "<LessThan>";
                 Ui.Call(caml, "cmdAddLogic_Click", caml, EventArgs.Empty);
-                Assert.Equal(new[] { "BeginsWith", "IsNotNull" }, System.Xml.Linq.XElement.Parse(C<TextBox>(caml, "txtQuery").Text).Element("And").Elements().Select(e => e.Name.LocalName));
+                Assert.Equal(new[] { "Lt", "IsNotNull" }, System.Xml.Linq.XElement.Parse(C<TextBox>(caml, "txtQuery").Text).Element("And").Elements().Select(e => e.Name.LocalName));
             });
         }
 
