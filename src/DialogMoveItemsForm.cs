@@ -414,6 +414,8 @@ namespace MOSSControls
         private void DialogMoveItemsForm_Load(object sender, EventArgs args)
         {
             if (isCopyTask) this.Text = "Move item to... (copy)";
+            // A single item's list gives the web and the kind of list the destination tree shows.
+            if (item != null && list == null && folder == null) list = item.ParentList;
             if (list != null)
             {
                 using (SPWeb tmpWeb = list.ParentWeb)
@@ -429,10 +431,11 @@ namespace MOSSControls
                 webUrl = tmpWeb.Url;
                 list = tmpWeb.Lists[folder.ParentListId];
             }
-            bool retrievedBatchUpdateQuery = false;
-            // Answering Yes selects items by explicit IDs; No selects them by a CAML query against
-            // the list.
-            if (MessageBox.Show("Do you want to filter items prior to executing the batch update?", string.Empty, MessageBoxButtons.YesNo) == DialogResult.Yes)
+            // A single-item move needs no filter, so its destination tree is loaded at once.
+            bool retrievedBatchUpdateQuery = !isBatchUpdate;
+            // For a batch, answering Yes selects items by explicit IDs; No selects them by a CAML
+            // query against the list.
+            if (isBatchUpdate && MessageBox.Show("Do you want to filter items prior to executing the batch update?", string.Empty, MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 DialogInputForm dif = new DialogInputForm();
                 dif.SelectedObject = new HelperContainerItemsSearch(null);
@@ -470,7 +473,7 @@ namespace MOSSControls
                 }
                 dif.Close();
             }
-            else
+            else if (isBatchUpdate)
             {
                 DialogCAMLQueryForm dcqf = new DialogCAMLQueryForm();
                 dcqf.ExecuteQuery = false;
@@ -533,12 +536,13 @@ namespace MOSSControls
                     // Document library items are copied as files; other list items are rebuilt
                     // field by field in the destination list, since they have no file content of
                     // their own.
+                    SPListItem copiedItem = null;
                     if (isCopyTask)
                     {
                         if (item.ParentList.BaseType == SPBaseType.DocumentLibrary)
                             file.CopyTo(newUrl, true);
                         else
-                            CopyListItem(web, item, url);
+                            copiedItem = CopyListItem(web, item, url);
                     }
                     else file.MoveTo(newUrl, SPMoveOperations.Overwrite);
 
@@ -547,10 +551,10 @@ namespace MOSSControls
                     {
                         try
                         {
-                            // file.Item is read after the move or copy, so the re-save below acts
-                            // on whatever item the file object now points to, using the versioning
-                            // mode picked in the radio panel.
-                            SPListItem newItem = file.Item;
+                            // The re-save below acts on the moved item, or on the copy (whose
+                            // source is deleted afterwards), using the versioning mode picked in
+                            // the radio panel.
+                            SPListItem newItem = !isCopyTask ? file.Item : copiedItem ?? web.GetFile(newUrl).Item;
                             // The panel holding these choices is only enabled while "Delete after
                             // copying" is checked, matching the deleteAfterCopy guard around this
                             // block.
@@ -576,6 +580,7 @@ namespace MOSSControls
                             // returnCode, so the item still counts as moved in the batch totals.
                             sbResults.AppendFormat("***WARNING.  Item with Id {0} and url {1} has been successfully moved to {2} but could not have its modified values updated due to the following. Exception Details - {3} {4} {4}", item.ID, item.Url, url, ex.ToString(), Environment.NewLine);
                         }
+                        if (isCopyTask) item.Delete();
                     }
                 }
                 else
@@ -634,9 +639,10 @@ namespace MOSSControls
                 }
                 else
                 {
-                    // The query is repeated because moved items leave the source result set; each
-                    // pass takes up to rowLimit rows, e.g. 2,500 matches with a limit of 1000 need
-                    // three or more passes.
+                    // The query is repeated page by page, since copied items stay in the source
+                    // result set; each pass takes up to rowLimit rows, e.g. 2,500 matches with a
+                    // limit of 1000 need three or more passes.
+                    SPListItemCollectionPosition position = null;
                     do
                     {
                         SPQuery query = new SPQuery();
@@ -644,7 +650,9 @@ namespace MOSSControls
                         if (this.isRecursiveQuery) query.ViewAttributes = "Scope=\"Recursive\"";
                         if (folder != null) query.Folder = folder;
                         query.RowLimit = rowLimit;
+                        query.ListItemCollectionPosition = position;
                         SPListItemCollection items = list.GetItems(query);
+                        position = items.ListItemCollectionPosition;
                         count = items.Count;
                         tryCount = 0;
                         // Iterates backwards so items moved out of the collection during the loop

@@ -285,6 +285,26 @@ namespace MOSSControls.Tests
         }
 
         [Fact]
+        public void CopyTakesEveryPageAndDeletesTheSourceWhenAskedAndASingleItemMovesWithoutFilterDialogs()
+        {
+            With(x =>
+            {
+                List<string> results = new List<string>();
+                Func<Form, bool> copy = f => { Field<TextBox>(f, "tbTimeLimit").Text = "1"; return Move(results, "SPList", "Archive")(f); };
+                Right(x, "SPList", "Tasks");
+                Run(x, "miCopyMoveItems", new Ask { Boxes = new[] { N, OK }, Query = "<Where><Lt><FieldRef Name='ID'/><Value Type='Counter'>3</Value></Lt></Where>", Dialog = copy });
+                Assert.Equal("1:One,2:Two", Items("Archive"));
+                Run(x, "miCopyMoveItems", new Ask { Boxes = new[] { N, OK }, Query = Where("ID", "Counter", "3"), Dialog = f => { Field<CheckBox>(f, "chkDeleteAfterCopy").Checked = true; return copy(f); } });
+                Assert.Equal("1:One,2:Two,3:Three", Items("Archive"));
+                Assert.Equal("1:One,2:Two,5:Five", Items("Tasks"));
+                Ask single = new Ask { Ids = "1,", Dialog = Move(results, "SPList", "Tasks", "Folders", "Done") };
+                Answering(single.Answer, () => new DialogMoveItemsForm { Item = List("Tasks").GetItemById(1) }.ShowDialog(x), x.FindForm());
+                Assert.DoesNotContain("DialogInputForm", single.Seen);
+                Assert.Equal("Lists/Tasks/Done/1_.000", List("Tasks").GetItemById(1).Url);
+            });
+        }
+
+        [Fact]
         public void TheRecycleBinIsMovedToTheSecondStageAndEmptiedForTheWebAndTheSite()
         {
             With(x =>
