@@ -114,7 +114,7 @@ namespace MOSSControls
 		/// <param name="node"></param>
 		protected void AddNode(TreeNode node)
 		{
-			if ((node.Tag != null) &&
+			if ((node != null) && (node.Tag != null) &&
 			    (
 			     (node.Tag is SPWeb) ||
 			     (node.Tag is SPList) ||
@@ -655,8 +655,10 @@ namespace MOSSControls
 		/// </summary>
 		protected void Import(XmlElement element, string navigationKey, SPNavigationNodeCollection nodes)
 		{
-			// Initialisiere SPWeb
-			RefreshSPWeb();
+			// Initialisiere SPWeb: only the top call, so the recursive calls keep the web that owns
+			// the collection they were passed.
+			if (nodes == null)
+				RefreshSPWeb();
 
 
 			try {

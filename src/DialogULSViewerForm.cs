@@ -773,12 +773,13 @@ namespace MOSSControls
         }
 
         /// <summary>
-        /// Searches only when the detail box has text. Starts one row after the current row.
+        /// Searches the messages for the correlation box's text, only when that box and the detail
+        /// box have text. Starts one row after the current row.
         /// </summary>
         private void findNextButton_Click(object sender, EventArgs e)
         {
             // find next from current
-            if (!String.IsNullOrEmpty(this.messageDetailTextBox.Text))
+            if (!String.IsNullOrEmpty(this.messageDetailTextBox.Text) && !String.IsNullOrEmpty(this.correlationTextBox.Text))
             {
                 int index = FindFirst(this.correlationTextBox.Text, this.uLSDataGridView.CurrentRow.Index >= 0 ?
                     this.uLSDataGridView.CurrentRow.Index+ 1 : 0);
@@ -797,7 +798,7 @@ namespace MOSSControls
         /// </summary>
         private void findPreviousButton_Click(object sender, EventArgs e)
         {
-            if (!String.IsNullOrEmpty(this.messageDetailTextBox.Text))
+            if (!String.IsNullOrEmpty(this.messageDetailTextBox.Text) && !String.IsNullOrEmpty(this.correlationTextBox.Text))
             {
                 for (int index = this.uLSDataGridView.CurrentRow.Index - 1; index >= 0; index--)
                 {

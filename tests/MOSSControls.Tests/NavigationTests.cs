@@ -99,6 +99,18 @@ namespace MOSSControls.Tests
         }
 
         [Fact]
+        public void AddWithNothingSelectedInTheExplorerAddsNothing()
+        {
+            WithDialog(dialog =>
+            {
+                Ui.Field<TreeView>(Ui.Field<SPSiteExplorer>(dialog, "spSiteExplorer"), "treeView").SelectedNode = null;
+                Select(dialog, "QuickLaunch", "Links");
+                Press(dialog, "buttonAdd");
+                Assert.Equal(0, Web().Navigation.QuickLaunch[1].Children.Count);
+            });
+        }
+
+        [Fact]
         public void MoveButtonsReorderAndEditAndLabelEditRename()
         {
             WithDialog(dialog =>

@@ -153,6 +153,17 @@ namespace MOSSControls.Tests
         }
 
         [Fact]
+        public void NextWithAnEmptyCorrelationBoxStays()
+        {
+            WithViewer(WriteLogs(), viewer =>
+            {
+                Select(viewer, 0);
+                Assert.Null(Press(viewer, "findNextButton"));
+                Assert.Equal(0, CurrentRow(viewer));
+            });
+        }
+
+        [Fact]
         public void PreviousMovesToTheEarlierMatchingMessage()
         {
             WithViewer(WriteLogs(), viewer =>
