@@ -543,6 +543,7 @@ namespace MOSSControls
 				}
 			}
 			dlgInput.Close();
+			dlgInput.Dispose();
 
 			return retVal;
 		}
@@ -594,6 +595,7 @@ namespace MOSSControls
 							spNavNode.Update();
 						}
 						dlgInput.Close();
+						dlgInput.Dispose();
 
 						BindSiteNavigation(spNavNode.Id.ToString());
 					}
@@ -639,7 +641,7 @@ namespace MOSSControls
 			if (ofd.ShowDialog() == DialogResult.OK) {
 				try {
 					xmlContent.Load(ofd.FileName);
-					Import(xmlContent.DocumentElement, null, null);
+					Import(xmlContent.DocumentElement, nodeKeyToImport, null);
 					BindSiteNavigation(nodeKeyToImport);
 				} catch (Exception anyError) {
 					MessageBox.Show(anyError.Message);
@@ -700,6 +702,9 @@ namespace MOSSControls
 					// The cast assumes every child is an element. Any other node type, such as a
 					// comment, throws and is reported by the catch.
 					foreach (XmlElement el in element.ChildNodes) {
+						// The menu other than the one chosen for the import is skipped.
+						if ((el.Name == KEY_QUICK_LAUNCH && navigationKey == KEY_TOP_NAVIGATION_BAR) || (el.Name == KEY_TOP_NAVIGATION_BAR && navigationKey == KEY_QUICK_LAUNCH))
+							continue;
 						if (el.Name == KEY_QUICK_LAUNCH)
 							Import(el, el.Name, spWeb.Navigation.QuickLaunch);
 						else if (el.Name == KEY_TOP_NAVIGATION_BAR)

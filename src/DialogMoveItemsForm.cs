@@ -396,6 +396,8 @@ namespace MOSSControls
                         {
                             if (MoveItem(tmp, item, currentFolderInSidebar, chkDeleteAfterCopy.Checked, updateMethod, IsCopyTask))
                                 MessageBox.Show("Item has been successfully moved");
+                            else
+                                MessageBox.Show(sbResults.ToString());
                             Close();
                         }
                     }
@@ -444,8 +446,9 @@ namespace MOSSControls
                     string ids = ((HelperContainerItemsSearch)dif.SelectedObject).Ids;
                     string[] strArrIds;
                     // Commas take precedence: text containing both commas and newlines is split
-                    // only on commas, and one lone ID with neither delimiter is rejected.
-                    if (ids.IndexOf(",") > -1)
+                    // only on commas; one lone ID is taken as it is, other text with neither
+                    // delimiter is rejected.
+                    if (ids.IndexOf(",") > -1 || int.TryParse(ids, out int loneId))
                     {
                         strArrIds = ids.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     }
@@ -524,10 +527,10 @@ namespace MOSSControls
             try
             {
                 //checking if paths are the same
-                string compareUrl = item.Url;
-                // item.Url is site-relative without a leading slash while the destination is
-                // server-relative with one; prefixing makes the two comparable, and the comparison
-                // is case-insensitive.
+                string compareUrl = web.ServerRelativeUrl.TrimEnd('/') + "/" + item.Url;
+                // item.Url is site-relative while the destination is server-relative; prefixing
+                // the web's server-relative URL makes the two comparable, and the comparison is
+                // case-insensitive.
                 if (!compareUrl.StartsWith("/")) compareUrl = "/" + compareUrl;
                 if (!newUrl.ToLower().Equals(compareUrl.ToLower()))
                 {
@@ -591,7 +594,7 @@ namespace MOSSControls
             catch (Exception ex)
             {
                 // Any failure before the log line for success marks the item as not moved; the
-                // caller counts only true results.
+                // caller counts it as an error.
                 returnCode = false;
                 sbResults.AppendFormat("***EXCEPTION - Item with Id {0} and url {1} could not be moved to {2} because {3}.{4}", item.ID, item.Url, url, ex.ToString(), Environment.NewLine);
             }
@@ -629,6 +632,8 @@ namespace MOSSControls
                             if (item != null)
                                 if (MoveItem(web, item, newFolderUrl, deleteAfterCopy, updateMethod, isCopyTask))
                                     updated++;
+                                else
+                                    errors++;
                         }
                         catch (Exception ex)
                         {
@@ -667,6 +672,8 @@ namespace MOSSControls
                                     updated++;
                                     tryCount++;
                                 }
+                                else
+                                    errors++;
                             }
                         }
                     } while (count > 0 && tryCount > 0);

@@ -444,6 +444,10 @@ namespace MOSSControls
         {
             StringBuilder filter = new StringBuilder();
 
+            // No file loaded or no rows read: there is no view to filter.
+            if (this.uLSDataView == null)
+                return;
+
             try
             {
                 bool filterStatementSpecified = false;

@@ -20,6 +20,7 @@ namespace MOSSControls
         /// </summary>
         public static DataTable FillDataTable(string fileName)
         {
+            StreamReader srUlsFile = null;
             try
             {
                 DataTable dtUlsData = new DataTable("ULS Data");
@@ -35,7 +36,7 @@ namespace MOSSControls
                 // FileShare.ReadWrite lets a log that is still being written by another process be
                 // opened.
                 FileStream fsUlsFile = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                StreamReader srUlsFile = new StreamReader(fsUlsFile);
+                srUlsFile = new StreamReader(fsUlsFile);
                 string[] filecolumns = srUlsFile.ReadLine().Split('\t');
                 CultureInfo enus = CultureInfo.CreateSpecificCulture("en-US");
                 // A line with an unparsable timestamp is dropped without a message. A line that
@@ -59,7 +60,8 @@ namespace MOSSControls
                             }
                             if (DateTime.TryParse(lineColumns[0], enus, DateTimeStyles.None, out validDate))
                             {
-                                lineColumns[0] = validDate.ToString();
+                                // The round-trip format keeps the fractions of a second.
+                                lineColumns[0] = validDate.ToString("o");
                                 if (c2IsTimestampContd)
                                 {
                                     try
@@ -100,6 +102,11 @@ namespace MOSSControls
             catch (Exception exc)
             {
                 throw exc;
+            }
+            finally
+            {
+                // Releases the file when a read fails too, e.g. an empty file with no header.
+                if (srUlsFile != null) srUlsFile.Dispose();
             }
         }
 

@@ -275,7 +275,7 @@ namespace MOSSControls.Tests
                 Assert.Equal("1:Three", Items("Archive"));
                 Assert.Equal(5, List("Tasks").ItemCount);
                 // an item of a list moves only inside its list
-                Assert.Equal("0 items have been moved, 0 errors", Run(x, "miMoveItem", new Ask { Ids = "3,9", Boxes = new[] { Y, OK }, Dialog = Move(results, "SPList", "Archive") }).Last());
+                Assert.Equal("0 items have been moved, 1 errors", Run(x, "miMoveItem", new Ask { Ids = "3,9", Boxes = new[] { Y, OK }, Dialog = Move(results, "SPList", "Archive") }).Last());
                 Assert.Contains("***EXCEPTION - Item with Id 3", results[2]);
                 Assert.Contains("INVALID ID - there was no record with id 9", results[2]);
                 Right(x, "Libraries", "Docs", "Folders");
