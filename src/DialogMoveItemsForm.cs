@@ -396,6 +396,8 @@ namespace MOSSControls
                         {
                             if (MoveItem(tmp, item, currentFolderInSidebar, chkDeleteAfterCopy.Checked, updateMethod, IsCopyTask))
                                 MessageBox.Show("Item has been successfully moved");
+                            else
+                                MessageBox.Show(sbResults.ToString());
                             Close();
                         }
                     }
@@ -414,6 +416,8 @@ namespace MOSSControls
         private void DialogMoveItemsForm_Load(object sender, EventArgs args)
         {
             if (isCopyTask) this.Text = "Move item to... (copy)";
+            // A single item's list gives the web and the kind of list the destination tree shows.
+            if (item != null && list == null && folder == null) list = item.ParentList;
             if (list != null)
             {
                 using (SPWeb tmpWeb = list.ParentWeb)
@@ -429,10 +433,11 @@ namespace MOSSControls
                 webUrl = tmpWeb.Url;
                 list = tmpWeb.Lists[folder.ParentListId];
             }
-            bool retrievedBatchUpdateQuery = false;
-            // Answering Yes selects items by explicit IDs; No selects them by a CAML query against
-            // the list.
-            if (MessageBox.Show("Do you want to filter items prior to executing the batch update?", string.Empty, MessageBoxButtons.YesNo) == DialogResult.Yes)
+            // A single-item move needs no filter, so its destination tree is loaded at once.
+            bool retrievedBatchUpdateQuery = !isBatchUpdate;
+            // For a batch, answering Yes selects items by explicit IDs; No selects them by a CAML
+            // query against the list.
+            if (isBatchUpdate && MessageBox.Show("Do you want to filter items prior to executing the batch update?", string.Empty, MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 DialogInputForm dif = new DialogInputForm();
                 dif.SelectedObject = new HelperContainerItemsSearch(null);
@@ -441,8 +446,9 @@ namespace MOSSControls
                     string ids = ((HelperContainerItemsSearch)dif.SelectedObject).Ids;
                     string[] strArrIds;
                     // Commas take precedence: text containing both commas and newlines is split
-                    // only on commas, and one lone ID with neither delimiter is rejected.
-                    if (ids.IndexOf(",") > -1)
+                    // only on commas; one lone ID is taken as it is, other text with neither
+                    // delimiter is rejected.
+                    if (ids.IndexOf(",") > -1 || int.TryParse(ids, out int loneId))
                     {
                         strArrIds = ids.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     }
@@ -470,7 +476,7 @@ namespace MOSSControls
                 }
                 dif.Close();
             }
-            else
+            else if (isBatchUpdate)
             {
                 DialogCAMLQueryForm dcqf = new DialogCAMLQueryForm();
                 dcqf.ExecuteQuery = false;
@@ -521,10 +527,10 @@ namespace MOSSControls
             try
             {
                 //checking if paths are the same
-                string compareUrl = item.Url;
-                // item.Url is site-relative without a leading slash while the destination is
-                // server-relative with one; prefixing makes the two comparable, and the comparison
-                // is case-insensitive.
+                string compareUrl = web.ServerRelativeUrl.TrimEnd('/') + "/" + item.Url;
+                // item.Url is site-relative while the destination is server-relative; prefixing
+                // the web's server-relative URL makes the two comparable, and the comparison is
+                // case-insensitive.
                 if (!compareUrl.StartsWith("/")) compareUrl = "/" + compareUrl;
                 if (!newUrl.ToLower().Equals(compareUrl.ToLower()))
                 {
@@ -533,12 +539,13 @@ namespace MOSSControls
                     // Document library items are copied as files; other list items are rebuilt
                     // field by field in the destination list, since they have no file content of
                     // their own.
+                    SPListItem copiedItem = null;
                     if (isCopyTask)
                     {
                         if (item.ParentList.BaseType == SPBaseType.DocumentLibrary)
                             file.CopyTo(newUrl, true);
                         else
-                            CopyListItem(web, item, url);
+                            copiedItem = CopyListItem(web, item, url);
                     }
                     else file.MoveTo(newUrl, SPMoveOperations.Overwrite);
 
@@ -547,10 +554,10 @@ namespace MOSSControls
                     {
                         try
                         {
-                            // file.Item is read after the move or copy, so the re-save below acts
-                            // on whatever item the file object now points to, using the versioning
-                            // mode picked in the radio panel.
-                            SPListItem newItem = file.Item;
+                            // The re-save below acts on the moved item, or on the copy (whose
+                            // source is deleted afterwards), using the versioning mode picked in
+                            // the radio panel.
+                            SPListItem newItem = !isCopyTask ? file.Item : copiedItem ?? web.GetFile(newUrl).Item;
                             // The panel holding these choices is only enabled while "Delete after
                             // copying" is checked, matching the deleteAfterCopy guard around this
                             // block.
@@ -576,6 +583,7 @@ namespace MOSSControls
                             // returnCode, so the item still counts as moved in the batch totals.
                             sbResults.AppendFormat("***WARNING.  Item with Id {0} and url {1} has been successfully moved to {2} but could not have its modified values updated due to the following. Exception Details - {3} {4} {4}", item.ID, item.Url, url, ex.ToString(), Environment.NewLine);
                         }
+                        if (isCopyTask) item.Delete();
                     }
                 }
                 else
@@ -586,7 +594,7 @@ namespace MOSSControls
             catch (Exception ex)
             {
                 // Any failure before the log line for success marks the item as not moved; the
-                // caller counts only true results.
+                // caller counts it as an error.
                 returnCode = false;
                 sbResults.AppendFormat("***EXCEPTION - Item with Id {0} and url {1} could not be moved to {2} because {3}.{4}", item.ID, item.Url, url, ex.ToString(), Environment.NewLine);
             }
@@ -624,6 +632,8 @@ namespace MOSSControls
                             if (item != null)
                                 if (MoveItem(web, item, newFolderUrl, deleteAfterCopy, updateMethod, isCopyTask))
                                     updated++;
+                                else
+                                    errors++;
                         }
                         catch (Exception ex)
                         {
@@ -634,9 +644,10 @@ namespace MOSSControls
                 }
                 else
                 {
-                    // The query is repeated because moved items leave the source result set; each
-                    // pass takes up to rowLimit rows, e.g. 2,500 matches with a limit of 1000 need
-                    // three or more passes.
+                    // The query is repeated page by page, since copied items stay in the source
+                    // result set; each pass takes up to rowLimit rows, e.g. 2,500 matches with a
+                    // limit of 1000 need three or more passes.
+                    SPListItemCollectionPosition position = null;
                     do
                     {
                         SPQuery query = new SPQuery();
@@ -644,7 +655,9 @@ namespace MOSSControls
                         if (this.isRecursiveQuery) query.ViewAttributes = "Scope=\"Recursive\"";
                         if (folder != null) query.Folder = folder;
                         query.RowLimit = rowLimit;
+                        query.ListItemCollectionPosition = position;
                         SPListItemCollection items = list.GetItems(query);
+                        position = items.ListItemCollectionPosition;
                         count = items.Count;
                         tryCount = 0;
                         // Iterates backwards so items moved out of the collection during the loop
@@ -659,6 +672,8 @@ namespace MOSSControls
                                     updated++;
                                     tryCount++;
                                 }
+                                else
+                                    errors++;
                             }
                         }
                     } while (count > 0 && tryCount > 0);

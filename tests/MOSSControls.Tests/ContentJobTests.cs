@@ -291,12 +291,32 @@ namespace MOSSControls.Tests
                 Assert.Equal("1:Three", Items("Archive"));
                 Assert.Equal(5, List("Tasks").ItemCount);
                 // an item of a list moves only inside its list
-                Assert.Equal("0 items have been moved, 0 errors", Run(x, "miMoveItem", new Ask { Ids = "3,9", Boxes = new[] { Y, OK }, Dialog = Move(results, "SPList", "Archive") }).Last());
+                Assert.Equal("0 items have been moved, 1 errors", Run(x, "miMoveItem", new Ask { Ids = "3,9", Boxes = new[] { Y, OK }, Dialog = Move(results, "SPList", "Archive") }).Last());
                 Assert.Contains("***EXCEPTION - Item with Id 3", results[2]);
                 Assert.Contains("INVALID ID - there was no record with id 9", results[2]);
                 Right(x, "Libraries", "Docs", "Folders");
                 Run(x, "miMoveItem", new Ask { Ids = "1,", Dialog = Move(results, "Libraries", "Docs", "Folders", "Old") });
                 Assert.Equal("Docs/Old/a.txt", List("Docs").Items[0].Url);
+            });
+        }
+
+        [Fact]
+        public void CopyTakesEveryPageAndDeletesTheSourceWhenAskedAndASingleItemMovesWithoutFilterDialogs()
+        {
+            With(x =>
+            {
+                List<string> results = new List<string>();
+                Func<Form, bool> copy = f => { Field<TextBox>(f, "tbTimeLimit").Text = "1"; return Move(results, "SPList", "Archive")(f); };
+                Right(x, "SPList", "Tasks");
+                Run(x, "miCopyMoveItems", new Ask { Boxes = new[] { N, OK }, Query = "<Where><Lt><FieldRef Name='ID'/><Value Type='Counter'>3</Value></Lt></Where>", Dialog = copy });
+                Assert.Equal("1:One,2:Two", Items("Archive"));
+                Run(x, "miCopyMoveItems", new Ask { Boxes = new[] { N, OK }, Query = Where("ID", "Counter", "3"), Dialog = f => { Field<CheckBox>(f, "chkDeleteAfterCopy").Checked = true; return copy(f); } });
+                Assert.Equal("1:One,2:Two,3:Three", Items("Archive"));
+                Assert.Equal("1:One,2:Two,5:Five", Items("Tasks"));
+                Ask single = new Ask { Ids = "1,", Dialog = Move(results, "SPList", "Tasks", "Folders", "Done") };
+                Answering(single.Answer, () => new DialogMoveItemsForm { Item = List("Tasks").GetItemById(1) }.ShowDialog(x), x.FindForm());
+                Assert.DoesNotContain("DialogInputForm", single.Seen);
+                Assert.Equal("Lists/Tasks/Done/1_.000", List("Tasks").GetItemById(1).Url);
             });
         }
 
