@@ -390,9 +390,9 @@ namespace MOSSControls
                     }
                     if (item != null)
                     {
-                        // item.Web is disposed after the single move, and the dialog closes
-                        // whether or not the move succeeded.
-                        using (SPWeb tmp = item.Web)
+                        // item.Web belongs to the item and is not disposed here; the dialog
+                        // closes whether or not the move succeeded.
+                        SPWeb tmp = item.Web;
                         {
                             if (MoveItem(tmp, item, currentFolderInSidebar, chkDeleteAfterCopy.Checked, updateMethod, IsCopyTask))
                                 MessageBox.Show("Item has been successfully moved");
@@ -420,14 +420,15 @@ namespace MOSSControls
             if (item != null && list == null && folder == null) list = item.ParentList;
             if (list != null)
             {
-                using (SPWeb tmpWeb = list.ParentWeb)
+                // The list's web belongs to the list, which is kept for later use: it is not disposed.
+                SPWeb tmpWeb = list.ParentWeb;
                 {
                     webUrl = tmpWeb.Url;
                 }
             }
             else if (folder != null)
             {
-                // Unlike the list branch, this web is not disposed because its list is kept in the
+                // As in the list branch, this web is not disposed because its list is kept in the
                 // list field for later use.
                 SPWeb tmpWeb = folder.ParentWeb;
                 webUrl = tmpWeb.Url;
@@ -605,7 +606,8 @@ namespace MOSSControls
             DateTime dtStart = DateTime.Now;
             int updated = 0;
             int errors = 0;
-            using (SPWeb web = list.ParentWeb)
+            // The list's web belongs to the list: it is not disposed here.
+            SPWeb web = list.ParentWeb;
             {
                 int count;
                 int tryCount;
