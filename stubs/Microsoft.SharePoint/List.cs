@@ -122,7 +122,9 @@ public class SPListTemplate
 {
     public string Name { get; internal set; }
     public SPListTemplateType Type { get; internal set; }
-    internal static bool IsLibrary(SPListTemplateType t) => new[] { 101, 109, 110, 111, 113, 114, 115, 116, 119, 121, 123, 130 }.Contains((int)t);
+    internal static bool IsLibrary(SPListTemplateType t) => new[] { SPListTemplateType.DocumentLibrary, SPListTemplateType.PictureLibrary, SPListTemplateType.DataSources, SPListTemplateType.WebTemplateCatalog,
+        SPListTemplateType.WebPartCatalog, SPListTemplateType.ListTemplateCatalog, SPListTemplateType.XMLForm, SPListTemplateType.MasterPageCatalog, SPListTemplateType.WebPageLibrary,
+        SPListTemplateType.SolutionCatalog, SPListTemplateType.ThemeCatalog, SPListTemplateType.DataConnectionLibrary }.Contains(t);
 }
 /// <summary>The list templates every web offers, by their English names (or type names or numbers).</summary>
 public class SPListTemplateCollection : SPBaseCollection<SPListTemplate>
