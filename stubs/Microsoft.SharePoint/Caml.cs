@@ -82,16 +82,16 @@ internal static class Caml
             {
                 string n = Ref(fr); bool desc = SPBase.Eq((string)fr.Attribute("Ascending"), "FALSE");
                 Func<SPListItem, object> key = i => Key(get(i, n));
-                o = o == null ? (desc ? res.OrderByDescending(key, Cmp.I) : res.OrderBy(key, Cmp.I)) : (desc ? o.ThenByDescending(key, Cmp.I) : o.ThenBy(key, Cmp.I));
+                o = o == null ? (desc ? res.OrderByDescending(key, ValueComparer.Instance) : res.OrderBy(key, ValueComparer.Instance)) : (desc ? o.ThenByDescending(key, ValueComparer.Instance) : o.ThenBy(key, ValueComparer.Instance));
             }
         else o = res.OrderBy(i => i.ID);
         return o;
     }
     static string Ref(XElement fr) => (string)fr.Attribute("Name") ?? (string)fr.Attribute("ID");
     static object Key(object v) => v is string s && s.Contains(";#") ? s.Substring(s.IndexOf(";#") + 2) : v;
-    sealed class Cmp : IComparer<object>
+    sealed class ValueComparer : IComparer<object>
     {
-        public static readonly Cmp I = new Cmp();
+        public static readonly ValueComparer Instance = new ValueComparer();
         public int Compare(object a, object b)
         {
             if (a == null || b == null) return a == null ? (b == null ? 0 : -1) : 1;
@@ -203,7 +203,7 @@ internal static class Caml
         if (order != null)
         {
             Func<(SPListItem i, SPList l), object> key = r => Key(r.i.Get(ResolveName(r.l, Ref(order))));
-            rows = (SPBase.Eq((string)order.Attribute("Ascending"), "FALSE") ? rows.OrderByDescending(key, Cmp.I) : rows.OrderBy(key, Cmp.I)).ToList();
+            rows = (SPBase.Eq((string)order.Attribute("Ascending"), "FALSE") ? rows.OrderByDescending(key, ValueComparer.Instance) : rows.OrderBy(key, ValueComparer.Instance)).ToList();
         }
         foreach (var (i, l) in rows.Take(q.RowLimit > 0 ? (int)q.RowLimit : int.MaxValue))
         {
