@@ -142,7 +142,7 @@ internal static class FarmXml
                 var target = lists.FirstOrDefault(x => x.ID.ToString("B") == f.LookupList) ?? l.web.lists.Concat(lists).FirstOrDefault(x => SPBase.Eq(x.Title, f.LookupList));
                 if (target == null) continue;
                 f.LookupList = target.ID.ToString("B"); f.LookupWebId = target.web.ID;
-                foreach (var v in l.all.SelectMany(i => new[] { i.v }.Concat(i.vers.Select(d => d.Values))).Where(v => v.TryGetValue(f.InternalName, out object o) && o is string t && !t.Contains(";#")))
+                foreach (var v in l.all.SelectMany(i => new[] { i.values }.Concat(i.vers.Select(d => d.Values))).Where(v => v.TryGetValue(f.InternalName, out object o) && o is string t && !t.Contains(";#")))
                     v[f.InternalName] = string.Join(";#", L((string)v[f.InternalName]).Select(id => id + ";#" + target.FindItem(int.TryParse(id, out int n) ? n : -1)?.Get(f.LookupField)));
             }
         return m;
@@ -253,10 +253,10 @@ internal static class FarmXml
         var item = new SPListItem(l, folder, type, A(e, "Name")) { file = file, ID = I(e, "ID", l.nextId) };
         l.nextId = Math.Max(l.nextId, item.ID + 1);
         if (file != null) file.item = item;
-        if (type == SPFileSystemObjectType.Folder) { item.asFolder = folder.AddSub(new SPFolder(l.web, l, folder, A(e, "Name")) { item = item }); item.v["Title"] = A(e, "Name"); }
+        if (type == SPFileSystemObjectType.Folder) { item.asFolder = folder.AddSub(new SPFolder(l.web, l, folder, A(e, "Name")) { item = item }); item.values["Title"] = A(e, "Name"); }
         l.all.Add(item);
-        item.v["Created"] = item.v["Modified"] = new DateTime(2024, 1, 1, 9, 0, 0);
-        if (m.Admin != null) item.v["Author"] = item.v["Editor"] = m.Admin.ID + ";#" + m.Admin.Name;
+        item.values["Created"] = item.values["Modified"] = new DateTime(2024, 1, 1, 9, 0, 0);
+        if (m.Admin != null) item.values["Author"] = item.values["Editor"] = m.Admin.ID + ";#" + m.Admin.Name;
         int major = 0, minor = 0;
         foreach (var s in e.Elements("Version").Concat(new[] { e }))
         {
@@ -265,8 +265,8 @@ internal static class FarmXml
             if (file != null) file.content = Bytes(s) ?? file.content;
             var lbl = A(s, "Label")?.Split('.');
             if (lbl != null) { major = int.Parse(lbl[0]); minor = lbl.Length > 1 ? int.Parse(lbl[1]) : 0; } else { major++; minor = 0; }
-            item.vers.Add(new SPVersionData { Major = major, Minor = minor, Values = new Dictionary<string, object>(item.v, StringComparer.OrdinalIgnoreCase), Content = file?.content, Created = item.Modified,
-                By = m.Principal(int.TryParse((item.v["Editor"] as string ?? "0").Split(';')[0], out int uid) ? uid : 0) as SPUser ?? m.Admin, Comment = A(s, "Comment", "") });
+            item.vers.Add(new SPVersionData { Major = major, Minor = minor, Values = new Dictionary<string, object>(item.values, StringComparer.OrdinalIgnoreCase), Content = file?.content, Created = item.Modified,
+                By = m.Principal(int.TryParse((item.values["Editor"] as string ?? "0").Split(';')[0], out int uid) ? uid : 0) as SPUser ?? m.Admin, Comment = A(s, "Comment", "") });
         }
         item.modStatus = E(e, "ModerationStatus", SPModerationStatusType.Approved);
         item.modComment = A(e, "ModerationComment", "");
@@ -287,8 +287,8 @@ internal static class FarmXml
             ?? throw new FormatException("Item value '" + name + "' names no column of list '" + item.list.Title + "'.");
         if (f.Type == SPFieldType.User && !text.Contains(";#") && text != "")
             text = string.Join(";#", L(text).Select(login => item.list.web.sm.Principal(login) ?? item.list.web.sm.EnsureUser(login)).Select(p => p.ID + ";#" + p.Name));
-        if (f is SPFieldLookup && !f.FromBaseType) item.v[f.InternalName] = text;
-        else if (f.InternalName == "ContentType") item.v["ContentTypeId"] = (item.list.cts.FirstOrDefault(c => SPBase.Eq(c.Name, text)) ?? throw new FormatException("No content type " + text + " in list " + item.list.Title + ".")).Id;
+        if (f is SPFieldLookup && !f.FromBaseType) item.values[f.InternalName] = text;
+        else if (f.InternalName == "ContentType") item.values["ContentTypeId"] = (item.list.cts.FirstOrDefault(c => SPBase.Eq(c.Name, text)) ?? throw new FormatException("No content type " + text + " in list " + item.list.Title + ".")).Id;
         else item[f.InternalName] = f.Type == SPFieldType.Text || f.Type == SPFieldType.Note ? (object)text : f.Parse(text);
     }
 
@@ -326,7 +326,7 @@ internal static class FarmXml
         return l.all.Where(i => i.folder == f).OrderBy(i => i.ID).Select(i => new XElement(i.asFolder != null ? "Folder" : i.file != null ? "File" : "Item", X("ID", i.ID),
             i.file != null || i.asFolder != null ? X("Name", i.Name) : null, X("Customized", i.file?.CustomizedPageStatus), i.file?.ghost == null ? null : X("Template", Encoding.UTF8.GetString(i.file.ghost)),
             i.vers.Take(i.vers.Count - 1).Select(d => new XElement("Version", X("Label", d.Label), X("Comment", d.Comment), d.Content == null ? null : X("ContentBase64", Convert.ToBase64String(d.Content)), Values(d.Values, l))),
-            Values(i.v, l), X("Label", i.vers.LastOrDefault()?.Label), i.file == null ? null : X("ContentBase64", Convert.ToBase64String(i.file.content)),
+            Values(i.values, l), X("Label", i.vers.LastOrDefault()?.Label), i.file == null ? null : X("ContentBase64", Convert.ToBase64String(i.file.content)),
             l.EnableModeration ? X("ModerationStatus", i.modStatus) : null, i.asFolder == null ? null : WriteContent(i.asFolder, l)));
     }
     static IEnumerable<XAttribute> Values(Dictionary<string, object> v, SPList l) =>

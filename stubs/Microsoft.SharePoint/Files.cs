@@ -125,7 +125,7 @@ public class SPFile
         var copy = target.Files.Add(leaf, content, true);
         copy.CustomizedPageStatus = CustomizedPageStatus; copy.ghost = ghost;
         if (item == null || copy.item == null) return;
-        foreach (var kv in item.v.Where(kv => kv.Key != "ContentTypeId" && copy.item.list.fields.Any(f => SPBase.Eq(f.InternalName, kv.Key)))) copy.item.v[kv.Key] = kv.Value;
+        foreach (var kv in item.values.Where(kv => kv.Key != "ContentTypeId" && copy.item.list.fields.Any(f => SPBase.Eq(f.InternalName, kv.Key)))) copy.item.values[kv.Key] = kv.Value;
         copy.item.Save(false, false);
     }
     static void Clear(SPFolder target, string leaf, bool overwrite)

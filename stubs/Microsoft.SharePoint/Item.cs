@@ -37,7 +37,7 @@ public class SPListItem : SPSecurableObject
 {
     internal SPList list;
     internal SPFolder folder;
-    internal Dictionary<string, object> v = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+    internal Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
     internal List<SPVersionData> vers = new List<SPVersionData>();
     internal SPFile file;
     internal SPFolder asFolder;
@@ -51,7 +51,7 @@ public class SPListItem : SPSecurableObject
         list = l; folder = f; FileSystemObjectType = type; leaf = leafName;
         var folderCt = new SPContentTypeId("0x0120");
         var ct = l.cts.FirstOrDefault(c => c.Id.IsChildOf(folderCt) == (type == SPFileSystemObjectType.Folder));
-        if (ct != null) v["ContentTypeId"] = ct.Id;
+        if (ct != null) values["ContentTypeId"] = ct.Id;
         if (l.EnableModeration && type != SPFileSystemObjectType.Folder) modStatus = SPModerationStatusType.Pending;
     }
 
@@ -67,8 +67,8 @@ public class SPListItem : SPSecurableObject
     public string Title => Get("Title") as string;
     public string Url => SPBase.Join(folder.Url, Name);
     public SPContentType ContentType => list.cts.FirstOrDefault(c => c.Id == ContentTypeId);
-    internal SPContentTypeId ContentTypeId => v.TryGetValue("ContentTypeId", out object c) ? (SPContentTypeId)c : list.cts.FirstOrDefault()?.Id ?? SPContentTypeId.Empty;
-    internal DateTime Modified => v.TryGetValue("Modified", out object m) && m is DateTime d ? d : DateTime.MinValue;
+    internal SPContentTypeId ContentTypeId => values.TryGetValue("ContentTypeId", out object c) ? (SPContentTypeId)c : list.cts.FirstOrDefault()?.Id ?? SPContentTypeId.Empty;
+    internal DateTime Modified => values.TryGetValue("Modified", out object m) && m is DateTime d ? d : DateTime.MinValue;
     public SPListItemVersionCollection Versions => new SPListItemVersionCollection(this);
     /// <summary>Null when the list has no content approval, as the real one.</summary>
     public SPModerationInformation ModerationInformation => list.EnableModeration ? new SPModerationInformation(this) : null;
@@ -79,7 +79,7 @@ public class SPListItem : SPSecurableObject
     static ArgumentException NoField(string n) => new ArgumentException("Column '" + n + "' does not exist. It may have been deleted by another user.");
     public object this[string fieldName]
     {
-        get => Get(Field(fieldName)?.InternalName ?? (v.ContainsKey(fieldName) ? fieldName : throw NoField(fieldName)));
+        get => Get(Field(fieldName)?.InternalName ?? (values.ContainsKey(fieldName) ? fieldName : throw NoField(fieldName)));
         set => Set(Field(fieldName) ?? throw NoField(fieldName), value);
     }
     public object this[Guid fieldId]
@@ -97,10 +97,10 @@ public class SPListItem : SPSecurableObject
             case "FileLeafRef": if (file != null) file.Rename(value as string); else if (asFolder != null) asFolder.name = value as string; else leaf = value as string; return;
             case "_ModerationStatus": modStatus = (SPModerationStatusType)Convert.ToInt32(value); modSet = true; return;
             case "_ModerationComments": modComment = value as string; return;
-            case "ContentType": var ct = list.cts.FirstOrDefault(c => SPBase.Eq(c.Name, value as string)); if (ct != null) v["ContentTypeId"] = ct.Id; return;
+            case "ContentType": var ct = list.cts.FirstOrDefault(c => SPBase.Eq(c.Name, value as string)); if (ct != null) values["ContentTypeId"] = ct.Id; return;
             case "ID": case "FileRef": case "FileDirRef": case "FSObjType": case "_UIVersionString": case "File_x0020_Size": case "FileSizeDisplay": case "UniqueId": case "ContentTypeId": return;
         }
-        if (value == null) v.Remove(n); else v[n] = value;
+        if (value == null) values.Remove(n); else values[n] = value;
     }
     /// <summary>A value by internal name; file-system, version and moderation values come from the model.</summary>
     internal object Get(string n)
@@ -121,7 +121,7 @@ public class SPListItem : SPSecurableObject
             case "_ModerationComments": return modComment;
             case "CheckoutUser": var u = file?.CheckedOutByUser; return u == null ? null : u.ID + ";#" + u.Name;
         }
-        return v.TryGetValue(n, out object o) ? o : null;
+        return values.TryGetValue(n, out object o) ? o : null;
     }
 
     public void Update() => Save(true, true);
@@ -141,14 +141,14 @@ public class SPListItem : SPSecurableObject
                 string name = leaf ?? Title ?? "New Folder";
                 if (folder.subs.Any(s => SPBase.Eq(s.Name, name))) throw new SPException("A file or folder with the name " + name + " already exists.");
                 asFolder = folder.AddSub(new SPFolder(list.web, list, folder, name) { item = this });
-                if (!v.ContainsKey("Title")) v["Title"] = name;
+                if (!values.ContainsKey("Title")) values["Title"] = name;
             }
             ID = list.nextId++;
-            v["Created"] = DateTime.Now;
-            if (user != null) v["Author"] = user.ID + ";#" + user.Name;
+            values["Created"] = DateTime.Now;
+            if (user != null) values["Author"] = user.ID + ";#" + user.Name;
             list.all.Add(this);
         }
-        if (stamp || isNew) { v["Modified"] = DateTime.Now; if (user != null) v["Editor"] = user.ID + ";#" + user.Name; }
+        if (stamp || isNew) { values["Modified"] = DateTime.Now; if (user != null) values["Editor"] = user.ID + ";#" + user.Name; }
         if (list.EnableModeration && !modSet && stamp && FileSystemObjectType != SPFileSystemObjectType.Folder)
             modStatus = file != null && list.EnableMinorVersions ? SPModerationStatusType.Draft : SPModerationStatusType.Pending;
         modSet = false;
@@ -158,7 +158,7 @@ public class SPListItem : SPSecurableObject
     internal void AddVersion(bool asNew, bool minor, string comment)
     {
         var last = vers.LastOrDefault();
-        var d = new SPVersionData { Values = new Dictionary<string, object>(v, StringComparer.OrdinalIgnoreCase), Content = file?.content, By = list.web.CurrentUser, Comment = comment };
+        var d = new SPVersionData { Values = new Dictionary<string, object>(values, StringComparer.OrdinalIgnoreCase), Content = file?.content, By = list.web.CurrentUser, Comment = comment };
         if (!asNew && last != null) { vers.Remove(last); d.Major = last.Major; d.Minor = last.Minor; }
         else if (minor) { d.Major = last?.Major ?? 0; d.Minor = (last?.Minor ?? 0) + 1; }
         else d.Major = (last?.Major ?? 0) + 1;
@@ -202,7 +202,7 @@ public class SPListItem : SPSecurableObject
         }
         var target = string.IsNullOrEmpty(destinationUrl) ? list : list.web.GetList(destinationUrl);
         var copy = target.AddItem();
-        foreach (var kv in v.Where(kv => kv.Key != "ContentTypeId" && target.fields.Any(f => SPBase.Eq(f.InternalName, kv.Key)))) copy.v[kv.Key] = kv.Value;
+        foreach (var kv in values.Where(kv => kv.Key != "ContentTypeId" && target.fields.Any(f => SPBase.Eq(f.InternalName, kv.Key)))) copy.values[kv.Key] = kv.Value;
         copy.Save(true, true);
     }
     internal override SPSecurableObject InheritFrom => (SPSecurableObject)folder.item ?? list;
