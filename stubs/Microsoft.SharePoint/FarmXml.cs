@@ -305,7 +305,7 @@ internal static class FarmXml
     static IEnumerable<XElement> Nav(SPNavigationNodeCollection c) => c.Select(n => new XElement("Node", X("Title", n.Title), X("Url", n.Url), X("External", n.IsExternal), Nav(n.Children)));
     static XElement WriteWeb(SPWeb w) => new XElement("Web", X("Title", w.Title), X("Name", w.Name), X("Id", w.ID), X("Description", w.Description), X("Template", w.WebTemplate), X("Language", w.Language),
         w.AllProperties.Keys.Cast<object>().Select(k => new XElement("Property", X("Key", k), X("Value", w.AllProperties[k]))), w.Features.Select(f => new XElement("Feature", X("Id", f.DefinitionId))), Roles(w),
-        w.fields.Where(f => !f.FromBaseType).Select(f => new XElement(f.x)),
+        w.fields.Where(f => !f.FromBaseType).Select(f => new XElement(f.schema)),
         w.cts.Where(c => c.Id.ToString().Length > 6).Select(c => new XElement("ContentType", X("ID", c.Id), X("Name", c.Name), X("Group", c.Group), X("Description", c.Description), X("Hidden", c.Hidden),
             c.links.Select(k => new XElement("FieldRef", X("Name", k.Name), X("Required", k.Required), X("Hidden", k.Hidden))), Receivers(c.EventReceivers), Assocs(c.WorkflowAssociations))),
         Receivers(w.EventReceivers), Assocs(w.WorkflowAssociations), new XElement("QuickLaunch", Nav(w.Navigation.QuickLaunch)), new XElement("TopNavigationBar", Nav(w.Navigation.TopNavigationBar)),
@@ -315,7 +315,7 @@ internal static class FarmXml
         X("Hidden", l.Hidden), X("OnQuickLaunch", l.OnQuickLaunch), X("EnableVersioning", l.EnableVersioning), X("EnableMinorVersions", l.EnableMinorVersions), X("EnableModeration", l.EnableModeration),
         X("ForceCheckout", l.ForceCheckout), X("ContentTypesEnabled", l.ContentTypesEnabled), X("MajorVersionLimit", l.MajorVersionLimit),
         l.cts.Where(c => c.Id.Parent.ToString().Length > 6).Select(c => new XElement("ContentType", X("Ref", c.Name))),
-        l.fields.Where(f => !f.FromBaseType && !l.cts.Any(c => c.links.Any(k => k.Id == f.Id))).Select(f => l.web.AvailableFields.Contains(f.Id) ? new XElement("FieldRef", X("Name", f.InternalName)) : new XElement(f.x)),
+        l.fields.Where(f => !f.FromBaseType && !l.cts.Any(c => c.links.Any(k => k.Id == f.Id))).Select(f => l.web.AvailableFields.Contains(f.Id) ? new XElement("FieldRef", X("Name", f.InternalName)) : new XElement(f.schema)),
         l.views.Select(v => new XElement("View", X("Title", v.Title), X("Url", v.Url.Split('/').Last()), X("Fields", string.Join(";", v.fields)), X("RowLimit", v.RowLimit), X("Default", v.DefaultView), XElement.Parse("<Q>" + v.Query + "</Q>").Elements())),
         Receivers(l.EventReceivers), Assocs(l.WorkflowAssociations), Roles(l), WriteContent(l.root, l));
     static IEnumerable<XElement> WriteContent(SPFolder f, SPList l)

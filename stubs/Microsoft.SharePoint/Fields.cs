@@ -27,12 +27,12 @@ public enum SPRichTextMode { Compatible, FullHtml, HtmlAsXml, ThemeHtml }
 
 public class SPField
 {
-    internal XElement x;
+    internal XElement schema;
     internal SPWeb web;
     internal SPList list;
-    internal SPField(XElement schema) { x = schema; }
-    internal string A(string n) => (string)x.Attribute(n);
-    internal void S(string n, object v) => x.SetAttributeValue(n, v is bool b ? (b ? "TRUE" : "FALSE") : v?.ToString());
+    internal SPField(XElement schema) { this.schema = schema; }
+    internal string A(string n) => (string)schema.Attribute(n);
+    internal void S(string n, object v) => schema.SetAttributeValue(n, v is bool b ? (b ? "TRUE" : "FALSE") : v?.ToString());
     internal bool B(string n) => SPBase.Eq(A(n), "TRUE") || A(n) == "1";
     internal double D(string n, double def) => double.TryParse(A(n), NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : def;
 
@@ -51,13 +51,13 @@ public class SPField
     internal bool FromBaseType => B("FromBaseType");
     public string DefaultValue
     {
-        get => (string)x.Element("Default");
-        set { x.Element("Default")?.Remove(); if (value != null) x.Add(new XElement("Default", value)); }
+        get => (string)schema.Element("Default");
+        set { schema.Element("Default")?.Remove(); if (value != null) schema.Add(new XElement("Default", value)); }
     }
     public string SchemaXml
     {
-        get => x.ToString(SaveOptions.DisableFormatting);
-        set { var n = XElement.Parse(value); x.ReplaceAttributes(n.Attributes()); x.ReplaceNodes(n.Nodes()); }
+        get => schema.ToString(SaveOptions.DisableFormatting);
+        set { var n = XElement.Parse(value); schema.ReplaceAttributes(n.Attributes()); schema.ReplaceNodes(n.Nodes()); }
     }
     public SPList ParentList => list;
     public void Update() => Update(false);
@@ -68,8 +68,8 @@ public class SPField
         if (!pushChangesToLists || list != null) return;
         foreach (var f in web.sm.AllWebs.SelectMany(w => w.lists).SelectMany(l => l.fields).Where(f => f.Id == Id))
         {
-            foreach (var a in x.Attributes().Where(a => a.Name != "SourceID")) f.x.SetAttributeValue(a.Name, a.Value);
-            f.x.ReplaceNodes(x.Nodes());
+            foreach (var a in schema.Attributes().Where(a => a.Name != "SourceID")) f.schema.SetAttributeValue(a.Name, a.Value);
+            f.schema.ReplaceNodes(schema.Nodes());
         }
     }
     public void Delete()
@@ -108,7 +108,7 @@ public class SPField
             default: return new SPField(e);
         }
     }
-    internal SPField Copy() => Make(new XElement(x));
+    internal SPField Copy() => Make(new XElement(schema));
     /// <summary>An internal name from a display name, encoded as the real one does (space = _x0020_).</summary>
     internal static string EncodeName(string display)
     {
@@ -134,7 +134,7 @@ public class SPFieldMultiChoice : SPField
 {
     internal SPFieldMultiChoice(XElement e) : base(e) { }
     /// <summary>The CHOICES of the schema (a copy: set the schema to change them).</summary>
-    public StringCollection Choices { get { var c = new StringCollection(); c.AddRange(x.Element("CHOICES")?.Elements("CHOICE").Select(e => e.Value).ToArray() ?? new string[0]); return c; } }
+    public StringCollection Choices { get { var c = new StringCollection(); c.AddRange(schema.Element("CHOICES")?.Elements("CHOICE").Select(e => e.Value).ToArray() ?? new string[0]); return c; } }
     public bool FillInChoice { get => B("FillInChoice"); set => S("FillInChoice", value); }
 }
 public class SPFieldChoice : SPFieldMultiChoice
@@ -323,7 +323,7 @@ public class SPContentType
     public string SchemaXml => new XElement("ContentType", new XAttribute("ID", Id), new XAttribute("Name", Name), new XAttribute("Group", Group ?? ""),
         new XAttribute("Description", Description ?? ""), new XAttribute("Version", Version), Hidden ? new XAttribute("Hidden", "TRUE") : null,
         ReadOnly ? new XAttribute("ReadOnly", "TRUE") : null, Sealed ? new XAttribute("Sealed", "TRUE") : null,
-        new XElement("Folder", new XAttribute("TargetName", "_cts/" + Name)), new XElement("Fields", Fields.Select(f => new XElement(f.x))),
+        new XElement("Folder", new XAttribute("TargetName", "_cts/" + Name)), new XElement("Fields", Fields.Select(f => new XElement(f.schema))),
         EventReceivers.Count == 0 ? null : new XElement("XmlDocuments", new XElement("XmlDocument", new XAttribute("NamespaceURI", "http://schemas.microsoft.com/sharepoint/events"),
             new XElement("Receivers", EventReceivers.Select(r => new XElement("Receiver", new XElement("Name", r.Name), new XElement("Type", r.Type),
                 new XElement("SequenceNumber", r.SequenceNumber), new XElement("Assembly", r.Assembly), new XElement("Class", r.Class)))))))

@@ -82,7 +82,7 @@ public class SPList : SPSecurableObject
     internal SPField AddFieldCopy(SPField f)
     {
         var c = f.Copy(); c.list = this; c.web = web;
-        c.x.SetAttributeValue("SourceID", "{" + web.ID + "}");
+        c.schema.SetAttributeValue("SourceID", "{" + web.ID + "}");
         fields.Add(c); return c;
     }
     internal SPListItem FindItem(int id) => all.FirstOrDefault(i => i.ID == id);
