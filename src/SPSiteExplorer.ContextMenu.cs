@@ -132,15 +132,15 @@ namespace MOSSControls
             string tag = node.Tag as string;
             bool columnGroup = tag == SPSEResources.ContentTypeColumnGroup, typeGroup = tag == ObjectType.Group, lists = tag == SPSEResources.Lists;
             bool columns = tag == ObjectType.SiteColumnGroup || tag == ObjectType.ListColumnGroup, types = tag == "SPAvailableContentTypes";
-            toolStripMenuItem5.Visible = node.Tag is SPField || columnGroup;
-            toolStripMenuItem6.Visible = miExportContentTypesFromSite.Visible = node.Tag is SPContentType || typeGroup;
-            toolStripMenuItem7.Visible = toolStripMenuItem8.Visible = node.Tag is SPWeb;
+            mnuExportColumnsOnly.Visible = node.Tag is SPField || columnGroup;
+            mnuExportContentTypesOnly.Visible = miExportContentTypesFromSite.Visible = node.Tag is SPContentType || typeGroup;
+            mnuExportAllWebLists.Visible = mnuExportAllSubwebLists.Visible = node.Tag is SPWeb;
             miExportListItem.Visible = node.Tag is SPList;
             miCopyItemToClipboard.Enabled = columnGroup || typeGroup;
             miCopyItem.Enabled = node.Tag is SPField || node.Tag is SPContentType || node.Tag is SPList || columnGroup || typeGroup;
             miImportColumns.Visible = columns;
             miExportContentTypesFromWeb.Visible = miImportContentTypes.Enabled = types;
-            toolStripMenuItem24.Enabled = lists;
+            mnuImportListSchemaXML.Enabled = lists;
             if (columnGroup || typeGroup || lists || columns || types)
                 treeView.ContextMenuStrip = contextMenuStrip;
         }

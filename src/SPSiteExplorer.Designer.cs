@@ -157,48 +157,48 @@ namespace MOSSControls {
 			this.toolStripButton2 = new System.Windows.Forms.ToolStripButton();
 			this.toolStripButton3 = new System.Windows.Forms.ToolStripButton();
 			this.contextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
-			this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem2 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem3 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem4 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem5 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem11 = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportSitemap = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportList = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportListUsingXSLT = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportListAll = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportColumnsOnly = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportSitemapAll = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
-			this.toolStripMenuItem6 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem17 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem20 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem18 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem33 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem25 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem19 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem26 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem34 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem36 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem7 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem8 = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportContentTypesOnly = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportListGenericVersions = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportContentTypesUsingSchemaXML = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuBackupUsingCmdLet = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportListViewSchema = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuImportListByColumns = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuRestoreUsingCmdLet = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuLoadWSPSolutionFile = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportNavigationSchema = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuRevertContentStream = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportAllWebLists = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportAllSubwebLists = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripSeparator2 = new System.Windows.Forms.ToolStripSeparator();
-			this.toolStripMenuItem9 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem10 = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuVersionInformation = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuUpgradeInformation = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripSeparator3 = new System.Windows.Forms.ToolStripSeparator();
-			this.toolStripMenuItem12 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem13 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem21 = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportFeaturesXML = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuAbout = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuImportContentTypesUsingSchemaXML = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripSeparator4 = new System.Windows.Forms.ToolStripSeparator();
-			this.toolStripMenuItem14 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem15 = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportListSchemaXML = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportListByColumns = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripSeparator5 = new System.Windows.Forms.ToolStripSeparator();
-			this.toolStripMenuItem16 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem37 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem22 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem23 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem24 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem27 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem28 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem31 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem29 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem30 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem32 = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem35 = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportListItemsCSV = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuImportListItemsCSV = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportContentTypesUsingSimpleXML = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuImportContentTypesUsingSimpleXML = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuImportListSchemaXML = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuRetractWSPSolutionFile = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuOpenSetupPath = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuImportListItemsSimpleXML = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuExportBasePermissionXml = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuShowProperties = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuCalcSize = new System.Windows.Forms.ToolStripMenuItem();
+			this.mnuRefreshMossItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.panelAddress.SuspendLayout();
 			this.toolStrip.SuspendLayout();
 			this.contextMenuStrip.SuspendLayout();
@@ -356,92 +356,92 @@ namespace MOSSControls {
 			// mnuPopupMenue
 			// 
 			this.contextMenuStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.toolStripMenuItem1,
-            this.toolStripMenuItem2,
-            this.toolStripMenuItem3,
-            this.toolStripMenuItem4,
-            this.toolStripMenuItem5,
-            this.toolStripMenuItem11,
+            this.mnuExportSitemap,
+            this.mnuExportList,
+            this.mnuExportListUsingXSLT,
+            this.mnuExportListAll,
+            this.mnuExportColumnsOnly,
+            this.mnuExportSitemapAll,
             this.toolStripSeparator1,
-            this.toolStripMenuItem6,
-            this.toolStripMenuItem17,
-            this.toolStripMenuItem20,
-            this.toolStripMenuItem18,
-            this.toolStripMenuItem33,
-            this.toolStripMenuItem25,
-            this.toolStripMenuItem19,
-            this.toolStripMenuItem26,
-            this.toolStripMenuItem34,
-            this.toolStripMenuItem36,
-            this.toolStripMenuItem7,
-            this.toolStripMenuItem8,
+            this.mnuExportContentTypesOnly,
+            this.mnuExportListGenericVersions,
+            this.mnuExportContentTypesUsingSchemaXML,
+            this.mnuBackupUsingCmdLet,
+            this.mnuExportListViewSchema,
+            this.mnuImportListByColumns,
+            this.mnuRestoreUsingCmdLet,
+            this.mnuLoadWSPSolutionFile,
+            this.mnuExportNavigationSchema,
+            this.mnuRevertContentStream,
+            this.mnuExportAllWebLists,
+            this.mnuExportAllSubwebLists,
             this.toolStripSeparator2,
-            this.toolStripMenuItem9,
-            this.toolStripMenuItem10,
+            this.mnuVersionInformation,
+            this.mnuUpgradeInformation,
             this.toolStripSeparator3,
-            this.toolStripMenuItem12,
-            this.toolStripMenuItem13,
-            this.toolStripMenuItem21,
+            this.mnuExportFeaturesXML,
+            this.mnuAbout,
+            this.mnuImportContentTypesUsingSchemaXML,
             this.toolStripSeparator4,
-            this.toolStripMenuItem14,
-            this.toolStripMenuItem15,
+            this.mnuExportListSchemaXML,
+            this.mnuExportListByColumns,
             this.toolStripSeparator5,
-            this.toolStripMenuItem16,
-            this.toolStripMenuItem37,
-            this.toolStripMenuItem22,
-            this.toolStripMenuItem23,
-            this.toolStripMenuItem24,
-            this.toolStripMenuItem27,
-            this.toolStripMenuItem28,
-            this.toolStripMenuItem31,
-            this.toolStripMenuItem29,
-            this.toolStripMenuItem30,
-            this.toolStripMenuItem32,
-            this.toolStripMenuItem35});
+            this.mnuExportListItemsCSV,
+            this.mnuImportListItemsCSV,
+            this.mnuExportContentTypesUsingSimpleXML,
+            this.mnuImportContentTypesUsingSimpleXML,
+            this.mnuImportListSchemaXML,
+            this.mnuRetractWSPSolutionFile,
+            this.mnuOpenSetupPath,
+            this.mnuImportListItemsSimpleXML,
+            this.mnuExportBasePermissionXml,
+            this.mnuShowProperties,
+            this.mnuCalcSize,
+            this.mnuRefreshMossItem});
 			this.contextMenuStrip.Name = "mnuPopupMenue";
 			this.contextMenuStrip.Size = new System.Drawing.Size(234, 818);
 			// 
 			// mnuExportSitemap
 			// 
-			this.toolStripMenuItem1.Name = "mnuExportSitemap";
-			this.toolStripMenuItem1.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem1.Text = "Export Sitemap";
-			this.toolStripMenuItem1.Click += new System.EventHandler(this.mnuExportSitemap_Click);
+			this.mnuExportSitemap.Name = "mnuExportSitemap";
+			this.mnuExportSitemap.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportSitemap.Text = "Export Sitemap";
+			this.mnuExportSitemap.Click += new System.EventHandler(this.mnuExportSitemap_Click);
 			// 
 			// mnuExportList
 			// 
-			this.toolStripMenuItem2.Name = "mnuExportList";
-			this.toolStripMenuItem2.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem2.Text = "Export List using SPD2003 exportlist.xml";
-			this.toolStripMenuItem2.Click += new System.EventHandler(this.mnuExportList_Click);
+			this.mnuExportList.Name = "mnuExportList";
+			this.mnuExportList.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportList.Text = "Export List using SPD2003 exportlist.xml";
+			this.mnuExportList.Click += new System.EventHandler(this.mnuExportList_Click);
 			// 
 			// mnuExportListUsingXSLT
 			// 
-			this.toolStripMenuItem3.Name = "mnuExportListUsingXSLT";
-			this.toolStripMenuItem3.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem3.Text = "Export List using Transformation (XSLT)";
-			this.toolStripMenuItem3.Click += new System.EventHandler(this.mnuExportListUsingXSLT_Click);
+			this.mnuExportListUsingXSLT.Name = "mnuExportListUsingXSLT";
+			this.mnuExportListUsingXSLT.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportListUsingXSLT.Text = "Export List using Transformation (XSLT)";
+			this.mnuExportListUsingXSLT.Click += new System.EventHandler(this.mnuExportListUsingXSLT_Click);
 			// 
 			// mnuExportListAll
 			// 
-			this.toolStripMenuItem4.Name = "mnuExportListAll";
-			this.toolStripMenuItem4.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem4.Text = "Export List using Cross XML";
-			this.toolStripMenuItem4.Click += new System.EventHandler(this.mnuExportListAll_Click);
+			this.mnuExportListAll.Name = "mnuExportListAll";
+			this.mnuExportListAll.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportListAll.Text = "Export List using Cross XML";
+			this.mnuExportListAll.Click += new System.EventHandler(this.mnuExportListAll_Click);
 			// 
 			// mnuExportColumnsOnly
 			// 
-			this.toolStripMenuItem5.Name = "mnuExportColumnsOnly";
-			this.toolStripMenuItem5.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem5.Text = "Export Columns Only";
-			this.toolStripMenuItem5.Click += new System.EventHandler(this.mnuExportColumnsOnly_Click);
+			this.mnuExportColumnsOnly.Name = "mnuExportColumnsOnly";
+			this.mnuExportColumnsOnly.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportColumnsOnly.Text = "Export Columns Only";
+			this.mnuExportColumnsOnly.Click += new System.EventHandler(this.mnuExportColumnsOnly_Click);
 			// 
 			// mnuExportSitemapAll
 			// 
-			this.toolStripMenuItem11.Name = "mnuExportSitemapAll";
-			this.toolStripMenuItem11.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem11.Text = "Export Sitemap and list all files";
-			this.toolStripMenuItem11.Click += new System.EventHandler(this.mnuExportSitemapAll_Click);
+			this.mnuExportSitemapAll.Name = "mnuExportSitemapAll";
+			this.mnuExportSitemapAll.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportSitemapAll.Text = "Export Sitemap and list all files";
+			this.mnuExportSitemapAll.Click += new System.EventHandler(this.mnuExportSitemapAll_Click);
 			// 
 			// toolStripSeparator1
 			// 
@@ -450,87 +450,87 @@ namespace MOSSControls {
 			// 
 			// mnuExportContentTypesOnly
 			// 
-			this.toolStripMenuItem6.Name = "mnuExportContentTypesOnly";
-			this.toolStripMenuItem6.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem6.Text = "Export ContentTypes Only";
-			this.toolStripMenuItem6.Click += new System.EventHandler(this.mnuExportContentTypesOnly_Click);
+			this.mnuExportContentTypesOnly.Name = "mnuExportContentTypesOnly";
+			this.mnuExportContentTypesOnly.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportContentTypesOnly.Text = "Export ContentTypes Only";
+			this.mnuExportContentTypesOnly.Click += new System.EventHandler(this.mnuExportContentTypesOnly_Click);
 			// 
 			// mnuExportListGenericVersions
 			// 
-			this.toolStripMenuItem17.Name = "mnuExportListGenericVersions";
-			this.toolStripMenuItem17.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem17.Text = "Export List Item Versions to Excel";
-			this.toolStripMenuItem17.Click += new System.EventHandler(this.mnuExportListGenericVersions_Click);
+			this.mnuExportListGenericVersions.Name = "mnuExportListGenericVersions";
+			this.mnuExportListGenericVersions.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportListGenericVersions.Text = "Export List Item Versions to Excel";
+			this.mnuExportListGenericVersions.Click += new System.EventHandler(this.mnuExportListGenericVersions_Click);
 			// 
 			// mnuExportContentTypesUsingSchemaXML
 			// 
-			this.toolStripMenuItem20.Name = "mnuExportContentTypesUsingSchemaXML";
-			this.toolStripMenuItem20.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem20.Text = "Export ContentTypes using SchemaXML";
-			this.toolStripMenuItem20.Click += new System.EventHandler(this.mnuExportContentTypesUsingSchemaXML_Click);
+			this.mnuExportContentTypesUsingSchemaXML.Name = "mnuExportContentTypesUsingSchemaXML";
+			this.mnuExportContentTypesUsingSchemaXML.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportContentTypesUsingSchemaXML.Text = "Export ContentTypes using SchemaXML";
+			this.mnuExportContentTypesUsingSchemaXML.Click += new System.EventHandler(this.mnuExportContentTypesUsingSchemaXML_Click);
 			// 
 			// mnuBackupUsingCmdLet
 			// 
-			this.toolStripMenuItem18.Name = "mnuBackupUsingCmdLet";
-			this.toolStripMenuItem18.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem18.Text = "Backup using CmdLet";
-			this.toolStripMenuItem18.Click += new System.EventHandler(this.mnuBackupUsingCmdLet_Click);
+			this.mnuBackupUsingCmdLet.Name = "mnuBackupUsingCmdLet";
+			this.mnuBackupUsingCmdLet.Size = new System.Drawing.Size(233, 22);
+			this.mnuBackupUsingCmdLet.Text = "Backup using CmdLet";
+			this.mnuBackupUsingCmdLet.Click += new System.EventHandler(this.mnuBackupUsingCmdLet_Click);
 			// 
 			// mnuExportListViewSchema
 			// 
-			this.toolStripMenuItem33.Name = "mnuExportListViewSchema";
-			this.toolStripMenuItem33.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem33.Text = "Export all View Schema Xml";
-			this.toolStripMenuItem33.Click += new System.EventHandler(this.mnuExportListViewSchema_Click);
+			this.mnuExportListViewSchema.Name = "mnuExportListViewSchema";
+			this.mnuExportListViewSchema.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportListViewSchema.Text = "Export all View Schema Xml";
+			this.mnuExportListViewSchema.Click += new System.EventHandler(this.mnuExportListViewSchema_Click);
 			// 
 			// mnuImportListByColumns
 			// 
-			this.toolStripMenuItem25.Name = "mnuImportListByColumns";
-			this.toolStripMenuItem25.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem25.Text = "Import List By Columns";
-			this.toolStripMenuItem25.Click += new System.EventHandler(this.mnuImportListByColumns_Click);
+			this.mnuImportListByColumns.Name = "mnuImportListByColumns";
+			this.mnuImportListByColumns.Size = new System.Drawing.Size(233, 22);
+			this.mnuImportListByColumns.Text = "Import List By Columns";
+			this.mnuImportListByColumns.Click += new System.EventHandler(this.mnuImportListByColumns_Click);
 			// 
 			// mnuRestoreUsingCmdLet
 			// 
-			this.toolStripMenuItem19.Name = "mnuRestoreUsingCmdLet";
-			this.toolStripMenuItem19.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem19.Text = "Restore using CmdLet";
-			this.toolStripMenuItem19.Click += new System.EventHandler(this.mnuRestoreUsingCmdLet_Click);
+			this.mnuRestoreUsingCmdLet.Name = "mnuRestoreUsingCmdLet";
+			this.mnuRestoreUsingCmdLet.Size = new System.Drawing.Size(233, 22);
+			this.mnuRestoreUsingCmdLet.Text = "Restore using CmdLet";
+			this.mnuRestoreUsingCmdLet.Click += new System.EventHandler(this.mnuRestoreUsingCmdLet_Click);
 			// 
 			// mnuLoadWSPSolutionFile
 			// 
-			this.toolStripMenuItem26.Name = "mnuLoadWSPSolutionFile";
-			this.toolStripMenuItem26.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem26.Text = "Load WSP Solution File";
-			this.toolStripMenuItem26.Click += new System.EventHandler(this.mnuLoadWSPSolutionFile_Click);
+			this.mnuLoadWSPSolutionFile.Name = "mnuLoadWSPSolutionFile";
+			this.mnuLoadWSPSolutionFile.Size = new System.Drawing.Size(233, 22);
+			this.mnuLoadWSPSolutionFile.Text = "Load WSP Solution File";
+			this.mnuLoadWSPSolutionFile.Click += new System.EventHandler(this.mnuLoadWSPSolutionFile_Click);
 			// 
 			// mnuExportNavigationSchema
 			// 
-			this.toolStripMenuItem34.Name = "mnuExportNavigationSchema";
-			this.toolStripMenuItem34.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem34.Text = "Export Navigation SchemaXml";
-			this.toolStripMenuItem34.Click += new System.EventHandler(this.mnuExportNavigationSchema_Click);
+			this.mnuExportNavigationSchema.Name = "mnuExportNavigationSchema";
+			this.mnuExportNavigationSchema.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportNavigationSchema.Text = "Export Navigation SchemaXml";
+			this.mnuExportNavigationSchema.Click += new System.EventHandler(this.mnuExportNavigationSchema_Click);
 			// 
 			// mnuRevertContentStream
 			// 
-			this.toolStripMenuItem36.Name = "mnuRevertContentStream";
-			this.toolStripMenuItem36.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem36.Text = "Revert Page to Site Definition";
-			this.toolStripMenuItem36.Click += new System.EventHandler(this.mnuRevertContentStream_Click);
+			this.mnuRevertContentStream.Name = "mnuRevertContentStream";
+			this.mnuRevertContentStream.Size = new System.Drawing.Size(233, 22);
+			this.mnuRevertContentStream.Text = "Revert Page to Site Definition";
+			this.mnuRevertContentStream.Click += new System.EventHandler(this.mnuRevertContentStream_Click);
 			// 
 			// mnuExportAllWebLists
 			// 
-			this.toolStripMenuItem7.Name = "mnuExportAllWebLists";
-			this.toolStripMenuItem7.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem7.Text = "Export All Lists in Web";
-			this.toolStripMenuItem7.Click += new System.EventHandler(this.mnuExportAllWebLists_Click);
+			this.mnuExportAllWebLists.Name = "mnuExportAllWebLists";
+			this.mnuExportAllWebLists.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportAllWebLists.Text = "Export All Lists in Web";
+			this.mnuExportAllWebLists.Click += new System.EventHandler(this.mnuExportAllWebLists_Click);
 			// 
 			// mnuExportAllSubwebLists
 			// 
-			this.toolStripMenuItem8.Name = "mnuExportAllSubwebLists";
-			this.toolStripMenuItem8.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem8.Text = "Export All Lists in SubWebs";
-			this.toolStripMenuItem8.Click += new System.EventHandler(this.mnuExportAllSubwebLists_Click);
+			this.mnuExportAllSubwebLists.Name = "mnuExportAllSubwebLists";
+			this.mnuExportAllSubwebLists.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportAllSubwebLists.Text = "Export All Lists in SubWebs";
+			this.mnuExportAllSubwebLists.Click += new System.EventHandler(this.mnuExportAllSubwebLists_Click);
 			// 
 			// toolStripSeparator2
 			// 
@@ -539,17 +539,17 @@ namespace MOSSControls {
 			// 
 			// mnuVersionInformation
 			// 
-			this.toolStripMenuItem9.Name = "mnuVersionInformation";
-			this.toolStripMenuItem9.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem9.Text = "Show Version Information";
-			this.toolStripMenuItem9.Click += new System.EventHandler(this.mnuVersionInformation_Click);
+			this.mnuVersionInformation.Name = "mnuVersionInformation";
+			this.mnuVersionInformation.Size = new System.Drawing.Size(233, 22);
+			this.mnuVersionInformation.Text = "Show Version Information";
+			this.mnuVersionInformation.Click += new System.EventHandler(this.mnuVersionInformation_Click);
 			// 
 			// mnuUpgradeInformation
 			// 
-			this.toolStripMenuItem10.Name = "mnuUpgradeInformation";
-			this.toolStripMenuItem10.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem10.Text = "Check Upgrade Information";
-			this.toolStripMenuItem10.Click += new System.EventHandler(this.mnuUpgradeInformation_Click);
+			this.mnuUpgradeInformation.Name = "mnuUpgradeInformation";
+			this.mnuUpgradeInformation.Size = new System.Drawing.Size(233, 22);
+			this.mnuUpgradeInformation.Text = "Check Upgrade Information";
+			this.mnuUpgradeInformation.Click += new System.EventHandler(this.mnuUpgradeInformation_Click);
 			// 
 			// toolStripSeparator3
 			// 
@@ -558,24 +558,24 @@ namespace MOSSControls {
 			// 
 			// mnuExportFeaturesXML
 			// 
-			this.toolStripMenuItem12.Name = "mnuExportFeaturesXML";
-			this.toolStripMenuItem12.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem12.Text = "Export Feature to xml file";
-			this.toolStripMenuItem12.Click += new System.EventHandler(this.mnuExportFeaturesXML_Click);
+			this.mnuExportFeaturesXML.Name = "mnuExportFeaturesXML";
+			this.mnuExportFeaturesXML.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportFeaturesXML.Text = "Export Feature to xml file";
+			this.mnuExportFeaturesXML.Click += new System.EventHandler(this.mnuExportFeaturesXML_Click);
 			// 
 			// tsbAbout
 			// 
-			this.toolStripMenuItem13.Name = "tsbAbout";
-			this.toolStripMenuItem13.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem13.Text = "About...";
-			this.toolStripMenuItem13.Click += new System.EventHandler(this.tsbAbout_Click);
+			this.mnuAbout.Name = "tsbAbout";
+			this.mnuAbout.Size = new System.Drawing.Size(233, 22);
+			this.mnuAbout.Text = "About...";
+			this.mnuAbout.Click += new System.EventHandler(this.tsbAbout_Click);
 			// 
 			// mnuImportContentTypesUsingSchemaXML
 			// 
-			this.toolStripMenuItem21.Name = "mnuImportContentTypesUsingSchemaXML";
-			this.toolStripMenuItem21.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem21.Text = "Import ContentTypes using SchemaXML";
-			this.toolStripMenuItem21.Click += new System.EventHandler(this.mnuImportContentTypesUsingSchemaXML_Click);
+			this.mnuImportContentTypesUsingSchemaXML.Name = "mnuImportContentTypesUsingSchemaXML";
+			this.mnuImportContentTypesUsingSchemaXML.Size = new System.Drawing.Size(233, 22);
+			this.mnuImportContentTypesUsingSchemaXML.Text = "Import ContentTypes using SchemaXML";
+			this.mnuImportContentTypesUsingSchemaXML.Click += new System.EventHandler(this.mnuImportContentTypesUsingSchemaXML_Click);
 			// 
 			// toolStripSeparator4
 			// 
@@ -584,17 +584,17 @@ namespace MOSSControls {
 			// 
 			// mnuExportListSchemaXML
 			// 
-			this.toolStripMenuItem14.Name = "mnuExportListSchemaXML";
-			this.toolStripMenuItem14.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem14.Text = "Export List SchemaXML";
-			this.toolStripMenuItem14.Click += new System.EventHandler(this.mnuExportListSchemaXML_Click);
+			this.mnuExportListSchemaXML.Name = "mnuExportListSchemaXML";
+			this.mnuExportListSchemaXML.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportListSchemaXML.Text = "Export List SchemaXML";
+			this.mnuExportListSchemaXML.Click += new System.EventHandler(this.mnuExportListSchemaXML_Click);
 			// 
 			// mnuExportListByColumns
 			// 
-			this.toolStripMenuItem15.Name = "mnuExportListByColumns";
-			this.toolStripMenuItem15.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem15.Text = "Export List by Columns";
-			this.toolStripMenuItem15.Click += new System.EventHandler(this.mnuExportListByColumns_Click);
+			this.mnuExportListByColumns.Name = "mnuExportListByColumns";
+			this.mnuExportListByColumns.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportListByColumns.Text = "Export List by Columns";
+			this.mnuExportListByColumns.Click += new System.EventHandler(this.mnuExportListByColumns_Click);
 			// 
 			// toolStripSeparator5
 			// 
@@ -603,87 +603,87 @@ namespace MOSSControls {
 			// 
 			// mnuExportListItemsCSV
 			// 
-			this.toolStripMenuItem16.Name = "mnuExportListItemsCSV";
-			this.toolStripMenuItem16.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem16.Text = "Export List Items as CSV file";
-			this.toolStripMenuItem16.Click += new System.EventHandler(this.mnuExportListItemsCSV_Click);
+			this.mnuExportListItemsCSV.Name = "mnuExportListItemsCSV";
+			this.mnuExportListItemsCSV.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportListItemsCSV.Text = "Export List Items as CSV file";
+			this.mnuExportListItemsCSV.Click += new System.EventHandler(this.mnuExportListItemsCSV_Click);
 			// 
 			// mnuImportListItemsCSV
 			// 
-			this.toolStripMenuItem37.Name = "mnuImportListItemsCSV";
-			this.toolStripMenuItem37.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem37.Text = "Import List Items from a CSV File";
-			this.toolStripMenuItem37.Click += new System.EventHandler(this.mnuImportListItemsCSV_Click);
+			this.mnuImportListItemsCSV.Name = "mnuImportListItemsCSV";
+			this.mnuImportListItemsCSV.Size = new System.Drawing.Size(233, 22);
+			this.mnuImportListItemsCSV.Text = "Import List Items from a CSV File";
+			this.mnuImportListItemsCSV.Click += new System.EventHandler(this.mnuImportListItemsCSV_Click);
 			// 
 			// mnuExportContentTypesUsingSimpleXML
 			// 
-			this.toolStripMenuItem22.Name = "mnuExportContentTypesUsingSimpleXML";
-			this.toolStripMenuItem22.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem22.Text = "Export ContentTypes using SimpleXML";
-			this.toolStripMenuItem22.Click += new System.EventHandler(this.mnuExportContentTypesUsingSimpleXML_Click);
+			this.mnuExportContentTypesUsingSimpleXML.Name = "mnuExportContentTypesUsingSimpleXML";
+			this.mnuExportContentTypesUsingSimpleXML.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportContentTypesUsingSimpleXML.Text = "Export ContentTypes using SimpleXML";
+			this.mnuExportContentTypesUsingSimpleXML.Click += new System.EventHandler(this.mnuExportContentTypesUsingSimpleXML_Click);
 			// 
 			// mnuImportContentTypesUsingSimpleXML
 			// 
-			this.toolStripMenuItem23.Name = "mnuImportContentTypesUsingSimpleXML";
-			this.toolStripMenuItem23.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem23.Text = "Import ContentTypes using SimpleXML";
-			this.toolStripMenuItem23.Click += new System.EventHandler(this.mnuImportContentTypesUsingSimpleXML_Click);
+			this.mnuImportContentTypesUsingSimpleXML.Name = "mnuImportContentTypesUsingSimpleXML";
+			this.mnuImportContentTypesUsingSimpleXML.Size = new System.Drawing.Size(233, 22);
+			this.mnuImportContentTypesUsingSimpleXML.Text = "Import ContentTypes using SimpleXML";
+			this.mnuImportContentTypesUsingSimpleXML.Click += new System.EventHandler(this.mnuImportContentTypesUsingSimpleXML_Click);
 			// 
 			// mnuImportListSchemaXML
 			// 
-			this.toolStripMenuItem24.Name = "mnuImportListSchemaXML";
-			this.toolStripMenuItem24.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem24.Text = "Import List using SchemaXML";
-			this.toolStripMenuItem24.Click += new System.EventHandler(this.mnuImportListSchemaXML_Click);
+			this.mnuImportListSchemaXML.Name = "mnuImportListSchemaXML";
+			this.mnuImportListSchemaXML.Size = new System.Drawing.Size(233, 22);
+			this.mnuImportListSchemaXML.Text = "Import List using SchemaXML";
+			this.mnuImportListSchemaXML.Click += new System.EventHandler(this.mnuImportListSchemaXML_Click);
 			// 
 			// mnuRetractWSPSolutionFile
 			// 
-			this.toolStripMenuItem27.Name = "mnuRetractWSPSolutionFile";
-			this.toolStripMenuItem27.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem27.Text = "Retract WSP Solution File";
-			this.toolStripMenuItem27.Click += new System.EventHandler(this.mnuRetractWSPSolutionFile_Click);
+			this.mnuRetractWSPSolutionFile.Name = "mnuRetractWSPSolutionFile";
+			this.mnuRetractWSPSolutionFile.Size = new System.Drawing.Size(233, 22);
+			this.mnuRetractWSPSolutionFile.Text = "Retract WSP Solution File";
+			this.mnuRetractWSPSolutionFile.Click += new System.EventHandler(this.mnuRetractWSPSolutionFile_Click);
 			// 
 			// mnuOpenSetupPath
 			// 
-			this.toolStripMenuItem28.Name = "mnuOpenSetupPath";
-			this.toolStripMenuItem28.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem28.Text = "Open SetupPath Of Local Computer";
-			this.toolStripMenuItem28.Click += new System.EventHandler(this.mnuOpenSetupPath_Click);
+			this.mnuOpenSetupPath.Name = "mnuOpenSetupPath";
+			this.mnuOpenSetupPath.Size = new System.Drawing.Size(233, 22);
+			this.mnuOpenSetupPath.Text = "Open SetupPath Of Local Computer";
+			this.mnuOpenSetupPath.Click += new System.EventHandler(this.mnuOpenSetupPath_Click);
 			// 
 			// mnuImportListItemsSimpleXML
 			// 
-			this.toolStripMenuItem31.Name = "mnuImportListItemsSimpleXML";
-			this.toolStripMenuItem31.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem31.Text = "Import List Items from a SimpleXML";
-			this.toolStripMenuItem31.Click += new System.EventHandler(this.mnuImportListItemsSimpleXML_Click);
+			this.mnuImportListItemsSimpleXML.Name = "mnuImportListItemsSimpleXML";
+			this.mnuImportListItemsSimpleXML.Size = new System.Drawing.Size(233, 22);
+			this.mnuImportListItemsSimpleXML.Text = "Import List Items from a SimpleXML";
+			this.mnuImportListItemsSimpleXML.Click += new System.EventHandler(this.mnuImportListItemsSimpleXML_Click);
 			// 
 			// mnuExportBasePermissionXml
 			// 
-			this.toolStripMenuItem29.Name = "mnuExportBasePermissionXml";
-			this.toolStripMenuItem29.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem29.Text = "Export Base Permission Xml";
-			this.toolStripMenuItem29.Click += new System.EventHandler(this.mnuExportBasePermissionXml_Click);
+			this.mnuExportBasePermissionXml.Name = "mnuExportBasePermissionXml";
+			this.mnuExportBasePermissionXml.Size = new System.Drawing.Size(233, 22);
+			this.mnuExportBasePermissionXml.Text = "Export Base Permission Xml";
+			this.mnuExportBasePermissionXml.Click += new System.EventHandler(this.mnuExportBasePermissionXml_Click);
 			// 
 			// mnuShowProperties
 			// 
-			this.toolStripMenuItem30.Name = "mnuShowProperties";
-			this.toolStripMenuItem30.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem30.Text = "Properties";
-			this.toolStripMenuItem30.Click += new System.EventHandler(this.mnuShowProperties_Click);
+			this.mnuShowProperties.Name = "mnuShowProperties";
+			this.mnuShowProperties.Size = new System.Drawing.Size(233, 22);
+			this.mnuShowProperties.Text = "Properties";
+			this.mnuShowProperties.Click += new System.EventHandler(this.mnuShowProperties_Click);
 			// 
 			// mnuCalcSize
 			// 
-			this.toolStripMenuItem32.Name = "mnuCalcSize";
-			this.toolStripMenuItem32.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem32.Text = "Show Size";
-			this.toolStripMenuItem32.Click += new System.EventHandler(this.mnuCalcSize_Click);
+			this.mnuCalcSize.Name = "mnuCalcSize";
+			this.mnuCalcSize.Size = new System.Drawing.Size(233, 22);
+			this.mnuCalcSize.Text = "Show Size";
+			this.mnuCalcSize.Click += new System.EventHandler(this.mnuCalcSize_Click);
 			// 
 			// mnuRefreshMossItem
 			// 
-			this.toolStripMenuItem35.Name = "mnuRefreshMossItem";
-			this.toolStripMenuItem35.Size = new System.Drawing.Size(233, 22);
-			this.toolStripMenuItem35.Text = "Refresh";
-			this.toolStripMenuItem35.Click += new System.EventHandler(this.mnuRefreshMossItem_Click);
+			this.mnuRefreshMossItem.Name = "mnuRefreshMossItem";
+			this.mnuRefreshMossItem.Size = new System.Drawing.Size(233, 22);
+			this.mnuRefreshMossItem.Text = "Refresh";
+			this.mnuRefreshMossItem.Click += new System.EventHandler(this.mnuRefreshMossItem_Click);
 			// 
 			// SPSiteExplorer
 			// 

@@ -149,26 +149,26 @@ namespace MOSSControls
                     miCopyItem.Enabled = false;
                     miCopyText.Enabled = false;
                     miMoveItem.Enabled = false;
-                    toolStripMenuItem2.Enabled = false;
+                    mnuExportList.Enabled = false;
                     miImportContentTypes.Enabled = false;
-                    toolStripMenuItem24.Enabled = false;
-                    toolStripMenuItem35.Enabled = false;
-                    toolStripMenuItem24.Enabled = false;
-                    toolStripMenuItem35.Enabled = false;
+                    mnuImportListSchemaXML.Enabled = false;
+                    mnuRefreshMossItem.Enabled = false;
+                    mnuImportListSchemaXML.Enabled = false;
+                    mnuRefreshMossItem.Enabled = false;
                     miCreateNewItem.Enabled = false;
                     miUpdateItem.Enabled = false;
-                    toolStripMenuItem24.Enabled = false;
+                    mnuImportListSchemaXML.Enabled = false;
                     miUpdateList.Enabled = false;
-                    toolStripMenuItem24.Enabled = false;
-                    toolStripMenuItem35.Enabled = false;
+                    mnuImportListSchemaXML.Enabled = false;
+                    mnuRefreshMossItem.Enabled = false;
                     miTriggerDispose.Enabled = false;
                     // Export, import and permission entries are hidden rather than disabled. Each
                     // case below shows only the ones it supports.
-                    toolStripMenuItem6.Visible = false;
+                    mnuExportContentTypesOnly.Visible = false;
                     miSepItemsAndContentTypes.Visible = false;
-                    toolStripMenuItem8.Visible = false;
-                    toolStripMenuItem7.Visible = false;
-                    toolStripMenuItem5.Visible = false;
+                    mnuExportAllSubwebLists.Visible = false;
+                    mnuExportAllWebLists.Visible = false;
+                    mnuExportColumnsOnly.Visible = false;
                     miExportContentTypesFromSite.Visible = false;
                     miSepExportColumnsAndContentTypes.Visible = false;
                     miImportColumns.Visible = false;
@@ -178,11 +178,11 @@ namespace MOSSControls
                     miAddListPermission.Visible = false;
                     miAddUserToGroup.Visible = false;
                     miAddWebPermission.Visible = false;
-                    toolStripMenuItem5.Visible = false;
+                    mnuExportColumnsOnly.Visible = false;
                     miEnableDisableFeature.Visible = false;
-                    toolStripMenuItem6.Visible = false;
+                    mnuExportContentTypesOnly.Visible = false;
                     miCopyMoveItems.Visible = false;
-                    toolStripMenuItem31.Visible = false;
+                    mnuImportListItemsSimpleXML.Visible = false;
                     miDownload.Visible = false;
                     ShowExportImportEntries(treeView.SelectedNode);
 
@@ -211,7 +211,7 @@ namespace MOSSControls
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_List":
-                            toolStripMenuItem24.Enabled = true;
+                            mnuImportListSchemaXML.Enabled = true;
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_DocumentLibrary":
@@ -219,7 +219,7 @@ namespace MOSSControls
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_ListItem":
-                            toolStripMenuItem6.Visible = true;
+                            mnuExportContentTypesOnly.Visible = true;
                             miSepItemsAndContentTypes.Visible = true;
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
@@ -227,22 +227,22 @@ namespace MOSSControls
                         case "type_File":
                         case "type_Folder":
                         case "type_Web":
-                            toolStripMenuItem5.Visible = true;
+                            mnuExportColumnsOnly.Visible = true;
                             miSepExportColumnsAndContentTypes.Visible = true;
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_Site":
-                            toolStripMenuItem2.Enabled = true;
+                            mnuExportList.Enabled = true;
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_JobDefinition":
                         case "type_EventReceiver":
                         case "type_User":
-                            toolStripMenuItem5.Visible = true;
+                            mnuExportColumnsOnly.Visible = true;
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_Alert":
-                            toolStripMenuItem6.Visible = true;
+                            mnuExportContentTypesOnly.Visible = true;
                             treeView.ContextMenuStrip = contextMenuStrip;
                             return;
                         case "type_Group":
@@ -279,19 +279,19 @@ namespace MOSSControls
                         miCopyItemToClipboard.Enabled = true;
                         miCopyText.Enabled = true;
                         miMoveItem.Enabled = true;
-                        toolStripMenuItem24.Enabled = true;
-                        toolStripMenuItem35.Enabled = true;
-                        toolStripMenuItem24.Enabled = true;
-                        toolStripMenuItem35.Enabled = true;
+                        mnuImportListSchemaXML.Enabled = true;
+                        mnuRefreshMossItem.Enabled = true;
+                        mnuImportListSchemaXML.Enabled = true;
+                        mnuRefreshMossItem.Enabled = true;
                         miCreateNewItem.Enabled = true;
                         miUpdateItem.Enabled = true;
                         miUpdateList.Enabled = true;
-                        toolStripMenuItem2.Enabled = true;
+                        mnuExportList.Enabled = true;
                         miImportContentTypes.Enabled = true;
                         miTriggerDispose.Enabled = true;
                         miAddListPermission.Visible = true;
                         miCopyMoveItems.Visible = true;
-                        toolStripMenuItem31.Visible = true;
+                        mnuImportListItemsSimpleXML.Visible = true;
                         treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPListItem
@@ -330,28 +330,28 @@ namespace MOSSControls
                     //SPWeb
                     else if (treeView.SelectedNode.Tag is SPWeb)
                     {
-                        toolStripMenuItem24.Enabled = true;
-                        toolStripMenuItem35.Enabled = true;
+                        mnuImportListSchemaXML.Enabled = true;
+                        mnuRefreshMossItem.Enabled = true;
                         miExportContentTypesFromWeb.Visible = true;
-                        toolStripMenuItem2.Enabled = true;
+                        mnuExportList.Enabled = true;
                         miCopyText.Enabled = true;
                         miAddWebPermission.Visible = true;
                         miCopyMoveItems.Visible = true;
-                        toolStripMenuItem31.Visible = true;
+                        mnuImportListItemsSimpleXML.Visible = true;
                         treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPSite
                     else if (treeView.SelectedNode.Tag is SPSite)
                     {
                         miCopyText.Enabled = true;
-                        toolStripMenuItem31.Visible = true;
+                        mnuImportListItemsSimpleXML.Visible = true;
                         treeView.ContextMenuStrip = contextMenuStrip;
                     }
                     //SPJobDefinition
                     else if (treeView.SelectedNode.Tag is SPJobDefinition)
                     {
-                        toolStripMenuItem8.Visible = true;
-                        toolStripMenuItem7.Visible = true;
+                        mnuExportAllSubwebLists.Visible = true;
+                        mnuExportAllWebLists.Visible = true;
                         miSepItemsAndContentTypes.Visible = true;
                         treeView.ContextMenuStrip = contextMenuStrip;
                     }

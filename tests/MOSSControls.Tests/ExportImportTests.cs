@@ -200,9 +200,9 @@ namespace MOSSControls.Tests
             With(x =>
             {
                 TreeView tree = Ui.Field<TreeView>(x, "treeView");
-                foreach (string entry in new[] { "Columns/Demo/Status|toolStripMenuItem5", "Columns/Demo|toolStripMenuItem5", "Content Types/Demo Types/Job|toolStripMenuItem6",
-                    "Content Types/Demo Types|miExportContentTypesFromSite", "Webs/A|toolStripMenuItem7", "Webs/A|toolStripMenuItem8", "Webs/A/SPList/Jobs|miExportListItem",
-                    "Columns|miImportColumns", "Content Types|miExportContentTypesFromWeb", "Content Types|miImportContentTypes", "Webs/A/SPList|toolStripMenuItem24" })
+                foreach (string entry in new[] { "Columns/Demo/Status|mnuExportColumnsOnly", "Columns/Demo|mnuExportColumnsOnly", "Content Types/Demo Types/Job|mnuExportContentTypesOnly",
+                    "Content Types/Demo Types|miExportContentTypesFromSite", "Webs/A|mnuExportAllWebLists", "Webs/A|mnuExportAllSubwebLists", "Webs/A/SPList/Jobs|miExportListItem",
+                    "Columns|miImportColumns", "Content Types|miExportContentTypesFromWeb", "Content Types|miImportContentTypes", "Webs/A/SPList|mnuImportListSchemaXML" })
                 {
                     string[] parts = entry.Split('|');
                     tree.ContextMenuStrip = null;
