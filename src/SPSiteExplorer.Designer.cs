@@ -153,9 +153,9 @@ namespace MOSSControls {
 			this.lblHost = new System.Windows.Forms.Label();
 			this.panelAddress = new System.Windows.Forms.Panel();
 			this.toolStrip = new System.Windows.Forms.ToolStrip();
-			this.toolStripButton1 = new System.Windows.Forms.ToolStripButton();
-			this.toolStripButton2 = new System.Windows.Forms.ToolStripButton();
-			this.toolStripButton3 = new System.Windows.Forms.ToolStripButton();
+			this.tsbList = new System.Windows.Forms.ToolStripButton();
+			this.tsbGrid = new System.Windows.Forms.ToolStripButton();
+			this.tbSandBox = new System.Windows.Forms.ToolStripButton();
 			this.contextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
 			this.mnuExportSitemap = new System.Windows.Forms.ToolStripMenuItem();
 			this.mnuExportList = new System.Windows.Forms.ToolStripMenuItem();
@@ -314,9 +314,9 @@ namespace MOSSControls {
 			// toolStrip1
 			// 
 			this.toolStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.toolStripButton1,
-            this.toolStripButton2,
-            this.toolStripButton3});
+            this.tsbList,
+            this.tsbGrid,
+            this.tbSandBox});
 			this.toolStrip.Location = new System.Drawing.Point(0, 0);
 			this.toolStrip.Name = "toolStrip1";
 			this.toolStrip.Size = new System.Drawing.Size(389, 25);
@@ -325,33 +325,33 @@ namespace MOSSControls {
 			// 
 			// tsbList
 			// 
-			this.toolStripButton1.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-			this.toolStripButton1.Image = ((System.Drawing.Image)(resources.GetObject("tsbList.Image")));
-			this.toolStripButton1.ImageTransparentColor = System.Drawing.Color.Magenta;
-			this.toolStripButton1.Name = "tsbList";
-			this.toolStripButton1.Size = new System.Drawing.Size(60, 22);
-			this.toolStripButton1.Text = "TreeView";
-			this.toolStripButton1.Click += new System.EventHandler(this._onToolClick);
+			this.tsbList.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+			this.tsbList.Image = ((System.Drawing.Image)(resources.GetObject("tsbList.Image")));
+			this.tsbList.ImageTransparentColor = System.Drawing.Color.Magenta;
+			this.tsbList.Name = "tsbList";
+			this.tsbList.Size = new System.Drawing.Size(60, 22);
+			this.tsbList.Text = "TreeView";
+			this.tsbList.Click += new System.EventHandler(this._onToolClick);
 			// 
 			// tsbTreeView
 			// 
-			this.toolStripButton2.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-			this.toolStripButton2.Image = ((System.Drawing.Image)(resources.GetObject("tsbTreeView.Image")));
-			this.toolStripButton2.ImageTransparentColor = System.Drawing.Color.Magenta;
-			this.toolStripButton2.Name = "tsbTreeView";
-			this.toolStripButton2.Size = new System.Drawing.Size(50, 22);
-			this.toolStripButton2.Text = "Grid";
-			this.toolStripButton2.Click += new System.EventHandler(this._onToolResultViewClick);
+			this.tsbGrid.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+			this.tsbGrid.Image = ((System.Drawing.Image)(resources.GetObject("tsbTreeView.Image")));
+			this.tsbGrid.ImageTransparentColor = System.Drawing.Color.Magenta;
+			this.tsbGrid.Name = "tsbTreeView";
+			this.tsbGrid.Size = new System.Drawing.Size(50, 22);
+			this.tsbGrid.Text = "Grid";
+			this.tsbGrid.Click += new System.EventHandler(this._onToolResultViewClick);
 			// 
 			// tbSandBox
 			// 
-			this.toolStripButton3.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-			this.toolStripButton3.Image = ((System.Drawing.Image)(resources.GetObject("tbSandBox.Image")));
-			this.toolStripButton3.ImageTransparentColor = System.Drawing.Color.Magenta;
-			this.toolStripButton3.Name = "tbSandBox";
-			this.toolStripButton3.Size = new System.Drawing.Size(93, 22);
-			this.toolStripButton3.Text = "SandBoxes";
-			this.toolStripButton3.Click += new System.EventHandler(this.tbSandBox_Click);
+			this.tbSandBox.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+			this.tbSandBox.Image = ((System.Drawing.Image)(resources.GetObject("tbSandBox.Image")));
+			this.tbSandBox.ImageTransparentColor = System.Drawing.Color.Magenta;
+			this.tbSandBox.Name = "tbSandBox";
+			this.tbSandBox.Size = new System.Drawing.Size(93, 22);
+			this.tbSandBox.Text = "SandBoxes";
+			this.tbSandBox.Click += new System.EventHandler(this.tbSandBox_Click);
 			// 
 			// mnuPopupMenue
 			// 

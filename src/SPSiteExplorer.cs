@@ -48,8 +48,8 @@ namespace MOSSControls
         private System.Windows.Forms.Panel panelAddress;
         private System.Windows.Forms.ImageList imageList;
         private System.Windows.Forms.ToolStrip toolStrip;
-        private System.Windows.Forms.ToolStripButton toolStripButton1;
-        private System.Windows.Forms.ToolStripButton toolStripButton2;
+        private System.Windows.Forms.ToolStripButton tsbList;
+        private System.Windows.Forms.ToolStripButton tsbGrid;
         private System.Windows.Forms.ContextMenuStrip contextMenuStrip;
         private System.Windows.Forms.ToolStripMenuItem mnuExportSitemap;
         private System.Windows.Forms.ToolStripMenuItem mnuExportList;
@@ -77,7 +77,7 @@ namespace MOSSControls
         private System.Windows.Forms.ToolStripMenuItem mnuRestoreUsingCmdLet;
         private System.Windows.Forms.ToolStripMenuItem mnuExportContentTypesUsingSchemaXML;
         private System.Windows.Forms.ToolStripMenuItem mnuImportContentTypesUsingSchemaXML;
-        private System.Windows.Forms.ToolStripButton toolStripButton3;
+        private System.Windows.Forms.ToolStripButton tbSandBox;
         private System.Windows.Forms.ToolStripMenuItem mnuExportContentTypesUsingSimpleXML;
         private System.Windows.Forms.ToolStripMenuItem mnuImportContentTypesUsingSimpleXML;
         private System.Windows.Forms.ToolStripMenuItem mnuImportListSchemaXML;
