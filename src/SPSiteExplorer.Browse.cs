@@ -18,7 +18,7 @@ namespace MOSSControls
         /// <summary>
         /// Browse Tree
         /// </summary>
-        void treeView1_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
+        void treeView_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
         {
             // Loads a node's children when it is clicked. String tags mark category nodes, whose
             // children depend on the object in the parent's Tag. Object tags (content type, job,

@@ -176,7 +176,7 @@ namespace MOSSControls
         /// Every click sets up the context menu; a left click on a node (not on its expander, which
         /// only opens or closes it) also fills the clicked node.
         /// </summary>
-        private void _oneTreeNodeSelected(object sender, TreeNodeMouseClickEventArgs e)
+        private void _onTreeNodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
         {
             tvSiteExplorer_NodeMouseClick(sender, e);
             // The menu set-up attaches the menu for objects only; a category node (string tag) gets
@@ -189,7 +189,7 @@ namespace MOSSControls
                 treeView.ContextMenuStrip.Show(treeView, e.Location);
             TreeViewHitTestLocations at = treeView.HitTest(e.Location).Location;
             if (e.Button == MouseButtons.Left && at != TreeViewHitTestLocations.PlusMinus && at != TreeViewHitTestLocations.StateImage)
-                treeView1_NodeMouseClick(sender, e);
+                treeView_NodeMouseClick(sender, e);
         }
 
         private void _onToolClick(object sender, EventArgs e)

@@ -219,7 +219,7 @@ namespace MOSSControls {
 			this.treeView.TabIndex = 37;
 			this.treeView.AfterCheck += new System.Windows.Forms.TreeViewEventHandler(this._onTreeNodeCheck);
 			this.treeView.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this._onTreeNodeSelected);
-			this.treeView.NodeMouseClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this._oneTreeNodeSelected);
+			this.treeView.NodeMouseClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this._onTreeNodeMouseClick);
 			this.treeView.NodeMouseDoubleClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this._onTreeNodeCheck);
 			this.treeView.KeyDown += new System.Windows.Forms.KeyEventHandler(this._onTreeNodeSelected);
 			// 

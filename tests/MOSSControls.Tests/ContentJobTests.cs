@@ -51,7 +51,7 @@ namespace MOSSControls.Tests
             for (int i = 4; i < full.Length; i++)
                 if (full[i - 1].Contains(".") || full[i - 1] == "Folders" || full[i - 1] == "Versions") Click(x, Node(x, full.Take(i).ToArray()));
             TreeNode node = Node(x, full);
-            Call(x, "_oneTreeNodeSelected", x, new TreeNodeMouseClickEventArgs(node, MouseButtons.Right, 1, 0, 0));
+            Call(x, "_onTreeNodeMouseClick", x, new TreeNodeMouseClickEventArgs(node, MouseButtons.Right, 1, 0, 0));
             Field<ContextMenuStrip>(x, "contextMenuStrip").Close();
             return node;
         }

@@ -84,7 +84,7 @@ namespace MOSSControls.Tests
         /// <summary>A left click on the node, through the handler the tree's NodeMouseClick runs.</summary>
         public static TreeNode Click(SPSiteExplorer explorer, TreeNode node)
         {
-            Ui.Call(explorer, "_oneTreeNodeSelected", explorer, new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 1, 0, 0));
+            Ui.Call(explorer, "_onTreeNodeMouseClick", explorer, new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 1, 0, 0));
             return node;
         }
 
@@ -195,7 +195,7 @@ namespace MOSSControls.Tests
                 sub.Checked = true;
                 Point box = new Point(sub.Bounds.Left - 28, sub.Bounds.Top + sub.Bounds.Height / 2);
                 Assert.Equal(TreeViewHitTestLocations.StateImage, sub.TreeView.HitTest(box).Location);
-                Ui.Call(explorer, "_oneTreeNodeSelected", explorer, new TreeNodeMouseClickEventArgs(sub, MouseButtons.Left, 1, box.X, box.Y));
+                Ui.Call(explorer, "_onTreeNodeMouseClick", explorer, new TreeNodeMouseClickEventArgs(sub, MouseButtons.Left, 1, box.X, box.Y));
                 Assert.Same(sub, Node(explorer, Url, "Webs", "Root", "Sub Sites", "Sub"));
                 Assert.Equal(new[] { "Sub" }, Ui.Field<List<TreeNode>>(explorer, "checkedNodes").Select(n => n.Text));
             });
@@ -227,7 +227,7 @@ namespace MOSSControls.Tests
                 Assert.Null(tree.ContextMenuStrip);
                 foreach (TreeNode node in new[] { receivers, Node(explorer, Url, "Webs", "Root", "SPList", "Tasks") })
                 {
-                    Ui.Call(explorer, "_oneTreeNodeSelected", explorer, new TreeNodeMouseClickEventArgs(node, MouseButtons.Right, 1, 0, 0));
+                    Ui.Call(explorer, "_onTreeNodeMouseClick", explorer, new TreeNodeMouseClickEventArgs(node, MouseButtons.Right, 1, 0, 0));
                     Assert.Same(node, tree.SelectedNode);
                     Assert.True(tree.ContextMenuStrip != null && tree.ContextMenuStrip.Visible);
                     tree.ContextMenuStrip.Close();
