@@ -16,7 +16,7 @@ namespace MOSSControls
 {
     /// <summary>
     /// The handlers that InitializeComponent wires, and the context menu entries that the menu
-    /// set-up in SPSiteExplorer.10.cs shows and hides.
+    /// set-up in SPSiteExplorer.TreeEvents.cs shows and hides.
     /// </summary>
     public partial class SPSiteExplorer : UserControl
     {
@@ -124,7 +124,7 @@ namespace MOSSControls
 
         /// <summary>
         /// Shows the export and import entries on the nodes their jobs act on, and gives the
-        /// category nodes that those jobs select the menu: the set-up in SPSiteExplorer.10.cs shows
+        /// category nodes that those jobs select the menu: the set-up in SPSiteExplorer.TreeEvents.cs shows
         /// them only for "type_" tags that no node of this tree carries, or on other nodes.
         /// </summary>
         private void ShowExportImportEntries(TreeNode node)

@@ -67,7 +67,7 @@ namespace MOSSControls
         }
 
         /// <summary>
-        /// Only selecting an SPWeb node raises sWebEvent. It passes the info text together with the
+        /// Only selecting an SPWeb node raises OnWebSelected. It passes the info text together with the
         /// web's Url and Title.
         /// </summary>
         private void tvSiteExplorer_AfterSelect(object sender, TreeViewEventArgs e)
@@ -396,7 +396,7 @@ namespace MOSSControls
             }
             else if (ex == null || ex.ContextMenu == null)
             {
-                // Any click that is not a right-click, or a right-click while useLogContextMenu is
+                // Any click that is not a right-click, or a right-click while fAllowContextMenu is
                 // off, removes the strip, unless a subscriber assigned its own menu above.
                 treeView.ContextMenuStrip = null;
             }
@@ -634,7 +634,7 @@ namespace MOSSControls
             ExecutionData exData = null;
             // The result is reported through exData in the status event, not checked here.
             Remove(out exData);
-            // Refresh only repaints the control. The tree data is reloaded by SiteExplorerChanged
+            // Refresh only repaints the control. The tree data is reloaded by OnRemove
             // subscribers, if there are any.
             this.Refresh();
             if (OnRemove != null) OnRemove(this, new SiteExplorerEventArgs(txtHost.Text));
