@@ -16,7 +16,7 @@ namespace MOSSControls
 {
     /// <summary>
     /// The handlers that InitializeComponent wires, and the context menu entries that the menu
-    /// set-up in SPSiteExplorer.10.cs shows and hides.
+    /// set-up in SPSiteExplorer.TreeEvents.cs shows and hides.
     /// </summary>
     public partial class SPSiteExplorer : UserControl
     {
@@ -124,7 +124,7 @@ namespace MOSSControls
 
         /// <summary>
         /// Shows the export and import entries on the nodes their jobs act on, and gives the
-        /// category nodes that those jobs select the menu: the set-up in SPSiteExplorer.10.cs shows
+        /// category nodes that those jobs select the menu: the set-up in SPSiteExplorer.TreeEvents.cs shows
         /// them only for "type_" tags that no node of this tree carries, or on other nodes.
         /// </summary>
         private void ShowExportImportEntries(TreeNode node)
@@ -132,15 +132,15 @@ namespace MOSSControls
             string tag = node.Tag as string;
             bool columnGroup = tag == SPSEResources.ContentTypeColumnGroup, typeGroup = tag == ObjectType.Group, lists = tag == SPSEResources.Lists;
             bool columns = tag == ObjectType.SiteColumnGroup || tag == ObjectType.ListColumnGroup, types = tag == "SPAvailableContentTypes";
-            toolStripMenuItem5.Visible = node.Tag is SPField || columnGroup;
-            toolStripMenuItem6.Visible = miExportContentTypesFromSite.Visible = node.Tag is SPContentType || typeGroup;
-            toolStripMenuItem7.Visible = toolStripMenuItem8.Visible = node.Tag is SPWeb;
+            mnuExportColumnsOnly.Visible = node.Tag is SPField || columnGroup;
+            mnuExportContentTypesOnly.Visible = miExportContentTypesFromSite.Visible = node.Tag is SPContentType || typeGroup;
+            mnuExportAllWebLists.Visible = mnuExportAllSubwebLists.Visible = node.Tag is SPWeb;
             miExportListItem.Visible = node.Tag is SPList;
             miCopyItemToClipboard.Enabled = columnGroup || typeGroup;
             miCopyItem.Enabled = node.Tag is SPField || node.Tag is SPContentType || node.Tag is SPList || columnGroup || typeGroup;
             miImportColumns.Visible = columns;
             miExportContentTypesFromWeb.Visible = miImportContentTypes.Enabled = types;
-            toolStripMenuItem24.Enabled = lists;
+            mnuImportListSchemaXML.Enabled = lists;
             if (columnGroup || typeGroup || lists || columns || types)
                 treeView.ContextMenuStrip = contextMenuStrip;
         }
@@ -176,7 +176,7 @@ namespace MOSSControls
         /// Every click sets up the context menu; a left click on a node (not on its expander, which
         /// only opens or closes it) also fills the clicked node.
         /// </summary>
-        private void _oneTreeNodeSelected(object sender, TreeNodeMouseClickEventArgs e)
+        private void _onTreeNodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
         {
             tvSiteExplorer_NodeMouseClick(sender, e);
             // The menu set-up attaches the menu for objects only; a category node (string tag) gets
@@ -189,7 +189,7 @@ namespace MOSSControls
                 treeView.ContextMenuStrip.Show(treeView, e.Location);
             TreeViewHitTestLocations at = treeView.HitTest(e.Location).Location;
             if (e.Button == MouseButtons.Left && at != TreeViewHitTestLocations.PlusMinus && at != TreeViewHitTestLocations.StateImage)
-                treeView1_NodeMouseClick(sender, e);
+                treeView_NodeMouseClick(sender, e);
         }
 
         private void _onToolClick(object sender, EventArgs e)
