@@ -5,7 +5,7 @@ namespace MOSSControls
 {
     /// <summary>
     /// Texts and tree tags of the site explorer. A tag value is the key that the browse switch
-    /// (SPSiteExplorer.9.cs), Export, Import and Remove compare a node's tag with; where one
+    /// (SPSiteExplorer.Browse.cs), Export, Import and Remove compare a node's tag with; where one
     /// resource is both label and tag, the tag value is shown.
     /// </summary>
     public static class SPSEResources
