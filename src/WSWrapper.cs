@@ -16,13 +16,12 @@ namespace MOSSControls
 
         public static XmlNode GetWeb(string url, ICredentials credentials)
         {
-            return Call(url, "Webs.asmx", "GetWeb", string.Format("<webUrl>{0}</webUrl>", SecurityElementEscape(url)), credentials);
+            return Call(url, "Webs.asmx", "GetWeb", string.Format("<webUrl>{0}</webUrl>", System.Security.SecurityElement.Escape(url)), credentials);
         }
 
         public static string GetTitle(string url, ICredentials credentials)
         {
-            XmlNode web = GetWeb(url, credentials);
-            return web.Attributes["Title"].Value;
+            return GetWeb(url, credentials).Attributes["Title"].Value;
         }
 
         public static XmlNode GetLists(string url, ICredentials credentials)
@@ -59,11 +58,6 @@ namespace MOSSControls
                 data.AppendChild(row);
             }
             return data;
-        }
-
-        static string SecurityElementEscape(string text)
-        {
-            return System.Security.SecurityElement.Escape(text);
         }
 
         /// <summary>
