@@ -54,16 +54,16 @@ namespace MOSSControls
             {
                 TimeSpan ts = this.Duration;
 
-                string seconds = String.Empty;
+                string durationText = String.Empty;
 
                 if (ts.TotalSeconds > 600)
-                    seconds = String.Format("{0}m", ts.TotalMinutes.ToString("N"));
+                    durationText = String.Format("{0}m", ts.TotalMinutes.ToString("N"));
                 else if ((int)ts.TotalSeconds == 0)
-                    seconds = String.Format("{0}ms", ts.TotalMilliseconds.ToString("N"));
+                    durationText = String.Format("{0}ms", ts.TotalMilliseconds.ToString("N"));
                 else
-                    seconds = String.Format("{0}s", ts.TotalSeconds.ToString("N"));
+                    durationText = String.Format("{0}s", ts.TotalSeconds.ToString("N"));
 
-                return seconds;                
+                return durationText;                
             }
         }
     }
