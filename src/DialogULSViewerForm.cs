@@ -62,7 +62,7 @@ namespace MOSSControls
             this.findButton = new System.Windows.Forms.Button();
             this.correlationTextBox = new System.Windows.Forms.TextBox();
             this.correlationLabel = new System.Windows.Forms.Label();
-            this.messageLabel = new System.Windows.Forms.Label();
+            this.levelLabel = new System.Windows.Forms.Label();
             this.levelComboBox = new System.Windows.Forms.ComboBox();
             this.categoryLabel = new System.Windows.Forms.Label();
             this.categoryComboBox = new System.Windows.Forms.ComboBox();
@@ -95,7 +95,7 @@ namespace MOSSControls
             this.topPanel.Controls.Add(this.findButton);
             this.topPanel.Controls.Add(this.correlationTextBox);
             this.topPanel.Controls.Add(this.correlationLabel);
-            this.topPanel.Controls.Add(this.messageLabel);
+            this.topPanel.Controls.Add(this.levelLabel);
             this.topPanel.Controls.Add(this.levelComboBox);
             this.topPanel.Controls.Add(this.categoryLabel);
             this.topPanel.Controls.Add(this.categoryComboBox);
@@ -218,14 +218,14 @@ namespace MOSSControls
             this.correlationLabel.TabIndex = 8;
             this.correlationLabel.Text = "Correlation";
             // 
-            // messageLabel
+            // levelLabel
             // 
-            this.messageLabel.AutoSize = true;
-            this.messageLabel.Location = new System.Drawing.Point(668, 9);
-            this.messageLabel.Name = "messageLabel";
-            this.messageLabel.Size = new System.Drawing.Size(33, 13);
-            this.messageLabel.TabIndex = 7;
-            this.messageLabel.Text = "Level";
+            this.levelLabel.AutoSize = true;
+            this.levelLabel.Location = new System.Drawing.Point(668, 9);
+            this.levelLabel.Name = "levelLabel";
+            this.levelLabel.Size = new System.Drawing.Size(33, 13);
+            this.levelLabel.TabIndex = 7;
+            this.levelLabel.Text = "Level";
             // 
             // levelComboBox
             // 
@@ -381,7 +381,7 @@ namespace MOSSControls
         private ComboBox areaComboBox;
         private Label areaLabel;
         private ComboBox processesComboBox;
-        private Label messageLabel;
+        private Label levelLabel;
         private ComboBox categoryComboBox;
         private ComboBox levelComboBox;
         private Label categoryLabel;
@@ -464,11 +464,11 @@ namespace MOSSControls
                         string shortname = process.ToString();
 
                         // The " (ID: n" the parser appends is cut off, and '[' is escaped for LIKE.
-                        int yo = shortname.IndexOf(" (ID:");
+                        int idStart = shortname.IndexOf(" (ID:");
 
-                        if (yo > -1)
+                        if (idStart > -1)
                         {
-                            shortname = shortname.Substring(0, yo);
+                            shortname = shortname.Substring(0, idStart);
                         }
 
                         processFilter.AppendFormat("{0}(Process LIKE '*{1}*')",
@@ -630,14 +630,14 @@ namespace MOSSControls
                 Application.DoEvents();
 
                 // capture current filter settings
-                object[] selectedProcesses = new object[this.levelsListBox.SelectedIndices.Count];
+                object[] selectedLevels = new object[this.levelsListBox.SelectedIndices.Count];
                 // Selections are copied as indices before LoadAndBind, because rebinding replaces
                 // the data sources and clears them. They are restored by position, so they match
                 // only if the reparsed lists keep the same order.
-                this.levelsListBox.SelectedIndices.CopyTo(selectedProcesses, 0);
+                this.levelsListBox.SelectedIndices.CopyTo(selectedLevels, 0);
 
-                object[] selectedLevels = new object[this.processesListBox.SelectedIndices.Count];
-                this.processesListBox.SelectedIndices.CopyTo(selectedLevels, 0);
+                object[] selectedProcesses = new object[this.processesListBox.SelectedIndices.Count];
+                this.processesListBox.SelectedIndices.CopyTo(selectedProcesses, 0);
 
                 string selectedThreadId = this.threadIdTextBox.Text;
                 string selectedCorrelation = this.correlationTextBox.Text;
@@ -649,10 +649,10 @@ namespace MOSSControls
                 this.LoadAndBind();
 
                 // restore current selected values
-                foreach (var index in selectedProcesses)
+                foreach (var index in selectedLevels)
                     this.levelsListBox.SelectedIndices.Add((int)index);
 
-                foreach (var index in selectedLevels)
+                foreach (var index in selectedProcesses)
                     this.processesListBox.SelectedIndices.Add((int)index);
 
                 this.threadIdTextBox.Text = selectedThreadId;

@@ -77,12 +77,12 @@ namespace MOSSControls
                                     {
                                         // With no previous row, or too few columns, the
                                         // continuation line is kept as a row of its own.
-                                        DataRow drUlsData = dtUlsData.Rows.Add(lineColumns);
+                                        dtUlsData.Rows.Add(lineColumns);
                                     }
                                 }
                                 else
                                 {
-                                    DataRow drUlsData = dtUlsData.Rows.Add(lineColumns);
+                                    dtUlsData.Rows.Add(lineColumns);
                                 }
                             }
                         }
