@@ -56,7 +56,7 @@ namespace MOSSControls
             this.txtQueryResults = new System.Windows.Forms.TextBox();
             this.chkViewAttributes = new System.Windows.Forms.CheckBox();
             this.chkRecursive = new System.Windows.Forms.CheckBox();
-            this.cmbSPViews = new System.Windows.Forms.ComboBox();
+            this.cmbWebsScope = new System.Windows.Forms.ComboBox();
             ((System.ComponentModel.ISupportInitialize)(this.grdSPItems)).BeginInit();
             this.pnlResults.SuspendLayout();
             this.grpBoxMapFields.SuspendLayout();
@@ -131,7 +131,7 @@ namespace MOSSControls
             this.txtViewFields.ScrollBars = System.Windows.Forms.ScrollBars.Both;
             this.txtViewFields.Size = new System.Drawing.Size(205, 87);
             this.txtViewFields.TabIndex = 6;
-            this.txtViewFields.KeyDown += new System.Windows.Forms.KeyEventHandler(this.cmbFields_KeyDown);
+            this.txtViewFields.KeyDown += new System.Windows.Forms.KeyEventHandler(this.txtViewFields_KeyDown);
             // 
             // cmbFields
             // 
@@ -176,7 +176,7 @@ namespace MOSSControls
             this.txtQuery.Size = new System.Drawing.Size(517, 128);
             this.txtQuery.TabIndex = 15;
             this.txtQuery.Text = "";
-            this.txtQuery.KeyDown += new System.Windows.Forms.KeyEventHandler(this.DialogCAMLQueryForm_KeyDown);
+            this.txtQuery.KeyDown += new System.Windows.Forms.KeyEventHandler(this.txtQuery_KeyDown);
             // 
             // cmdAddLogic
             // 
@@ -256,7 +256,7 @@ namespace MOSSControls
             this.chkBoxIsJoin.TabIndex = 22;
             this.chkBoxIsJoin.Text = "Is Join";
             this.chkBoxIsJoin.UseVisualStyleBackColor = true;
-            this.chkBoxIsJoin.CheckedChanged += new System.EventHandler(this.cmdExecuteInternalName_Click);
+            this.chkBoxIsJoin.CheckedChanged += new System.EventHandler(this.chkBoxIsJoin_CheckedChanged);
             // 
             // lblLinkedTitle
             // 
@@ -549,21 +549,21 @@ namespace MOSSControls
             this.chkRecursive.TabIndex = 12;
             this.chkRecursive.Text = "Recursive Query";
             this.chkRecursive.UseVisualStyleBackColor = true;
-            this.chkRecursive.CheckedChanged += new System.EventHandler(this.chkViewAttributes_CheckedChanged_1);
+            this.chkRecursive.CheckedChanged += new System.EventHandler(this.chkRecursive_CheckedChanged);
             // 
-            // cmbSPViews
+            // cmbWebsScope
             // 
-            this.cmbSPViews.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.cmbSPViews.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.cmbSPViews.FormattingEnabled = true;
-            this.cmbSPViews.Items.AddRange(new object[] {
+            this.cmbWebsScope.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this.cmbWebsScope.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this.cmbWebsScope.FormattingEnabled = true;
+            this.cmbWebsScope.Items.AddRange(new object[] {
             "",
             "<Webs Scope=\"Recursive\" />",
             "<Webs Scope=\"SiteCollection\" />"});
-            this.cmbSPViews.Location = new System.Drawing.Point(359, 9);
-            this.cmbSPViews.Name = "cmbSPViews";
-            this.cmbSPViews.Size = new System.Drawing.Size(162, 21);
-            this.cmbSPViews.TabIndex = 21;
+            this.cmbWebsScope.Location = new System.Drawing.Point(359, 9);
+            this.cmbWebsScope.Name = "cmbWebsScope";
+            this.cmbWebsScope.Size = new System.Drawing.Size(162, 21);
+            this.cmbWebsScope.TabIndex = 21;
             // 
             // DialogCAMLQueryForm
             // 
@@ -572,7 +572,7 @@ namespace MOSSControls
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.CancelButton = this.cmdCancel;
             this.ClientSize = new System.Drawing.Size(524, 572);
-            this.Controls.Add(this.cmbSPViews);
+            this.Controls.Add(this.cmbWebsScope);
             this.Controls.Add(this.chkRecursive);
             this.Controls.Add(this.chkViewAttributes);
             this.Controls.Add(this.tabBottomTabs);
@@ -596,7 +596,7 @@ namespace MOSSControls
             this.Name = "DialogCAMLQueryForm";
             this.Text = "CAML Query";
             this.Load += new System.EventHandler(this.DialogCAMLQueryForm_Load);
-            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.cmdRefresh_Click);
+            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.DialogCAMLQueryForm_KeyDown);
             ((System.ComponentModel.ISupportInitialize)(this.grdSPItems)).EndInit();
             this.pnlResults.ResumeLayout(false);
             this.pnlResults.PerformLayout();
@@ -654,7 +654,7 @@ namespace MOSSControls
         private System.Windows.Forms.CheckBox chkViewAttributes;
         private System.Windows.Forms.CheckBox chkRecursive;
         private System.Windows.Forms.GroupBox grpBoxLinkedQuery;
-        private System.Windows.Forms.ComboBox cmbSPViews;
+        private System.Windows.Forms.ComboBox cmbWebsScope;
         private System.Windows.Forms.TabPage tabLog;
         private System.Windows.Forms.TextBox txtQueryResults;
     }

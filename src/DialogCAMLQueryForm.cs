@@ -287,11 +287,11 @@ namespace MOSSControls
                         .Replace("\t", string.Empty)
                         .Trim();
 
-                // Webs takes the scope element from cmbSPViews, such as "<Webs Scope=\"Recursive\"
+                // Webs takes the scope element from cmbWebsScope, such as "<Webs Scope=\"Recursive\"
                 // />", and not the selected web. It is set only when a web is selected and
                 // otherwise keeps its earlier value.
                 if (null != cmbWebs.SelectedItem)
-                    _webs = cmbSPViews.Text;
+                    _webs = cmbWebsScope.Text;
 
                 _isRecursiveQuery = chkRecursive.Checked;
 
@@ -394,14 +394,14 @@ namespace MOSSControls
                 cmbLists.DataSource = _spLists;
 
                 cmbWebs.Enabled = false;
-                cmbSPViews.Enabled = false;
+                cmbWebsScope.Enabled = false;
             }
             else if (null != _spWebs
                     && _spWebs.Count > 0)
             {
                 cmbWebs.DataSource = _spWebs;
                 // Index 0 is the empty entry, so no Webs scope is selected at first.
-                cmbSPViews.SelectedIndex = 0;
+                cmbWebsScope.SelectedIndex = 0;
 
                 // These entries are plain strings, not SPList objects. Selecting one leaves the
                 // field lists alone, and at execution its text is used as the Lists value.
@@ -518,7 +518,7 @@ namespace MOSSControls
                 // Get the operation name
                 int startIndex = cmbFieldRelation.Text.IndexOf("<") + 1;
                 int endIndex = cmbFieldRelation.Text.IndexOf(">");
-                string fieldInternalName = cmbFieldRelation.Text.Substring(startIndex, endIndex - startIndex);
+                string relationName = cmbFieldRelation.Text.Substring(startIndex, endIndex - startIndex);
 
                 // Get the operation
                 string operationString = null;
@@ -542,7 +542,7 @@ namespace MOSSControls
 
                 // Operators outside these cases, such as DateRangesOverlap, leave operationString
                 // null.
-                switch (fieldInternalName)
+                switch (relationName)
                 {
                     case "GreaterThan":
                     case "GreaterThanOrEqual":
@@ -557,7 +557,7 @@ namespace MOSSControls
                             { "GreaterThan", "Gt" }, { "GreaterThanOrEqual", "Geq" }, { "LessThan", "Lt" }, { "LessThanOrEqual", "Leq" },
                             { "Equal", "Eq" }, { "NotEqual", "Neq" }, { "BeginsWith", "BeginsWith" }, { "Contains", "Contains" } };
                         operationString = string.Format("<{0}><FieldRef Name=\'{1}\' /><Value Type=\'{2}\'{4}>{3}</Value></{0}>",
-                            camlNames[fieldInternalName],
+                            camlNames[relationName],
                             ((FieldWrapper)cmbFields.SelectedItem).Field.InternalName,
                             ((FieldWrapper)cmbFields.SelectedItem).Field.TypeAsString,
                             fieldValueString, fieldValueType);
@@ -565,7 +565,7 @@ namespace MOSSControls
                     case "IsNull":
                     case "IsNotNull":
                         operationString = string.Format("<{0}><FieldRef Name=\'{1}\' /></{0}>",
-                            fieldInternalName, ((FieldWrapper)cmbFields.SelectedItem).Field.InternalName);
+                            relationName, ((FieldWrapper)cmbFields.SelectedItem).Field.InternalName);
                         break;
                 }
 
@@ -852,7 +852,7 @@ namespace MOSSControls
                     DataTable dtResults = null;
                     // Bind datagrid to returned data
                     if (true == dsResults.Tables.Count > 0)
-                        dtResults = dsResults.Tables[0] as DataTable;
+                        dtResults = dsResults.Tables[0];
 
                     if (null != dtResults
                         && dtResults.Rows.Count > 0)
@@ -934,7 +934,7 @@ namespace MOSSControls
         #endregion
 
         #region Event Handles
-        private void cmdExecuteInternalName_Click(object sender, EventArgs e)
+        private void chkBoxIsJoin_CheckedChanged(object sender, EventArgs e)
         {
         }
 
@@ -989,7 +989,7 @@ namespace MOSSControls
         }
         #endregion
 
-        private void DialogCAMLQueryForm_KeyDown(object sender, KeyEventArgs e)
+        private void txtQuery_KeyDown(object sender, KeyEventArgs e)
         {
             // && binds tighter than ||, so this means F5, or Ctrl+R. A null sender and null args
             // are passed as the click handler ignores them.
@@ -1006,7 +1006,7 @@ namespace MOSSControls
             }
         }
 
-        private void cmdRefresh_Click(object sender, KeyEventArgs e)
+        private void DialogCAMLQueryForm_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.F5 || 
                 e.Control && 
@@ -1016,7 +1016,7 @@ namespace MOSSControls
             }
         }
 
-        private void cmbFields_KeyDown(object sender, KeyEventArgs e)
+        private void txtViewFields_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.Control &&
                 e.KeyCode == Keys.A)
@@ -1056,7 +1056,7 @@ namespace MOSSControls
             }
         }
 
-        private void chkViewAttributes_CheckedChanged_1(object sender, EventArgs e)
+        private void chkRecursive_CheckedChanged(object sender, EventArgs e)
         {
         }
     }

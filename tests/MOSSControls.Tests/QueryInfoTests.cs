@@ -123,7 +123,7 @@ namespace MOSSControls.Tests
                 Set(caml, "txtQuery", "<Where><Contains><FieldRef Name='FileLeafRef'/><Value Type='Text'>.txt</Value></Contains></Where>");
                 Run(caml, "cmdExecute_Click");
                 Assert.Equal(new[] { "a.txt", "b.txt" }, Rows(caml, "FileLeafRef"));
-                C<ComboBox>(caml, "cmbSPViews").SelectedIndex = 2;
+                C<ComboBox>(caml, "cmbWebsScope").SelectedIndex = 2;
                 Run(caml, "cmdExecute_Click");
                 Assert.Equal(new[] { "a.txt", "b.txt", "c.txt" }, Rows(caml, "FileLeafRef"));
                 Assert.Contains("global CrossSite query", C<TextBox>(caml, "txtQueryResults").Text);
