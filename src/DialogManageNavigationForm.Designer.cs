@@ -54,7 +54,7 @@ namespace MOSSControls
 			this.deleteToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.buttonAdd = new System.Windows.Forms.Button();
 			this.buttonOK = new System.Windows.Forms.Button();
-			this.buttonCancel = new System.Windows.Forms.Button();
+			this.buttonExportAll = new System.Windows.Forms.Button();
 			this.exportToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.importToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.splitContainerMain.Panel1.SuspendLayout();
@@ -135,7 +135,7 @@ namespace MOSSControls
 			// 
 			// splitContainerBottom.Panel2
 			// 
-			this.splitContainerBottom.Panel2.Controls.Add(this.buttonCancel);
+			this.splitContainerBottom.Panel2.Controls.Add(this.buttonExportAll);
 			this.splitContainerBottom.Panel2.Controls.Add(this.buttonOK);
 			this.splitContainerBottom.Panel2.Controls.Add(this.buttonAdd);
 			this.splitContainerBottom.Size = new System.Drawing.Size(268, 448);
@@ -233,17 +233,17 @@ namespace MOSSControls
 			this.buttonOK.UseVisualStyleBackColor = true;
 			this.buttonOK.Click += new System.EventHandler(this.ButtonCancelClick);
 			// 
-			// buttonCancel
+			// buttonExportAll
 			// 
-			this.buttonCancel.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
-			this.buttonCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-			this.buttonCancel.Location = new System.Drawing.Point(183, 13);
-			this.buttonCancel.Name = "buttonCancel";
-			this.buttonCancel.Size = new System.Drawing.Size(75, 23);
-			this.buttonCancel.TabIndex = 2;
-			this.buttonCancel.Text = "Export All";
-			this.buttonCancel.UseVisualStyleBackColor = true;
-			this.buttonCancel.Click += new System.EventHandler(this.ButtonCancelClick1);
+			this.buttonExportAll.Anchor = System.Windows.Forms.AnchorStyles.Bottom;
+			this.buttonExportAll.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+			this.buttonExportAll.Location = new System.Drawing.Point(183, 13);
+			this.buttonExportAll.Name = "buttonExportAll";
+			this.buttonExportAll.Size = new System.Drawing.Size(75, 23);
+			this.buttonExportAll.TabIndex = 2;
+			this.buttonExportAll.Text = "Export All";
+			this.buttonExportAll.UseVisualStyleBackColor = true;
+			this.buttonExportAll.Click += new System.EventHandler(this.ButtonExportAllClick);
 			// 
 			// exportToolStripMenuItem
 			// 
@@ -291,7 +291,7 @@ namespace MOSSControls
 		private ToolStripMenuItem newToolStripMenuItem;
 		private ToolStripMenuItem editToolStripMenuItem;
 		private ToolStripMenuItem deleteToolStripMenuItem;
-		private Button buttonCancel;
+		private Button buttonExportAll;
 		private Button buttonOK;
 		private Button buttonAdd;
 		private ToolStripMenuItem importToolStripMenuItem;

@@ -840,7 +840,7 @@ namespace MOSSControls
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		void ButtonCancelClick1(object sender, EventArgs e)
+		void ButtonExportAllClick(object sender, EventArgs e)
 		{
 			// A null key exports both menus.
 			Export (null);

@@ -150,7 +150,7 @@ namespace MOSSControls.Tests
             WithDialog(dialog =>
             {
                 string file = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "exportNavigation.xml");
-                Press(dialog, "buttonCancel");
+                Press(dialog, "buttonExportAll");
                 Assert.Contains("title=\"Issues\"", File.ReadAllText(file));
                 Web().Navigation.QuickLaunch[0].Delete();
                 for (int i = 0; i < 2; i++)
