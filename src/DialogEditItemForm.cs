@@ -320,15 +320,15 @@ namespace MOSSControls
             {
                 try
                 {
-                    object f = null;
+                    object fieldValue = null;
                     if (dbItem != null)
-                        f = dbItem[((FieldWrapper)cbFields.SelectedItem).Field.Title];
+                        fieldValue = dbItem[((FieldWrapper)cbFields.SelectedItem).Field.Title];
                     else lblFieldDescription.Text = 
                         string.Format("Value: '{0}'", ((FieldWrapper)cbFields.SelectedItem).Field.TypeAsString);
 
-                    if (f != null)
+                    if (fieldValue != null)
                     {
-                        tbFieldValue.Text = f.ToString();
+                        tbFieldValue.Text = fieldValue.ToString();
                         lblFieldDescription.Text = string.Format("Value: '{0}'", ((FieldWrapper)cbFields.SelectedItem).Field.TypeAsString);
                     }
                     else
@@ -537,8 +537,7 @@ namespace MOSSControls
                         {
                             // EnsureUser resolves the login name typed in the value box into a
                             // site user, and that user is what the field stores.
-                            Microsoft.SharePoint.SPUser sources = item.Web.EnsureUser(dr["value"] as string);
-                            item[dr["key"] as string] = sources;
+                            item[dr["key"] as string] = item.Web.EnsureUser(dr["value"] as string);
                         }
                         else item[dr["key"] as string] = null;
                         break;
@@ -654,8 +653,7 @@ namespace MOSSControls
             // seed clause
             Random random = new Random(unchecked((int)DateTime.Now.Ticks));
             // return final
-            int output = random.Next();
-            return output;
+            return random.Next();
         }
         /// <summary>
         /// returns an integer between a min, max unsigned
@@ -703,14 +701,14 @@ namespace MOSSControls
         /// <returns>the random string</returns>
         private string RandomNumberStr(int length)
         {
-            return NonZeroNumbers(length);
+            return RandomCharacters(length);
         }
         /// <summary>
         /// a generator of random characters
         /// </summary>
         /// <param name="length">the length of desired random string</param>
         /// <returns>a string of random characters of specified length</returns>
-        private string NonZeroNumbers(int length)
+        private string RandomCharacters(int length)
         {
             char[] chars = new char[62];
             string str = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
@@ -788,8 +786,7 @@ namespace MOSSControls
                             xmlInput = string.Format(xCaml, sbUpdates.ToString());
                             // All Method elements collected for this page go to the server in a
                             // single ProcessBatchData call.
-                            string str = batchWeb.ProcessBatchData(xmlInput);
-                            sbBatch.Append(str);
+                            sbBatch.Append(batchWeb.ProcessBatchData(xmlInput));
                         }
                     }
                     else
@@ -814,8 +811,7 @@ namespace MOSSControls
                         if (cbAutomaticBatches.Checked)
                         {
                             xmlInput = string.Format(xCaml, sbUpdates.ToString());
-                            string str = batchWeb.ProcessBatchData(xmlInput);
-                            sbBatch.Append(str);
+                            sbBatch.Append(batchWeb.ProcessBatchData(xmlInput));
                             // the next page sends its own Method elements only
                             sbUpdates.Length = 0;
                         }

@@ -17,7 +17,7 @@ namespace MOSSControls
         private Button btnMoveItem;
         private Button btnCancel;
         private SPSiteExplorer splSitesExplorer;
-        private Label label1;
+        private Label lblSelectDestination;
         private SPListItem item = null;
         private SPList list = null;
         private SPFolder folder = null;
@@ -32,7 +32,7 @@ namespace MOSSControls
         private TabPage tabPage1;
         private TabPage tabPage2;
         private TextBox tbResults;
-        private Label label2;
+        private Label lblTimeLimit;
         private TextBox tbTimeLimit;
         private Panel panel1;
         private RadioButton rbtnMethodUpdateOverwriteVersion;
@@ -67,7 +67,7 @@ namespace MOSSControls
             this.btnMoveItem = new System.Windows.Forms.Button();
             this.btnCancel = new System.Windows.Forms.Button();
             this.splSitesExplorer = new SPSiteExplorer();
-            this.label1 = new System.Windows.Forms.Label();
+            this.lblSelectDestination = new System.Windows.Forms.Label();
             this.tcMain = new System.Windows.Forms.TabControl();
             this.tabPage1 = new System.Windows.Forms.TabPage();
             this.chkDeleteAfterCopy = new System.Windows.Forms.CheckBox();
@@ -76,7 +76,7 @@ namespace MOSSControls
             this.rbtnMethodUpdate = new System.Windows.Forms.RadioButton();
             this.rbtnMethodSystemUpdateIncreaseVersion = new System.Windows.Forms.RadioButton();
             this.rbtnMethodSystemUpdate = new System.Windows.Forms.RadioButton();
-            this.label2 = new System.Windows.Forms.Label();
+            this.lblTimeLimit = new System.Windows.Forms.Label();
             this.tbTimeLimit = new System.Windows.Forms.TextBox();
             this.tabPage2 = new System.Windows.Forms.TabPage();
             this.tbResults = new System.Windows.Forms.TextBox();
@@ -121,14 +121,14 @@ namespace MOSSControls
             this.splSitesExplorer.TabIndex = 13;
             this.splSitesExplorer.URL = "";
             // 
-            // label1
+            // lblSelectDestination
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(3, 3);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(103, 13);
-            this.label1.TabIndex = 14;
-            this.label1.Text = "Select Destination:";
+            this.lblSelectDestination.AutoSize = true;
+            this.lblSelectDestination.Location = new System.Drawing.Point(3, 3);
+            this.lblSelectDestination.Name = "lblSelectDestination";
+            this.lblSelectDestination.Size = new System.Drawing.Size(103, 13);
+            this.lblSelectDestination.TabIndex = 14;
+            this.lblSelectDestination.Text = "Select Destination:";
             // 
             // tcMain
             // 
@@ -147,9 +147,9 @@ namespace MOSSControls
             // 
             this.tabPage1.Controls.Add(this.chkDeleteAfterCopy);
             this.tabPage1.Controls.Add(this.panel1);
-            this.tabPage1.Controls.Add(this.label2);
+            this.tabPage1.Controls.Add(this.lblTimeLimit);
             this.tabPage1.Controls.Add(this.tbTimeLimit);
-            this.tabPage1.Controls.Add(this.label1);
+            this.tabPage1.Controls.Add(this.lblSelectDestination);
             this.tabPage1.Controls.Add(this.splSitesExplorer);
             this.tabPage1.Location = new System.Drawing.Point(4, 22);
             this.tabPage1.Name = "tabPage1";
@@ -226,14 +226,14 @@ namespace MOSSControls
             this.rbtnMethodSystemUpdate.Text = "SystemUpdate.  Don\'t increment version";
             this.rbtnMethodSystemUpdate.UseVisualStyleBackColor = true;
             // 
-            // label2
+            // lblTimeLimit
             // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new System.Drawing.Point(3, 304);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(58, 13);
-            this.label2.TabIndex = 35;
-            this.label2.Text = "Time limit:";
+            this.lblTimeLimit.AutoSize = true;
+            this.lblTimeLimit.Location = new System.Drawing.Point(3, 304);
+            this.lblTimeLimit.Name = "lblTimeLimit";
+            this.lblTimeLimit.Size = new System.Drawing.Size(58, 13);
+            this.lblTimeLimit.TabIndex = 35;
+            this.lblTimeLimit.Text = "Time limit:";
             // 
             // tbTimeLimit
             // 
@@ -392,9 +392,8 @@ namespace MOSSControls
                     {
                         // item.Web belongs to the item and is not disposed here; the dialog
                         // closes whether or not the move succeeded.
-                        SPWeb tmp = item.Web;
                         {
-                            if (MoveItem(tmp, item, currentFolderInSidebar, chkDeleteAfterCopy.Checked, updateMethod, IsCopyTask))
+                            if (MoveItem(item.Web, item, currentFolderInSidebar, chkDeleteAfterCopy.Checked, updateMethod, IsCopyTask))
                                 MessageBox.Show("Item has been successfully moved");
                             else
                                 MessageBox.Show(sbResults.ToString());
