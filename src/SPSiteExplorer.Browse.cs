@@ -98,9 +98,9 @@ namespace MOSSControls
                             {
                                 if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
                                 SPDocumentLibrary dl = e.Node.Parent.Tag as SPDocumentLibrary;
-                                foreach (SPContentType t0 in dl.ContentTypes)
+                                foreach (SPContentType ct in dl.ContentTypes)
                                 {
-                                    TreeNode r = e.Node.Nodes.Add(t0.Name); r.Tag = t0; r.ImageIndex = 8; r.SelectedImageIndex = 8;
+                                    TreeNode r = e.Node.Nodes.Add(ct.Name); r.Tag = ct; r.ImageIndex = 8; r.SelectedImageIndex = 8;
                                 }
                                 break;
                             }
@@ -108,10 +108,10 @@ namespace MOSSControls
                             {
                                 if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
                                 SPDocumentLibrary dl = e.Node.Parent.Tag as SPDocumentLibrary;
-                                foreach (SPField sp in dl.Fields)
+                                foreach (SPField field in dl.Fields)
                                 {
-                                    TreeNode r = e.Node.Nodes.Add(string.Format("{0} -> {1}", sp.Title, sp.StaticName));
-                                    r.Tag = sp; r.ImageIndex = 8; r.SelectedImageIndex = 8;
+                                    TreeNode r = e.Node.Nodes.Add(string.Format("{0} -> {1}", field.Title, field.StaticName));
+                                    r.Tag = field; r.ImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Field; r.SelectedImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Field;
                                 }
                                 break;
                             }
@@ -143,24 +143,24 @@ namespace MOSSControls
                                 }
 
                                 //Add Items
-                                foreach (SPListItem sp in li)
+                                foreach (SPListItem item in li)
                                 {
                                     // Only items that carry a file are listed. Other items in a
                                     // library are skipped.
-                                    if (sp.File != null)
+                                    if (item.File != null)
                                     {
                                         // The key is "ID.Name.Url", for example
                                         // "7.report.docx.Shared Documents/report.docx". The
                                         // visible text is the URL and the customization status.
-                                        TreeNode r = e.Node.Nodes.Add(string.Format("{0}.{1}.{2}", sp.ID, sp.File.Name, sp.Url), string.Format("{0} -> {1}", sp.Url, sp.File.CustomizedPageStatus.ToString())); r.Tag = sp.File; r.ImageIndex = 14; r.SelectedImageIndex = 14;
+                                        TreeNode r = e.Node.Nodes.Add(string.Format("{0}.{1}.{2}", item.ID, item.File.Name, item.Url), string.Format("{0} -> {1}", item.Url, item.File.CustomizedPageStatus.ToString())); r.Tag = item.File; r.ImageIndex = 14; r.SelectedImageIndex = 14;
 
                                         // Blue marks files still served from their definition
                                         // (None). Red marks Customized. Any other status keeps the
                                         // default colour.
-                                        if (sp.File.CustomizedPageStatus == SPCustomizedPageStatus.None)
+                                        if (item.File.CustomizedPageStatus == SPCustomizedPageStatus.None)
                                             r.ForeColor = Color.Blue;
 
-                                        else if (sp.File.CustomizedPageStatus == SPCustomizedPageStatus.Customized)
+                                        else if (item.File.CustomizedPageStatus == SPCustomizedPageStatus.Customized)
                                             r.ForeColor = Color.Red;
 
                                         // These three placeholder children are tagged so that a
@@ -176,19 +176,19 @@ namespace MOSSControls
                                 //Add Folder Items
                                 if (li.Count == 0 && folder != null && folder.Files.Count > 0)
                                 {
-                                    foreach (SPFile s in folder.Files)
+                                    foreach (SPFile file in folder.Files)
                                     {
-                                        if (s != null)
+                                        if (file != null)
                                         {
                                             // Here the first part of the key is the SPFile
                                             // formatted with {0}, not an item ID as in the loop
                                             // above.
-                                            TreeNode r = e.Node.Nodes.Add(string.Format("{0}.{1}.{2}", s, s.Name, s.Url), string.Format("{0} -> {1}", s.Url, s.CustomizedPageStatus.ToString())); r.Tag = s; r.ImageIndex = 14; r.SelectedImageIndex = 14;
+                                            TreeNode r = e.Node.Nodes.Add(string.Format("{0}.{1}.{2}", file, file.Name, file.Url), string.Format("{0} -> {1}", file.Url, file.CustomizedPageStatus.ToString())); r.Tag = file; r.ImageIndex = 14; r.SelectedImageIndex = 14;
 
-                                            if (s.CustomizedPageStatus == SPCustomizedPageStatus.None)
+                                            if (file.CustomizedPageStatus == SPCustomizedPageStatus.None)
                                                 r.ForeColor = Color.Blue;
 
-                                            else if (s.CustomizedPageStatus == SPCustomizedPageStatus.Customized)
+                                            else if (file.CustomizedPageStatus == SPCustomizedPageStatus.Customized)
                                                 r.ForeColor = Color.Red;
                                         }
                                     }
@@ -304,8 +304,8 @@ namespace MOSSControls
                         case "File.Receivers":
                             {
                                 if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
-                                SPFile li = e.Node.Parent.Tag as SPFile;
-                                foreach (SPEventReceiverDefinition f in li.EventReceivers)
+                                SPFile file = e.Node.Parent.Tag as SPFile;
+                                foreach (SPEventReceiverDefinition f in file.EventReceivers)
                                 {
                                     TreeNode r = e.Node.Nodes.Add(string.Format("class = {0}, type = {1}, sequenceNumber = {2}", f.Class, f.Type.ToString(), f.SequenceNumber.ToString()));
                                     r.Tag = f;
@@ -318,9 +318,9 @@ namespace MOSSControls
                             {
                                 if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
                                 SPList dl = e.Node.Parent.Tag as SPList;
-                                foreach (SPContentType t0 in dl.ContentTypes)
+                                foreach (SPContentType ct in dl.ContentTypes)
                                 {
-                                    TreeNode r = e.Node.Nodes.Add(t0.Name); r.Tag = t0; r.ImageIndex = 8; r.SelectedImageIndex = 8;
+                                    TreeNode r = e.Node.Nodes.Add(ct.Name); r.Tag = ct; r.ImageIndex = 8; r.SelectedImageIndex = 8;
                                 }
                                 break;
                             }
@@ -328,10 +328,10 @@ namespace MOSSControls
                             {
                                 if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
                                 SPList dl = e.Node.Parent.Tag as SPList;
-                                foreach (SPField sp in dl.Fields)
+                                foreach (SPField field in dl.Fields)
                                 {
-                                    TreeNode r = e.Node.Nodes.Add(string.Format("{0} -> {1}", sp.Title, sp.StaticName));
-                                    r.Tag = sp; r.ImageIndex = 8; r.SelectedImageIndex = 8;
+                                    TreeNode r = e.Node.Nodes.Add(string.Format("{0} -> {1}", field.Title, field.StaticName));
+                                    r.Tag = field; r.ImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Field; r.SelectedImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Field;
                                 }
                                 break;
                             }
@@ -358,11 +358,11 @@ namespace MOSSControls
                             {
                                 if (fUseWebServices) break;
                                 if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
-                                SPContentType w1 = e.Node.Parent.Tag as SPContentType;
-                                foreach (SPField sp in w1.Fields)
+                                SPContentType ct = e.Node.Parent.Tag as SPContentType;
+                                foreach (SPField field in ct.Fields)
                                 {
-                                    TreeNode r = e.Node.Nodes.Add(string.Format("{0} -> {1}", sp.Title, sp.StaticName));
-                                    r.Tag = sp; r.ImageIndex = 8; r.SelectedImageIndex = 8;
+                                    TreeNode r = e.Node.Nodes.Add(string.Format("{0} -> {1}", field.Title, field.StaticName));
+                                    r.Tag = field; r.ImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Field; r.SelectedImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Field;
                                 }
                                 break;
                             }
@@ -373,23 +373,23 @@ namespace MOSSControls
                             {
                                 if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
                                 SPList dl = e.Node.Parent.Tag as SPList;
-                                foreach (SPWorkflowAssociation sp in dl.WorkflowAssociations)
+                                foreach (SPWorkflowAssociation association in dl.WorkflowAssociations)
                                 {
-                                    TreeNode r = e.Node.Nodes.Add(string.Format("Name = {0}, TaskList = {1}, HistoryList = {2}", sp.Name, sp.TaskListTitle, sp.HistoryListTitle));
-                                    r.Tag = sp; r.ImageIndex = 34; r.SelectedImageIndex = 34;
+                                    TreeNode r = e.Node.Nodes.Add(string.Format("Name = {0}, TaskList = {1}, HistoryList = {2}", association.Name, association.TaskListTitle, association.HistoryListTitle));
+                                    r.Tag = association; r.ImageIndex = 34; r.SelectedImageIndex = 34;
                                 }
                                 break;
                             }
                         case "ContentType.WorkflowAssociations":
                             {
                                 if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
-                                SPContentType dl = e.Node.Parent.Tag as SPContentType;
-                                foreach (SPWorkflowAssociation sp in dl.WorkflowAssociations)
+                                SPContentType ct = e.Node.Parent.Tag as SPContentType;
+                                foreach (SPWorkflowAssociation association in ct.WorkflowAssociations)
                                 {
-                                    TreeNode r = e.Node.Nodes.Add(string.Format("Name = {0}, TaskList = {1}, HistoryList = {2}", sp.Name, sp.TaskListTitle, sp.HistoryListTitle));
+                                    TreeNode r = e.Node.Nodes.Add(string.Format("Name = {0}, TaskList = {1}, HistoryList = {2}", association.Name, association.TaskListTitle, association.HistoryListTitle));
                                     // This uses icon 10, unlike the list association branch, which
                                     // uses 34.
-                                    r.Tag = sp; r.ImageIndex = 10; r.SelectedImageIndex = 10;
+                                    r.Tag = association; r.ImageIndex = 10; r.SelectedImageIndex = 10;
                                 }
                                 break;
                             }
@@ -462,32 +462,32 @@ namespace MOSSControls
                             {
                                 // Jobs are listed sorted by title. Titles can repeat, but
                                 // dictionary keys cannot.
-                                if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear(); TreeNode bx = e.Node;
+                                if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
 
                                 //Sort by Job Name
-                                List<string> d = new List<string>();
-                                Dictionary<string, Guid> dd = new Dictionary<string, Guid>();
+                                List<string> jobKeys = new List<string>();
+                                Dictionary<string, Guid> jobIds = new Dictionary<string, Guid>();
                                 foreach (SPJobDefinition j in fSiteCollection.WebApplication.JobDefinitions)
                                 {
                                     // A repeated title gets " @ <job Id>" appended, so two jobs
                                     // titled "Cleanup" become "Cleanup" and "Cleanup @ <guid>".
-                                    // Without this, dd.Add would throw on the duplicate key.
-                                    // d.Contains compares against the raw titles already added, so
+                                    // Without this, jobIds.Add would throw on the duplicate key.
+                                    // jobKeys.Contains compares against the raw titles already added, so
                                     // only the second and later duplicates are suffixed.
-                                    string sd = string.Copy(j.Title);
-                                    if (d.Contains(j.Title))
-                                        sd = string.Format("{0} @ {1}", j.Title, j.Id.ToString());
-                                    d.Add(sd); dd.Add(sd, j.Id);
+                                    string key = string.Copy(j.Title);
+                                    if (jobKeys.Contains(j.Title))
+                                        key = string.Format("{0} @ {1}", j.Title, j.Id.ToString());
+                                    jobKeys.Add(key); jobIds.Add(key, j.Id);
                                 }
                                 // This is an ordinal-by-culture string sort of the display keys.
                                 // Suffixed duplicates sort directly after their plain title.
-                                d.Sort();
-                                foreach (string ss in d)
+                                jobKeys.Sort();
+                                foreach (string key in jobKeys)
                                 {
                                     // Each job is fetched again by Id from the collection, rather
                                     // than keeping the instance from the first loop.
-                                    SPJobDefinition j = fSiteCollection.WebApplication.JobDefinitions[dd[ss]];
-                                    TreeNode r = bx.Nodes.Add(string.Format("{0}, {1}", j.Title, j.Name)); r.Tag = j;
+                                    SPJobDefinition j = fSiteCollection.WebApplication.JobDefinitions[jobIds[key]];
+                                    TreeNode r = e.Node.Nodes.Add(string.Format("{0}, {1}", j.Title, j.Name)); r.Tag = j;
                                     r.ImageIndex = 27; r.SelectedImageIndex = 27;
                                 }
                                 break;
@@ -600,13 +600,13 @@ namespace MOSSControls
                     if (e.Node.Nodes.Count > 0) e.Node.Nodes.Clear();
 
                     //Fields
-                    TreeNode ctr = e.Node.Nodes.Add("Fields"); ctr.Tag = "ContentType.Fields"; ctr.ImageIndex = 0; ctr.SelectedImageIndex = 0;
+                    TreeNode fieldsNode = e.Node.Nodes.Add("Fields"); fieldsNode.Tag = "ContentType.Fields"; fieldsNode.ImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Folder; fieldsNode.SelectedImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Folder;
 
                     //Receivers
-                    TreeNode ctr1 = e.Node.Nodes.Add("Event Receivers"); ctr1.Tag = "ContentType.Receivers"; ctr1.ImageIndex = 0; ctr1.SelectedImageIndex = 0;
+                    TreeNode receiversNode = e.Node.Nodes.Add("Event Receivers"); receiversNode.Tag = "ContentType.Receivers"; receiversNode.ImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Folder; receiversNode.SelectedImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Folder;
 
                     //Workflow Associations
-                    TreeNode ctr2 = e.Node.Nodes.Add("Workflow Associations"); ctr2.Tag = "ContentType.WorkflowAssociations"; ctr2.ImageIndex = 0; ctr2.SelectedImageIndex = 0;
+                    TreeNode workflowAssociationsNode = e.Node.Nodes.Add("Workflow Associations"); workflowAssociationsNode.Tag = "ContentType.WorkflowAssociations"; workflowAssociationsNode.ImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Folder; workflowAssociationsNode.SelectedImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Folder;
 
                     //Show In
                     if (OnContentTypeDoubleClicked != null) OnContentTypeDoubleClicked(this, new ContentTypeEventArgs(treeView.Text, (((SPContentType)e.Node.Tag).Name)));
