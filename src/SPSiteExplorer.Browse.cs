@@ -676,7 +676,7 @@ namespace MOSSControls
                     BindTaxonomyTerm(t1.Terms, e.Node, 2, 0);
                 }
                 
-                // NodeMouseClicked is raised after the children are bound. It is skipped if
+                // OnTreeviewNodeDoubleClicked is raised after the children are bound. It is skipped if
                 // binding threw, because the catch handler takes over.
                 if (OnTreeviewNodeDoubleClicked != null) { OnTreeviewNodeDoubleClicked(this, e); }
             }

@@ -44,7 +44,7 @@ namespace MOSSControls
                             subItem.ImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Field;
                             subItem.SelectedImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Field;
 
-                            // When rr is set, pending UI messages are processed during the build
+                            // When fEnableApplicationDoEvents is set, pending UI messages are processed during the build
                             // so the control stays responsive; re-entrant events can fire here
                             // while the tree is only partly built.
                             if (this.fEnableApplicationDoEvents)
@@ -281,7 +281,7 @@ namespace MOSSControls
         #region Delete All List Items
         /// <summary>
         /// Asks for confirmation, then deletes every item in the list in batches of up to 1000,
-        /// reports progress through sk, and passes the batch results through si. The tree is
+        /// reports progress through OnStatusChanged, and passes the batch results through OnExportPreview. The tree is
         /// refreshed afterwards in every case, even when the user answers No.
         /// </summary>
         protected void DeleteAllListItems(SPList spList)

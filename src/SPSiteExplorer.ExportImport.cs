@@ -126,7 +126,7 @@ namespace MOSSControls
             {
               elLookup.SetAttribute("LookupList", lookupField.LookupList);
               // The list title is looked up through the lookup's own web id and the LookupList
-              // GUID string. That web and that list have to be reachable from rk when exporting.
+              // GUID string. That web and that list have to be reachable from fSiteCollection when exporting.
               using (SPWeb lookupWeb = fSiteCollection.AllWebs[lookupField.LookupWebId])
                 elLookup.SetAttribute("LookupListTitle", lookupWeb.Lists[new Guid(lookupField.LookupList)].Title);
             }
@@ -261,7 +261,7 @@ namespace MOSSControls
         elContentType.SetAttribute("Name", ct.Name);
         elContentType.SetAttribute("Description", ct.Description);
         elContentType.SetAttribute("Group", ct.Group);
-        // When ro is set, parent, version and state attributes are left out here and on each
+        // When fExportContentTypesUseSimpleXML is set, parent, version and state attributes are left out here and on each
         // column.
         if (!fExportContentTypesUseSimpleXML)
         {

@@ -289,7 +289,7 @@ Activated on:
                 // of failing when the list view threshold is passed.
                 odQuery.QueryThrottleMode = SPQueryThrottleOption.Override;
 
-                // Status is reported only when sk is set. Application.DoEvents runs only when rr
+                // Status is reported only when OnStatusChanged is set. Application.DoEvents runs only when fEnableApplicationDoEvents
                 // is true, which lets the form repaint during the long query.
                 if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Reading data ..."));
                 if (fEnableApplicationDoEvents) Application.DoEvents();

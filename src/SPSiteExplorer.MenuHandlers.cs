@@ -757,15 +757,14 @@ namespace MOSSControls
 				{
 					// Pass the tag to the principal property
 					SPUser user = (SPUser)treeView.SelectedNode.Tag;
-					// Users and groups share the same ShowForm overload through the SPPrincipal
-					// cast.
-					ScanSitePermissions((SPPrincipal)user);
+					// Users and groups share the same ScanSitePermissions(SPPrincipal) overload.
+					ScanSitePermissions(user);
 				}
 				else if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null && treeView.SelectedNode.Tag is SPList)
 				{
 					SPList list = (SPList)treeView.SelectedNode.Tag;
 					// The list's ParentWeb is the list's own, so it is not disposed here.
-					ScanSitePermissions(list.ParentWeb, (ISecurableObject)list);	
+					ScanSitePermissions(list.ParentWeb, list);	
 				}
 			}
 			catch (Exception ex)
@@ -794,7 +793,7 @@ namespace MOSSControls
 				{
 					// Pass the tag to the principal property
 					SPGroup gp = (SPGroup)treeView.SelectedNode.Tag;
-					ScanSitePermissions((SPPrincipal)gp);
+					ScanSitePermissions(gp);
 				}
 			}
 			catch (Exception ex)

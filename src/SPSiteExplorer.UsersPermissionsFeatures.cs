@@ -131,7 +131,7 @@ namespace MOSSControls
 		/// <summary>
 		/// Walks the tree depth-first and disposes every node Tag that is IDisposable, children
 		/// before their parent, then clears the Tag so it is not disposed twice. A null parentNode
-		/// means start from the roots of so.
+		/// means start from the roots of treeView.
 		/// </summary>
 		protected void DisposeObjects(TreeNode parentNode)
 		{
@@ -151,7 +151,7 @@ namespace MOSSControls
 							tn.Tag = null;
 						}
 
-						// Lets the UI process messages between nodes while rr is set, so a large
+						// Lets the UI process messages between nodes while fEnableApplicationDoEvents is set, so a large
 						// tree does not freeze the form.
 						if (fEnableApplicationDoEvents) Application.DoEvents();
 					}

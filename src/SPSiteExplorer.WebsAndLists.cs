@@ -187,7 +187,7 @@ namespace MOSSControls
                 subSitesNode.ImageIndex = 28;
                 subSitesNode.SelectedImageIndex = 28;
 
-                // Recursion into subsites stops once the depth reaches rp; the Subsites node is
+                // Recursion into subsites stops once the depth reaches fMaxSubSiteLevelAutoRetrieve; the Subsites node is
                 // still added at that depth, just with no children under it.
                 if (level < fMaxSubSiteLevelAutoRetrieve)
                 {
