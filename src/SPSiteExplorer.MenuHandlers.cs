@@ -574,9 +574,9 @@ namespace MOSSControls
 				{
 					// Both of these are used to pass on the information of the web and/or list to be processed
 					SPList selectedList = treeView.SelectedNode.Tag as SPList;
-					// At most one of selectedList and w is non-null, because the tag is either a
+					// At most one of selectedList and selectedWeb is non-null, because the tag is either a
 					// list or a web.
-					SPWeb w = treeView.SelectedNode.Tag as SPWeb;
+					SPWeb selectedWeb = treeView.SelectedNode.Tag as SPWeb;
 
 					// Initialize the CAML form
 					DialogCAMLQueryForm caml = new DialogCAMLQueryForm();
@@ -608,11 +608,11 @@ namespace MOSSControls
 						if (!listAdded)
 							caml.SPLists.Add(selectedList);
 					}
-					else if (w != null)
+					else if (selectedWeb != null)
 					{
 						// Add the fields
 						caml.FieldsWrapperList = this.fieldsWrapperList;
-                        caml.SPWebs.Add(w);
+                        caml.SPWebs.Add(selectedWeb);
 					}
 
 					// CAML query is performable
@@ -679,24 +679,24 @@ namespace MOSSControls
                 }
 
                 // Loop through the web applications
-                foreach (SPWebApplication web in SPWebService.ContentService.WebApplications)
+                foreach (SPWebApplication webApplication in SPWebService.ContentService.WebApplications)
                 {
                     // Construct a treeview node
-                    TreeNode webNode = treeView.Nodes.Add(string.Format(l.ay(-1942608952), web.DisplayName, web.Name));
+                    TreeNode webApplicationNode = treeView.Nodes.Add(string.Format(l.ay(-1942608952), webApplication.DisplayName, webApplication.Name));
                     // Image index 1 is used for web application nodes and 19 for site collection
                     // nodes.
-                    webNode.ImageIndex = 1; webNode.SelectedImageIndex = 1;
+                    webApplicationNode.ImageIndex = 1; webApplicationNode.SelectedImageIndex = 1;
                     // The tag is used a lot in the application. Do not forget to add it.
-                    webNode.Tag = web;
+                    webApplicationNode.Tag = webApplication;
 
                     // If the web application has sites..
-                    if (web.Sites != null && web.Sites.Count > 0)
+                    if (webApplication.Sites != null && webApplication.Sites.Count > 0)
                     {
                         // ..loop through the sites..
-                        foreach (SPSite site in web.Sites)
+                        foreach (SPSite site in webApplication.Sites)
                         {
                             // ..and construct also a node for the site collection
-                            TreeNode siteNode = webNode.Nodes.Add(string.Format(l.ay(-1942608119), site.Url));
+                            TreeNode siteNode = webApplicationNode.Nodes.Add(string.Format(l.ay(-1942608119), site.Url));
                             siteNode.ImageIndex = 19; siteNode.SelectedImageIndex = 19;
                             // OpenWeb returns a new SPWeb that this tree now owns. It is released
                             // through DisposeObjects on the next refresh.

@@ -334,7 +334,7 @@ namespace MOSSControls
 			}
 		}
 
-		private void ScanSitePermissions(SPWeb principal, ISecurableObject scope)
+		private void ScanSitePermissions(SPWeb web, ISecurableObject scope)
 		{
 			DialogInputForm dlg = new DialogInputForm();
 			dlg.SelectedObject = new HelperContainerPrincipalScan(false, false, false, false);
@@ -349,23 +349,23 @@ namespace MOSSControls
 
 			// Resolves the name typed in the dialog against all users and the groups of the web;
 			// nothing is shown when it cannot be resolved.
-			SPPrincipalInfo info = SPUtility.ResolvePrincipal(principal,
+			SPPrincipalInfo info = SPUtility.ResolvePrincipal(web,
 				helper.Principal,
 				SPPrincipalType.All,
 				SPPrincipalSource.All,
-				principal.AllUsers, false);
+				web.AllUsers, false);
 
 			if (info != null)
 			{
 
-				SPPrincipal sppPrincipal = info.PrincipalType == SPPrincipalType.SharePointGroup ? (SPPrincipal)principal.SiteGroups.GetByID(info.PrincipalId) : principal.AllUsers.GetByID(info.PrincipalId);
+				SPPrincipal principal = info.PrincipalType == SPPrincipalType.SharePointGroup ? (SPPrincipal)web.SiteGroups.GetByID(info.PrincipalId) : web.AllUsers.GetByID(info.PrincipalId);
 				DataTable tbl = CreatePermissionTable();
 
 				// Only a list scope is scanned here; any other scope leaves the table empty and
 				// shows the "No principal entries" message.
 				if (scope is SPList)
 				{
-					ScanSitePermissions((SPList)scope, sppPrincipal, tbl, helper);
+					ScanSitePermissions((SPList)scope, principal, tbl, helper);
 				}
 				tbl.AcceptChanges();
 
@@ -377,7 +377,7 @@ namespace MOSSControls
 					dialog.Show(this);
 				}
 				else
-					MessageBox.Show(string.Format("No principal entries found for {0}", sppPrincipal.Name));
+					MessageBox.Show(string.Format("No principal entries found for {0}", principal.Name));
 			}
 		}
 
@@ -416,13 +416,13 @@ namespace MOSSControls
 			{
 				// Throws when the principal has no assignment on this scope; the empty catch then
 				// skips to group membership, so a missing assignment adds no rows.
-				SPRoleAssignment raml_web = scope.RoleAssignments.GetAssignmentByPrincipal(principal);
+				SPRoleAssignment roleAssignment = scope.RoleAssignments.GetAssignmentByPrincipal(principal);
 
-				foreach (SPRoleDefinition rdmg in raml_web.RoleDefinitionBindings)
+				foreach (SPRoleDefinition roleDefinition in roleAssignment.RoleDefinitionBindings)
 				{
 
 					//Ignore limited access permissions
-					if (rdmg.Type != SPRoleType.Guest)
+					if (roleDefinition.Type != SPRoleType.Guest)
 					{
 						DataRow row = tbl.NewRow();
 						row["Web"] = Web;
@@ -449,8 +449,8 @@ namespace MOSSControls
 								break;
 						}
 						row["Type"] = Group;
-						row["Role"] = rdmg.Name;
-						row["BasePermissions"] = rdmg.BasePermissions.ToString();
+						row["Role"] = roleDefinition.Name;
+						row["BasePermissions"] = roleDefinition.BasePermissions.ToString();
 						tbl.Rows.Add(row);
 					}
 				}
