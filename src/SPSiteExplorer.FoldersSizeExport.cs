@@ -117,8 +117,8 @@ Activated on:
             {
                 node = parentNode.Nodes.Add(string.Format(@"Folder ({0}) Name: {1} - Url: {2}", folder.Item.ID, folder.Name, folder.Url));
                 node.Tag = folder.Item;
-                node.ImageIndex = 14;
-                node.SelectedImageIndex = 14;
+                node.ImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Item;
+                node.SelectedImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Item;
             }
 
             node = parentNode.Nodes.Add("Security");

@@ -694,8 +694,8 @@ namespace MOSSControls
 
                             TreeNode colNode = fieldGroupNode.Nodes.Add(string.Format(SPSEResources.InternalColumnNode, fld.Title, fld.StaticName));
                             colNode.Tag = fld;
-                            colNode.ImageIndex = 8;
-                            colNode.SelectedImageIndex = 8;
+                            colNode.ImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Field;
+                            colNode.SelectedImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Field;
 
                             // The wrapper list is cleared at the start of each call, so after this
                             // loop it holds exactly the columns that bound without error.
