@@ -320,7 +320,7 @@ namespace MOSSControls
 
                         // Starts at -1 so the first fetch can never match the stop condition in
                         // the loop.
-                        int count1 = -1;
+                        int previousRowCount = -1;
                         int batchCounter = 0;
                         int recordsToDelete = 0;
                         while (true)
@@ -338,11 +338,11 @@ namespace MOSSControls
                                 // count means the last batch removed nothing and refetching would
                                 // loop forever. Example: 1000, 1000, 340, then 340 again stops;
                                 // 1000, 1000, 0 stops through the empty-result branch instead.
-                                if (count1 == result.Rows.Count && count1 < query.RowLimit)
+                                if (previousRowCount == result.Rows.Count && previousRowCount < query.RowLimit)
                                 {
                                     break;
                                 }
-                                count1 = result.Rows.Count;
+                                previousRowCount = result.Rows.Count;
                                 for (int iRow = 0; iRow < result.Rows.Count; iRow++)
                                 {
                                     if (spList.BaseTemplate == SPListTemplateType.DocumentLibrary)

@@ -640,20 +640,20 @@ namespace MOSSControls
             {
               try
               {
-                bool checkField = false;
+                bool fieldExists = false;
                 try
                 {
                   // If the InternalName attribute is missing, the indexer returns null and reading
                   // Value throws. The catch then checks the Name attribute instead.
-                  checkField = existingFields.ContainsField(node.Attributes["InternalName"].Value);
+                  fieldExists = existingFields.ContainsField(node.Attributes["InternalName"].Value);
                 }
                 catch
                 {
                   // fallback for older exports that do not contain the internalName
-                  checkField = existingFields.ContainsField(node.Attributes["Name"].Value);
+                  fieldExists = existingFields.ContainsField(node.Attributes["Name"].Value);
                 }
                 //Now check to see if the column type is available
-                bool checkType = false;
+                bool typeUnavailable = false;
                 if (node.Attributes["Type"] != null)
                 {
                   try
@@ -661,19 +661,19 @@ namespace MOSSControls
                     SPFieldTypeDefinition ftDefinition = spWeb.FieldTypeDefinitionCollection[node.Attributes["Type"].Value];
                     // A Type the web does not know marks the column as unavailable. A node with no
                     // Type attribute skips this check entirely.
-                    if (ftDefinition == null) checkType = true;
+                    if (ftDefinition == null) typeUnavailable = true;
                   }
                   catch (Exception)
                   {
-                    checkType = true;
+                    typeUnavailable = true;
                   }
                 }
                 // An existing column blocks the import before the type check is considered.
-                if (checkField)
+                if (fieldExists)
                 {
                   MessageBox.Show("Column '" + node.OuterXml + "' cannot be imported, duplicate column already exists.");
                 }
-                else if (checkType)
+                else if (typeUnavailable)
                 {
                   MessageBox.Show("Column '" + node.OuterXml + "' cannot be imported, the column type is not available in this context.");
                 }

@@ -189,11 +189,11 @@ Activated on:
                 Group group = ts.GetSiteCollectionGroup(spWeb.Site);
                 foreach (TermSet termSet in group.TermSets)
                 {
-                    TreeNode term = new TreeNode(termSet.Name);
-                    parentNode.Nodes.Add(term);
+                    TreeNode termSetNode = new TreeNode(termSet.Name);
+                    parentNode.Nodes.Add(termSetNode);
                     // Terms are loaded at most three levels deep below each term set, which keeps
                     // large term sets from building the whole tree.
-                    BindTaxonomyTerm(termSet.Terms, term, 3, 0);
+                    BindTaxonomyTerm(termSet.Terms, termSetNode, 3, 0);
                 }
             }
             else
@@ -299,7 +299,7 @@ Activated on:
                 long totalSize = 0;
                 long currentSize = 0;
                 long currentTotalSize = 0;
-                string previousWServerRelativeUrl = string.Empty;
+                string previousWebGuid = string.Empty;
                 string previousListId = string.Empty;
 
                 int fileCount = 0;
@@ -325,10 +325,10 @@ Activated on:
                         dicWebListTotalSize.Add(webGuid + "|" + listGuid, 0);
 
 
-                    if (previousWServerRelativeUrl != webGuid)
+                    if (previousWebGuid != webGuid)
                     {
                         previousListId = string.Empty;
-                        previousWServerRelativeUrl = webGuid;
+                        previousWebGuid = webGuid;
                     }
 
                     if (previousListId != listGuid)
