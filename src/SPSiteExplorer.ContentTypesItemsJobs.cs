@@ -44,7 +44,7 @@ namespace MOSSControls
                             subItem.ImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Field;
                             subItem.SelectedImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Field;
 
-                            // When rr is set, pending UI messages are processed during the build
+                            // When fEnableApplicationDoEvents is set, pending UI messages are processed during the build
                             // so the control stays responsive; re-entrant events can fire here
                             // while the tree is only partly built.
                             if (this.fEnableApplicationDoEvents)
@@ -281,7 +281,7 @@ namespace MOSSControls
         #region Delete All List Items
         /// <summary>
         /// Asks for confirmation, then deletes every item in the list in batches of up to 1000,
-        /// reports progress through sk, and passes the batch results through si. The tree is
+        /// reports progress through OnStatusChanged, and passes the batch results through OnExportPreview. The tree is
         /// refreshed afterwards in every case, even when the user answers No.
         /// </summary>
         protected void DeleteAllListItems(SPList spList)
@@ -320,7 +320,7 @@ namespace MOSSControls
 
                         // Starts at -1 so the first fetch can never match the stop condition in
                         // the loop.
-                        int count1 = -1;
+                        int previousRowCount = -1;
                         int batchCounter = 0;
                         int recordsToDelete = 0;
                         while (true)
@@ -338,11 +338,11 @@ namespace MOSSControls
                                 // count means the last batch removed nothing and refetching would
                                 // loop forever. Example: 1000, 1000, 340, then 340 again stops;
                                 // 1000, 1000, 0 stops through the empty-result branch instead.
-                                if (count1 == result.Rows.Count && count1 < query.RowLimit)
+                                if (previousRowCount == result.Rows.Count && previousRowCount < query.RowLimit)
                                 {
                                     break;
                                 }
-                                count1 = result.Rows.Count;
+                                previousRowCount = result.Rows.Count;
                                 for (int iRow = 0; iRow < result.Rows.Count; iRow++)
                                 {
                                     if (spList.BaseTemplate == SPListTemplateType.DocumentLibrary)

@@ -117,8 +117,8 @@ Activated on:
             {
                 node = parentNode.Nodes.Add(string.Format(@"Folder ({0}) Name: {1} - Url: {2}", folder.Item.ID, folder.Name, folder.Url));
                 node.Tag = folder.Item;
-                node.ImageIndex = 14;
-                node.SelectedImageIndex = 14;
+                node.ImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Item;
+                node.SelectedImageIndex = (int)Helper.Utils.Enumerations.ImageIndex.Item;
             }
 
             node = parentNode.Nodes.Add("Security");
@@ -189,11 +189,11 @@ Activated on:
                 Group group = ts.GetSiteCollectionGroup(spWeb.Site);
                 foreach (TermSet termSet in group.TermSets)
                 {
-                    TreeNode term = new TreeNode(termSet.Name);
-                    parentNode.Nodes.Add(term);
+                    TreeNode termSetNode = new TreeNode(termSet.Name);
+                    parentNode.Nodes.Add(termSetNode);
                     // Terms are loaded at most three levels deep below each term set, which keeps
                     // large term sets from building the whole tree.
-                    BindTaxonomyTerm(termSet.Terms, term, 3, 0);
+                    BindTaxonomyTerm(termSet.Terms, termSetNode, 3, 0);
                 }
             }
             else
@@ -289,7 +289,7 @@ Activated on:
                 // of failing when the list view threshold is passed.
                 odQuery.QueryThrottleMode = SPQueryThrottleOption.Override;
 
-                // Status is reported only when sk is set. Application.DoEvents runs only when rr
+                // Status is reported only when OnStatusChanged is set. Application.DoEvents runs only when fEnableApplicationDoEvents
                 // is true, which lets the form repaint during the long query.
                 if (OnStatusChanged != null) OnStatusChanged(this, new StatusChangedEventArgs(txtHost.Text, "Reading data ..."));
                 if (fEnableApplicationDoEvents) Application.DoEvents();
@@ -299,7 +299,7 @@ Activated on:
                 long totalSize = 0;
                 long currentSize = 0;
                 long currentTotalSize = 0;
-                string previousWServerRelativeUrl = string.Empty;
+                string previousWebGuid = string.Empty;
                 string previousListId = string.Empty;
 
                 int fileCount = 0;
@@ -325,10 +325,10 @@ Activated on:
                         dicWebListTotalSize.Add(webGuid + "|" + listGuid, 0);
 
 
-                    if (previousWServerRelativeUrl != webGuid)
+                    if (previousWebGuid != webGuid)
                     {
                         previousListId = string.Empty;
-                        previousWServerRelativeUrl = webGuid;
+                        previousWebGuid = webGuid;
                     }
 
                     if (previousListId != listGuid)
